@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class TrialBattleLYViewPortInit : MonoBehaviour
+{
+
+    void Awake()
+    {
+        GetComponent<LYViewport>().Init();
+    }
+
+    void Update()
+    {
+
+    }
+
+}

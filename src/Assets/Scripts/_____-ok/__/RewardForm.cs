@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class RewardForm : MonoBehaviour {
+    public Reward m_reward;   
+}

@@ -1,0 +1,6 @@
+public class MainLua
+{
+    public MainLua()
+    {
+    }
+}

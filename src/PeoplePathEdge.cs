@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class PeoplePathEdge
+{
+    public int from;
+    public int to;
+}

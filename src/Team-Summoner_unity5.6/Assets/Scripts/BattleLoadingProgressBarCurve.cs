@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BattleLoadingProgressBarCurve : MonoBehaviour
+{
+    public AnimationCurve animation_curve = new AnimationCurve();
+}
