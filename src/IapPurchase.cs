@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using ExternalLib;
 using Prime31;
 using UnityEngine;
 
@@ -390,12 +389,12 @@ public class IapPurchase
 
 	private static string EncryptUserInfo(string en_user_info)
 	{
-		return ExternalLib.ExternalLib.EncryptString(en_user_info);
+		return ExternalLib.EncryptString(en_user_info);
 	}
 
 	private static string DecryptUserInfo(string de_user_info)
 	{
-		return ExternalLib.ExternalLib.DecryptString(de_user_info);
+		return ExternalLib.DecryptString(de_user_info);
 	}
 
 	private static void DeleteLocalData(IapPurchase.IapLocalBrief ilb)

@@ -17,6 +17,8 @@ public class NetReq
         public byte[] m_data;
     }
 
+    public enum NET_ERR { NO_ERR = 0 }
+
    
 	//url param
 	public string m_host;
