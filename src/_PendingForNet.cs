@@ -37,3 +37,11 @@ public class UtilUserData
     public static bool HasAd() { return false; }
     public static bool IsNewhandGuiding() { return false; }
 }
+
+// Until the Lua issue's ToLua stand-in (LuaInterface) lands: the one attribute BinDatabase.cs uses
+namespace LuaInterface
+{
+    public sealed class LuaByteBufferAttribute : System.Attribute
+    {
+    }
+}

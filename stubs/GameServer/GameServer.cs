@@ -162,24 +162,22 @@ public class GameServer : IDisposable
             while (true)
             {
                 TcpClient client = m_listener.AcceptTcpClient();
+                NetworkStream stream = client.GetStream();
                 lock (m_clients)
                 {
-                    m_clients.Add(client.GetStream());
+                    m_clients.Add(stream);
                 }
-                new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                new Thread(() => Serve(client, stream)) { IsBackground = true }.Start();
             }
         }
-        catch (SocketException)
+        catch (Exception)
         {
-        }
-        catch (ObjectDisposedException)
-        {
+            // stopped
         }
     }
 
-    void Serve(TcpClient client)
+    void Serve(TcpClient client, NetworkStream stream)
     {
-        NetworkStream stream = client.GetStream();
         byte[] head = new byte[HEAD];
         MemoryStream held = new MemoryStream();
         int held_count = 0;
@@ -327,19 +325,18 @@ public class GameServer : IDisposable
 
     void Write(NetworkStream stream, byte[] bytes)
     {
+        int piece = SplitAt > 0 ? SplitAt : bytes.Length;
         try
         {
             lock (stream)
             {
-                for (int off = 0; off < bytes.Length; off += SplitAt)
+                for (int off = 0; off < bytes.Length; off += piece)
                 {
-                    int n = SplitAt > 0 ? Math.Min(SplitAt, bytes.Length - off) : bytes.Length;
-                    stream.Write(bytes, off, n);
-                    if (SplitAt <= 0)
+                    stream.Write(bytes, off, Math.Min(piece, bytes.Length - off));
+                    if (off + piece < bytes.Length)
                     {
-                        break;
+                        Thread.Sleep(20);
                     }
-                    Thread.Sleep(20);
                 }
             }
         }

@@ -22,6 +22,10 @@ public class Manager : MonoBehaviour
     {
         GameUtil.IsPlaying = true;
         GetManagerObj();
+        NetSocket.Init();
+        NetSocketProtocol.Init();
+        NetHttp.Init();
+        NetHttpProtocol.Init();
     }
 
     // Drops the helpers of the last run; Init makes a fresh "Manager" object.
