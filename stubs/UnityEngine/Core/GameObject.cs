@@ -79,6 +79,8 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
+            foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                if (r.m_type != null && GetComponent(r.m_type) == null) AddComponent(r.m_type);
             Component c;
             Component.s_new_owner = this;
             try { c = (Component)Activator.CreateInstance(componentType, true); }

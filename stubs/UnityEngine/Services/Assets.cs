@@ -117,6 +117,11 @@ namespace UnityEngine
             this.shader = shader;
         }
 
+        internal Material(Material source) : this(source.shader)
+        {
+            mainTexture = source.mainTexture; renderQueue = source.renderQueue; m_values = new Dictionary<string, object>(source.m_values);
+        }
+
         public Shader shader { get; set; }
         public Texture mainTexture { get; set; }
         // Default queue of a placeholder material (nothing in src pins it).
