@@ -1,6 +1,6 @@
-// Members of classes that other issues bring into the build (Util, TelnoNex, KochavaUtil, SvrMetaManager:
-// first-commit files still out; AccountUtil, UtilUserData: own classes not yet written), as far as the
-// networking files call them. The issue that brings the real class in deletes its part here.
+// Members of classes that other issues bring into the build (Util, TelnoNex, KochavaUtil, SvrMetaManager,
+// UrlReplaceModel: first-commit files still out; AccountUtil, UtilUserData: own classes not yet written), as far
+// as the networking and purchase files call them. The issue that brings the real class in deletes its part here.
 using UnityEngine;
 
 public class Util
@@ -10,11 +10,13 @@ public class Util
     public static string GetDeviceId() { return SystemInfo.deviceUniqueIdentifier; }
     public static string GetAdvertiseId() { return GetDeviceId(); }
     public static string GetPlatform() { return "android"; }
+    public static string GetPersistentDataPath() { return Application.persistentDataPath + "/"; }
 }
 
 public class TelnoNex
 {
     public static void BuglyLog(string str) { BuglyAgent.PrintLog(LogSeverity.LogWarning, str); }
+    public static void TrackMATAction(int mat_event_type) { }  // the real one passes the event to the analytics SDKs
 }
 
 public class KochavaUtil
@@ -34,6 +36,12 @@ public class AccountUtil
 
 public class UtilUserData
 {
+    public static int GetUserId() { return BinDatabase.UserId; }
     public static bool HasAd() { return false; }
     public static bool IsNewhandGuiding() { return false; }
+}
+
+public class UrlReplaceModel
+{
+    public static BACKSTAGE_SELECT_TYPE BACKSTAGE_SELECT = BACKSTAGE_SELECT_TYPE.invalid;
 }
