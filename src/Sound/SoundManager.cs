@@ -148,7 +148,7 @@ public class SoundManager
 		return true;
 	}
 
-	public static bool Play(string sound_name, bool reset, bool loop, float weak_bg_time)
+	public static bool Play(string sound_name, bool reset = false, bool loop = false, float weak_bg_time = 0)
 	{
 		if(Const.USE_WWISE)
 		{
@@ -193,7 +193,7 @@ public class SoundManager
 		return true;
 	}
 	
-	public static void Stop(string sound_name, float weak_time)
+	public static void Stop(string sound_name, float weak_time = 0)
 	{
 		if(Const.USE_WWISE)
 		{

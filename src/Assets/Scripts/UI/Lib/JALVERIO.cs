@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 
-public static class JALVERIO {
+public static partial class JALVERIO {
 
     //bool 不要逻辑判断，参考NGUI原版的SetActive
 
@@ -2173,7 +2173,7 @@ public static class JALVERIO {
     /// <param name="trans"></param>
     /// <param name="path"></param>
     /// <returns></returns>
-    public static float SetAnimatorTrigger( string param_name, Transform trans, string path)
+    public static float SetAnimatorTrigger( string param_name, Transform trans, string path = null)
     {
         trans = GetTrans(trans, path);
         if (trans == null)
@@ -3153,7 +3153,7 @@ public static class JALVERIO {
         } else {
             Light[] lights = trans.GetComponentsInChildren<Light>();
             if(lights != null) {
-                for(var i=0, imax=lights.Length; i<imax; ++i) {
+                for(int i=0, imax=lights.Length; i<imax; ++i) {
                     lights[i].cullingMask = 1<<mask;
                 }
             }
