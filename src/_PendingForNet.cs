@@ -1,3 +1,4 @@
+<<<<<<< HEAD
 // Members of classes that other issues bring into the build (Util, TelnoNex, KochavaUtil, SvrMetaManager,
 // UrlReplaceModel: first-commit files still out; AccountUtil, UtilUserData: own classes not yet written), as far
 // as the networking and purchase files call them. The issue that brings the real class in deletes its part here.
@@ -14,6 +15,14 @@ public class Util
 }
 
 public class TelnoNex
+=======
+// Members of classes that other issues bring into the build (TelnoNex, KochavaUtil, SvrMetaManager:
+// first-commit files still out; AccountUtil, UtilUserData: own classes not yet written), as far as the
+// networking files call them. The issue that brings the real class in deletes its part here.
+using UnityEngine;
+
+public partial class TelnoNex
+>>>>>>> h-en
 {
     public static void BuglyLog(string str) { BuglyAgent.PrintLog(LogSeverity.LogWarning, str); }
     public static void TrackMATAction(int mat_event_type) { }  // the real one passes the event to the analytics SDKs
