@@ -1,28 +1,9 @@
-<<<<<<< HEAD
-// Members of classes that other issues bring into the build (Util, TelnoNex, KochavaUtil, SvrMetaManager,
-// UrlReplaceModel: first-commit files still out; AccountUtil, UtilUserData: own classes not yet written), as far
-// as the networking and purchase files call them. The issue that brings the real class in deletes its part here.
-using UnityEngine;
-
-public class Util
-{
-    public static string GetOS() { return WWW.EscapeURL(SystemInfo.operatingSystem.Replace(" ", "_").Replace("\n", "_")); }
-    public static string GetDevice() { return WWW.EscapeURL(SystemInfo.deviceModel.Split(',')[0].Replace(" ", "_").Replace("\n", "_")); }
-    public static string GetDeviceId() { return SystemInfo.deviceUniqueIdentifier; }
-    public static string GetAdvertiseId() { return GetDeviceId(); }
-    public static string GetPlatform() { return "android"; }
-    public static string GetPersistentDataPath() { return Application.persistentDataPath + "/"; }
-}
-
-public class TelnoNex
-=======
-// Members of classes that other issues bring into the build (TelnoNex, KochavaUtil, SvrMetaManager:
-// first-commit files still out; AccountUtil, UtilUserData: own classes not yet written), as far as the
+// Members of classes that other issues bring into the build (TelnoNex, KochavaUtil, SvrMetaManager,
+// UrlReplaceModel: first-commit files still out; AccountUtil, UtilUserData: own classes not yet written), as far as the
 // networking files call them. The issue that brings the real class in deletes its part here.
 using UnityEngine;
 
 public partial class TelnoNex
->>>>>>> h-en
 {
     public static void BuglyLog(string str) { BuglyAgent.PrintLog(LogSeverity.LogWarning, str); }
     public static void TrackMATAction(int mat_event_type) { }  // the real one passes the event to the analytics SDKs
