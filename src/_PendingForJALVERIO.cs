@@ -80,6 +80,10 @@ public class ResMgr
         return true;
     }
 
+    // Every device counts as high end here (the real one sets the level from TelnoNex's device tier).
+    public static bool IsLowProfileDevice() { return false; }
+    public static bool IsMediumProfileDevice() { return false; }
+
     public static void AsynUnloadIcon(string icon_name) { }
     public static void SetWhiteList(string type, string path, bool add) { }
 }

@@ -1,5 +1,5 @@
 // Members of classes that other issues bring into the build (TelnoNex, KochavaUtil, SvrMetaManager,
-// UrlReplaceModel: first-commit files still out; AccountUtil, UtilUserData: own classes not yet written), as far as the
+// UrlReplaceModel: first-commit files still out; UtilUserData: own class not yet written), as far as the
 // networking files call them. The issue that brings the real class in deletes its part here.
 using UnityEngine;
 
@@ -17,11 +17,6 @@ public class KochavaUtil
 public class SvrMetaManager
 {
     public static string MetaVersion { get; set; }
-}
-
-public class AccountUtil
-{
-    public static int AccountRid { get { return 0; } }
 }
 
 public class UtilUserData

@@ -115,6 +115,12 @@ public class UIInput : MonoBehaviour
             if (m_value != value)
             {
                 m_value = value;
+                // the input shows its text in its label (the first one on or below it)
+                UILabel label = GetComponentInChildren<UILabel>(true);
+                if (label != null)
+                {
+                    label.text = value;
+                }
                 Run(onChange);
             }
         }

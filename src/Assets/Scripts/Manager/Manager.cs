@@ -2,11 +2,18 @@ using UnityEngine;
 
 /// <summary>
 /// 管理器基类: owns the "Manager" GameObject that the managers put their helpers on.
-/// GameLua (LuaState) joins when the ToLua stand-in exists; the other managers join Init/UnInit with their issues.
+/// The other managers join Init/UnInit with their issues.
 /// </summary>
 public class Manager : MonoBehaviour
 {
     private static GameObject s_manager_obj;
+
+    // The game's Lua state (the Lua manager sets it): Lua plugins are its global tables.
+    public static LuaInterface.LuaState GameLua;
+
+    // The C# plugins: windows (<name>Ctl + <name>View) and systems (a <name>Ctl object); their static Init runs on registration.
+    private static readonly string[] s_ui_plugins = { "AMeau", "Maintain", "Debug", "AccountLogin", "Loading" };
+    private static readonly string[] s_system_plugins = { "LogUtil" };
 
     public static GameObject GetManagerObj()
     {
@@ -26,11 +33,24 @@ public class Manager : MonoBehaviour
         NetSocketProtocol.Init();
         NetHttp.Init();
         NetHttpProtocol.Init();
+        PluginManager.Init();
+        foreach (string p in s_ui_plugins)
+        {
+            PluginManager.RegistPlugin(p, (int)Plugin.EnumPluginType.UI);
+        }
+        foreach (string p in s_system_plugins)
+        {
+            PluginManager.RegistPlugin(p, (int)Plugin.EnumPluginType.SYSTEM);
+        }
+        WindowManager.Init();
+        UserLinkerModel.Init();
     }
 
     // Drops the helpers of the last run; Init makes a fresh "Manager" object.
     public static void UnInit()
     {
+        WindowManager.UnInit();
+        PluginManager.UnInit();
         if (s_manager_obj != null)
         {
             Destroy(s_manager_obj);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 public delegate void Callback();
 public delegate void Callback<T>(T arg1);
@@ -21,6 +22,7 @@ public static class MsgManager
     private static Dictionary<string, List<Delegate>> s_listeners = new Dictionary<string, List<Delegate>>();
     private static Action<string, string> s_msg_to_lua_cbk;
     private static Func<string, Hashtable, LuaReturn> s_msg_hook;
+    private static readonly Regex s_param_regex = new Regex(@"\[[^\]]*\]");
 
     public static void AddListener(string msg, Callback cbk) { Add(msg, cbk); }
     public static void AddListener(string msg, Callback<Hashtable> cbk) { Add(msg, cbk); }
@@ -84,9 +86,30 @@ public static class MsgManager
         }
     }
 
-    // "Plugin:action" to the plugin's window controller (PluginManager / WindowManager): added with the window framework.
+    // "Plugin:action_xxx" to the window controller of a UI plugin: action_open makes or shows the window, other actions
+    // reach a window only while it is shown. A "[n]" in a button name becomes "_d_" in the action ("action__d_type_item").
     private static void DispatchToWindow(string msg, Hashtable param)
     {
+        int colon = msg.IndexOf(':');
+        if (colon <= 0 || msg.IndexOf(':', colon + 1) >= 0 || string.CompareOrdinal(msg, colon + 1, "action_", 0, 7) != 0)
+        {
+            return;
+        }
+        Plugin plugin = PluginManager.GetPlugin(msg.Substring(0, colon));
+        if (plugin == null || plugin.GetPluginType() != (int)Plugin.EnumPluginType.UI)
+        {
+            return;
+        }
+        string action = s_param_regex.Replace(msg.Substring(colon + 1), "_d_");
+        BaseController ctl = plugin.GetController(action == "action_open") as BaseController;
+        if (ctl == null || !ctl.gameObject.activeInHierarchy)
+        {
+            return;
+        }
+        Hashtable map = new Hashtable();
+        map.Add("action", action);
+        map.Add("param", param);
+        ctl.StartCoroutine(ctl.action_execute(map));
     }
 
     private static void Add(string msg, Delegate cbk)

@@ -1,0 +1,6 @@
+// The url lists of Config/UrlReplaceJson; the names are its keys.
+public enum URL_TYPE
+{
+    account_url,
+    socket_url,
+}
