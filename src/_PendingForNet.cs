@@ -12,7 +12,7 @@ public class Util
     public static string GetPlatform() { return "android"; }
 }
 
-public class TelnoNex
+public partial class TelnoNex
 {
     public static void BuglyLog(string str) { BuglyAgent.PrintLog(LogSeverity.LogWarning, str); }
 }
@@ -20,11 +20,6 @@ public class TelnoNex
 public class KochavaUtil
 {
     public static string GetKochavaDid() { return string.Empty; }
-}
-
-public class SvrMetaManager
-{
-    public static string MetaVersion { get; set; }
 }
 
 public class AccountUtil

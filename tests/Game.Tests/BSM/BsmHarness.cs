@@ -24,6 +24,10 @@ namespace Game.Tests.BSM
             BattleDisplayManager.IS_SIMULATOR = false;
             di.static_info.all_enemy_list.Add(new List<BSMCard>());
             di.cur_round_num = 1;
+            // AddBuffToTarget names effects from doc_skill_effect: an empty table, so each name is "not exist: id"
+            Database.Init();
+            DocmData.Init();
+            BinDatabase.AddTable("doc_skill_effect", 0, new byte[0]);
         }
 
         public RandomGeneraotr Random

@@ -101,6 +101,7 @@ public class AssetUpdateManager
         m_local_file_data = new JSONObject();
         m_update_file_data = new JSONObject();
         m_raw_file_data = new JSONObject();
+        m_local_server_file_data = new JSONObject();    // CheckBaseFile leaves it null
         m_asset_dict.Clear();
 
         SPLIT_CHAR = new string[] { SPLIT };
@@ -1257,13 +1258,8 @@ public class AssetUpdateManager
 
     public static string GetAssetFullName(string pkg_name, string asset_name)
 	{
-		m_full_name_sb.Length = 0;
-		m_full_name_sb.Append(GetAssetPath());
-		m_full_name_sb.Append("/");
-		m_full_name_sb.Append(pkg_name);
-		m_full_name_sb.Append("/");
-		m_full_name_sb.Append(asset_name);
-		return m_full_name_sb.ToString();
+		// no shared builder: the download threads call this too
+		return GetAssetPath() + "/" + pkg_name + "/" + asset_name;
 	}
     
     public static string GetAssetLoadFullPath(string pkg_name, string asset_name)

@@ -26,6 +26,8 @@ public class Manager : MonoBehaviour
         NetSocketProtocol.Init();
         NetHttp.Init();
         NetHttpProtocol.Init();
+        AssetUpdateManager.Init();
+        SvrMetaManager.Init();
     }
 
     // Drops the helpers of the last run; Init makes a fresh "Manager" object.

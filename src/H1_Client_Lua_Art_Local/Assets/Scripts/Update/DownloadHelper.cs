@@ -29,11 +29,7 @@ public  class DownloadHelper
 	{
 		if (null != download_thread)
 		{
-			if (download_thread.IsAlive)
-			{
-				download_thread.Abort();
-				
-			}
+			// Thread.Abort is not supported on .NET: ClearStream aborts the request, which ends the thread
 			download_thread = null;
 		}
         ClearStream();
@@ -81,9 +77,8 @@ public  class DownloadHelper
 					m_dai.m_down_load_status = 2;
 					return ;
 				}
-				request.AddRange((int)startBytes);
+				// no second request with a range: it would open a second response while the first is read
 				file_stream.Seek(startBytes, SeekOrigin.Begin);
-                response = request.GetResponse();
 				m_dai.m_loaded_size += (int)startBytes;
 			}
 
