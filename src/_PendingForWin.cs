@@ -1,5 +1,5 @@
 // Members of first-commit classes that other issues bring into the build (TelnoNex, IconCtrl), as far as the window
-// framework, its windows and the table store (Database) call them (copies of the real bodies where they build; IconCtrl loads from Resources).
+// framework and its windows call them (copies of the real bodies where they build; IconCtrl loads from Resources).
 // The issue that brings the real class in deletes its part here.
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -19,12 +19,6 @@ public partial class TelnoNex
     public static bool RegexIsMatch(string str, string regex)
     {
         return Regex.IsMatch(str, regex);
-    }
-
-    // Database (MaintainModel's table store) reads test tables from here in the editor only.
-    public static string GetEditorDataTestPath()
-    {
-        return Application.dataPath + "/ResourceDev/TestData/ByteData/";
     }
 
     public static bool IsHighScreen()

@@ -33,6 +33,8 @@ public class Manager : MonoBehaviour
         NetSocketProtocol.Init();
         NetHttp.Init();
         NetHttpProtocol.Init();
+        AssetUpdateManager.Init();
+        SvrMetaManager.Init();
         PluginManager.Init();
         foreach (string p in s_ui_plugins)
         {
