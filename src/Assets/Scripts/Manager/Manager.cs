@@ -45,6 +45,7 @@ public class Manager : MonoBehaviour
             PluginManager.RegistPlugin(p, (int)Plugin.EnumPluginType.SYSTEM);
         }
         WindowManager.Init();
+        UrlReplaceModel.Init();
         UserLinkerModel.Init();
     }
 
