@@ -12,7 +12,7 @@ public class Util
     public static string GetPlatform() { return "android"; }
 }
 
-public class TelnoNex
+public partial class TelnoNex
 {
     public static void BuglyLog(string str) { BuglyAgent.PrintLog(LogSeverity.LogWarning, str); }
 }

@@ -111,7 +111,8 @@ public class JSONObject
     }
 
     public int list_count { get { return list == null ? 0 : list.Count; } }
-    public int keys_count { get { return keys == null ? 0 : keys.size; } }
+    // the number of children: an array's elements too (the game reads arrays by keys_count)
+    public int keys_count { get { return list == null ? 0 : list.Count; } }
     public string keys_at(int i) { return keys[i]; }
     public int n1 { get { return (int)AsLong(); } }
     public long l { get { return AsLong(); } }

@@ -17,6 +17,7 @@ namespace Game.Tests.BSM
 
         public BsmHarness(int seed = 1)
         {
+            Game.Tests.Battle.BattleTables.Load();
             BattleStateManager m = BattleStateManager.GetInstance();
             BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
             typeof(BattleStateManager).GetField("m_dungeon_info", f).SetValue(m, di);

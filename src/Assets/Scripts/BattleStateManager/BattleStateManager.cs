@@ -5,7 +5,7 @@ using UnityEngine.PostProcessing;
 using System.Collections.Generic;
 using System;
 using game_main;
-using game_main.game_card_dob;
+using static game_main.game_card_dob;
 using System.Linq;
 using System.Text;
 

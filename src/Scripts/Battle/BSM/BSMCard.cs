@@ -92,6 +92,9 @@ public class BSMBuffImpact
     public int base_passive_effect_ratio;
     public int base_effect_ratio;
     public int base_critical_strike_damage;
+    public int new_added_skill_segments;
+    public int extra_damage_by_defense;
+    public int add_attack_bar_by_dizzy_count_value;
 
     public bool is_immune;
     public bool is_immune_controlled;
@@ -118,8 +121,19 @@ public class BSMBuffImpact
     public bool unable_to_resurrect;
     public bool ignore_defense_by_both_defense;
     public bool suffer_damage_by_buff_giver;
+    public bool need_append_attack;
+    public bool need_hit_back_with_skill2;
+    public bool need_hit_back_before_dead;
+    public bool need_hit_back_after_attacked_multiple;
+    public bool need_passive_resurgence;
+    public bool is_need_balance_hp;
+    public bool add_attack_bar_by_dizzy_count;
 
     public BSMCard taunter;
+    public BSMSkill skill_hit_back_before_dead;
+    public BSMSkill hit_back_skill_after_attacked_multiple;
+    public BSMSkill passive_resurgence_skill;
+    public BSMCard passive_resurgence_target;
 
     private static readonly BSMBuffImpact s_empty = new BSMBuffImpact();
 

@@ -112,14 +112,48 @@ public static class EnumBSMEffectFrom
     public const BSMBuffFrom Buff = BSMBuffFrom.Buff;
 }
 
+// Null: Summoner's name for None.
 public enum BSMCardProperty
 {
-    None, Water, Fire, Wind
+    None, Water, Fire, Wind,
+    Null = None,
 }
 
+// Counter: the first card counters the second. BattleStateBattlePlay calls it None, BattleStateBattleSelect BeCountered
+// (the target is countered): both test for the attacker's advantage.
 public enum EnumBSMCounterRelation
 {
-    NoCounter, Counter, Countered
+    NoCounter, Counter, Countered,
+    None = Counter,
+    BeCountered = Counter,
+}
+
+// 0 is a segment without damage: None in BattleStateBattlePlay, Conjure in SkillPlayer; BattleStateBattleSelect tests
+// damage_type != 0. The other values are a plain choice.
+public enum EnumBSMDamageType
+{
+    None = 0,
+    Conjure = 0,
+    Attack = 1,
+    Cure = 2,
+    Resurgence = 3,
+}
+
+public enum EnumBSMTargetCamp
+{
+    Enemy, Oneself
+}
+
+// The attacks of one round: the chosen one and those it sets off.
+public enum EnumBSMAttackType
+{
+    NormalAtk, TeamAtk, ComboAtk, AppendAtk, AtkBack, AtkBackWithSkill2, Revenge, AtkBackAfterAttackedMutiple,
+    AtkBackBeforeDead, PassiveResurgence
+}
+
+public enum EnumBSMAttackEffect
+{
+    Normal, Critical, Strong, NoHit
 }
 
 // Numbers come from the input's battle_type; their order is a plain choice.

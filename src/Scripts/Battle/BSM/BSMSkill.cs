@@ -15,6 +15,7 @@ public class BSMSkill
     public string skill_name;
     public EnumBSMSkillType skill_type;
     public EnumSkillAvailableArea available_area;
+    public EnumBSMTargetCamp target_camp;
     public List<BSMSkillSegment> normal_skill = new List<BSMSkillSegment>();
     public List<BSMSkillSegment> passive_skill = new List<BSMSkillSegment>();
 }
@@ -27,6 +28,8 @@ public class BSMSkillSegment
 
 public class BSMSkillDamage
 {
+    public EnumBSMDamageType damage_type;
+    public EnumBSMTargetType target_type;
     public List<BSMDamageInfo> damage_info_list = new List<BSMDamageInfo>();
 }
 

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// The preloaded battle scenes, by name: a scene waits inactive in the pool until a level takes it.
+public class SimpleObjectPool
+{
+    public static readonly SimpleObjectPool instance = new SimpleObjectPool();
+
+    private Dictionary<string, GameObject> m_pool = new Dictionary<string, GameObject>();
+
+    public bool IsExist(string name)
+    {
+        return m_pool.ContainsKey(name);
+    }
+
+    public void AddToPool(GameObject obj)
+    {
+        obj.SetActive(false);
+        m_pool[obj.name] = obj;
+    }
+
+    public GameObject AcquireFromPool(string name)
+    {
+        GameObject obj;
+        if (!m_pool.TryGetValue(name, out obj))
+        {
+            return null;
+        }
+        obj.SetActive(true);
+        return obj;
+    }
+
+    public void Destroy()
+    {
+        foreach (GameObject obj in m_pool.Values)
+        {
+            Object.Destroy(obj);
+        }
+        m_pool.Clear();
+    }
+}
