@@ -828,7 +828,7 @@ public class BattleSceneUtil {
 		string shape_id = string.Empty;
 		if (card != null)
 		{
-			shape_id = "M_" + card.data[1];
+			shape_id = "M_" + card.a[1];
 		}
 		return shape_id;
 	}
