@@ -5,15 +5,9 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Partial: the networking issue's pending part (_PendingForNet.cs) holds its other member. Database and
-// BattleCamAnimatorCtl call the first two.
+// Partial, as in the other pending files. BattleCamAnimatorCtl calls IsHighScreen.
 public partial class TelnoNex
 {
-    public static string GetEditorDataTestPath()
-    {
-        return Application.dataPath + "/ResourceDev/TestData/ByteData/";
-    }
-
     public static bool IsHighScreen()
     {
         float w = Screen.width;
@@ -46,7 +40,7 @@ public partial class TelnoNex
 }
 
 // The device level is high, as the real one starts; without its pools nothing loads and nothing is cleared.
-public class ResMgr
+public partial class ResMgr
 {
     public static string GetResourceLevelPath()
     {

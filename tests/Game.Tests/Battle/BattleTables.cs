@@ -5,9 +5,9 @@ using UnityEngine;
 
 namespace Game.Tests.Battle
 {
-    // The static tables the battle reads (GameData cards and skills, DocmData effect names), put in the table store
-    // once and read at once (GameData and DocmData keep them), before any test of the "BSM" collection runs a rule.
-    // Columns as BSMCardModel reads them.
+    // The static tables the battle reads (GameData cards and skills, DocmData effect names): a fresh table store
+    // holding only them, read at once (GameData and DocmData keep them) before a test of the "BSM" collection runs
+    // a rule. Columns as BSMCardModel reads them.
     public static class BattleTables
     {
         public const int Strike = 101;   // 100% attack on the target
@@ -17,15 +17,12 @@ namespace Game.Tests.Battle
         public const int Goblin = 2001;  // Strike
         public const int Shaman = 2002;  // Strike, Hush
 
-        private static bool s_loaded;
-
         public static void Load()
         {
-            if (s_loaded)
-            {
-                return;
-            }
-            s_loaded = true;
+            BinDatabase.Init();
+            Database.Init();
+            GameData.Init();
+            DocmData.Init();
 
             game_card_skill skills = new game_card_skill();
             skills.list.Add(Skill(Strike, 0, Segment(0, 10000)));
