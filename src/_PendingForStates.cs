@@ -105,7 +105,7 @@ public class SoundManager
     }
 }
 
-// AddChild without the layer (JALVERIO); Init finds only what these members use.
+// Init finds only what these members use.
 public class BattleSceneUtil
 {
     private static Transform scene_root;
@@ -127,6 +127,7 @@ public class BattleSceneUtil
             t.localPosition = Vector3.zero;
             t.localRotation = Quaternion.identity;
             t.localScale = Vector3.one;
+            JALVERIO.SetLayer(parent.layer, go.transform, null);
         }
         return go;
     }
