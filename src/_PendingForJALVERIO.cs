@@ -81,7 +81,6 @@ public partial class ResMgr
     }
 
     // Every device counts as high end here (the real one sets the level from TelnoNex's device tier).
-    public static bool IsLowProfileDevice() { return false; }
     public static bool IsMediumProfileDevice() { return false; }
 
     public static void AsynUnloadIcon(string icon_name) { }

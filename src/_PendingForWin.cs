@@ -20,13 +20,6 @@ public partial class TelnoNex
     {
         return Regex.IsMatch(str, regex);
     }
-
-    public static bool IsHighScreen()
-    {
-        float w = Screen.width;
-        float h = Screen.height;
-        return (w / h > 2.164f);
-    }
 }
 
 public class IconCtrl : MonoBehaviour
