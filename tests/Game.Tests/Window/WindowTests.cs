@@ -33,6 +33,10 @@ public class WindowTests : IDisposable
     public void Dispose()
     {
         m_undo.ForEach(a => a());
+        // the dev menu and the login persist the uid and the account: the other tests start without them
+        ConfigUtil.ModifyField(ConfigType.USE_QUICK_LOGIN, new JSONObject(false));
+        ConfigUtil.ModifyField(ConfigType.QUICK_LOGIN_KEY, new JSONObject(0));
+        AccountUtil.ClearAccount();
         GameUtil.IsPlaying = false;
         NetSocket.DisConnect();
         m_server.Dispose();
