@@ -1,27 +1,8 @@
-// Members of first-commit classes that other issues bring into the build (TelnoNex, ResMgr, ResourceManager), as far as JALVERIO
-// and the widgets it uses call them. The issue that brings the real class in deletes its part here
-// (and the TelnoNex part in _PendingForNet.cs).
+// Members of first-commit classes that other issues bring into the build (ResMgr, ResourceManager), as far as JALVERIO
+// and the widgets it uses call them. The issue that brings the real class in deletes its part here.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-
-public partial class TelnoNex
-{
-    public static bool IsiPhoneX() { return false; }
-    public static int IPhoneXAdaptHeight() { return 60; }
-
-    // "name[p1][p2]" -> "name"
-    public static void RemoveParamList(Transform trans)
-    {
-        string name = trans.name;
-        int index = name.IndexOf('[');
-        int last = name.LastIndexOf(']');
-        if (index >= 0 && last > index)
-        {
-            trans.name = name.Remove(index, last - index + 1);
-        }
-    }
-}
 
 // Loads from Resources at once; no pools, so no white lists and nothing to unload.
 public partial class ResMgr

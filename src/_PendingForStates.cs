@@ -1,43 +1,9 @@
 // Classes whose first-commit files other issues bring into the build, with the members that the battle state
 // machine and the files it needs call, written as the real files have them where the build allows. The issue that
-// brings the real class in deletes its part here (TelnoNex: the start issue; ResMgr, SoundManager: the resources
+// brings the real class in deletes its part here (ResMgr, SoundManager: the resources
 // issue; BattleSceneUtil, SummonerBattleStatus, Summoner, SkillShow, SkillShowModel: the battle display issue).
 using System.Collections.Generic;
 using UnityEngine;
-
-// Partial, as in the other pending files. BattleCamAnimatorCtl calls IsHighScreen.
-public partial class TelnoNex
-{
-    public static bool IsHighScreen()
-    {
-        float w = Screen.width;
-        float h = Screen.height;
-        return (w / h > 2.164f);
-    }
-
-    // The real one also turns off the particles' ParticleIgnoreTimeScale, which is not in the build yet.
-    public static void SetLowProfile(GameObject go)
-    {
-        if (go == null)
-            return;
-
-        ParticleSystemUnscaledTime[] unscaleComponents = go.GetComponentsInChildren<ParticleSystemUnscaledTime>(true);
-        for (int i = 0; i < unscaleComponents.Length; i++)
-        {
-            unscaleComponents[i].enabled = false;
-        }
-        Animator[] animators = go.GetComponentsInChildren<Animator>(true);
-        for (int i = 0; i < animators.Length; i++)
-        {
-            animators[i].enabled = false;
-        }
-        ParticleSystem[] particles = go.GetComponentsInChildren<ParticleSystem>(true);
-        for (int i = 0; i < particles.Length; i++)
-        {
-            GameObject.DestroyImmediate(particles[i]);
-        }
-    }
-}
 
 // The device level is high, as the real one starts; without its pools nothing loads and nothing is cleared.
 public partial class ResMgr
@@ -130,6 +96,15 @@ public class BattleSceneUtil
             JALVERIO.SetLayer(parent.layer, go.transform, null);
         }
         return go;
+    }
+
+    // The real ones keep and put back RenderSettings' fog through FogSetting, which comes with the real file.
+    public static void SaveCurFogSetting()
+    {
+    }
+
+    public static void RestoreFogSetting()
+    {
     }
 
     public static void NotifyNewHandGuide()

@@ -29,6 +29,7 @@ public class Manager : MonoBehaviour
     {
         GameUtil.IsPlaying = true;
         GetManagerObj();
+        BuglyReportManager.Init();
         NetSocket.Init();
         NetSocketProtocol.Init();
         NetHttp.Init();

@@ -1,0 +1,127 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The app start: GameMain on "Game" sets up config, managers and SDKs, then the dev menu or the game load; and its reload
+public class GameMainTests : IDisposable
+{
+    readonly List<Action> m_undo = new List<Action>();
+    GameMain m_main;
+
+    public GameMainTests()
+    {
+        PlayerLoop.Reset();
+        Const.GAME_INIT_FINISH = false;
+        UrlReplaceModel.BACKSTAGE_SELECT = BACKSTAGE_SELECT_TYPE.invalid;
+    }
+
+    public void Dispose()
+    {
+        m_undo.ForEach(a => a());
+        if (m_main != null)
+        {
+            MsgManager.RemoveListener("system:reload", new Callback(m_main.Reload));
+        }
+        GameUtil.IsPlaying = false;
+        NetSocket.DisConnect();
+        Manager.UnInit();
+        PlayerLoop.Reset();
+        Const.GAME_INIT_FINISH = false;
+        Const.IS_RELEASE = false;
+        Const.RELOAD_INTERVAL = 300;
+        UrlReplaceModel.BACKSTAGE_SELECT = BACKSTAGE_SELECT_TYPE.invalid;
+    }
+
+    List<Hashtable> Listen(string msg)
+    {
+        List<Hashtable> got = new List<Hashtable>();
+        Callback<Hashtable> cbk = p => got.Add(p);
+        MsgManager.AddListener(msg, cbk);
+        m_undo.Add(() => MsgManager.RemoveListener(msg, cbk));
+        return got;
+    }
+
+    void Boot()
+    {
+        m_main = new GameObject("Game").AddComponent<GameMain>();
+        PlayerLoop.Frames(2);
+    }
+
+    [Fact]
+    public void StartOpensTheDevMenuWhoseTestButtonLoadsTheGame()
+    {
+        List<Hashtable> loads = Listen("system:game_load");
+        Boot();
+        GameObject menu = GameObject.Find("UI_root/AMeau_uiwindow");
+        Assert.NotNull(menu);
+        Assert.True(Const.GAME_INIT_FINISH);
+        Assert.True(GameUtil.IsPlaying);
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.Contains("InitWithAppId(" + Const.BUGLY_APP_ID + ")", BuglyAgent.s_calls);
+        Assert.Contains("InitFacebook()", FlurryStat.s_calls);
+        Assert.Empty(loads);
+
+        UICamera.Click(GameObject.Find("UI_root/AMeau_uiwindow/test_use_btn"));
+        PlayerLoop.Frames(2);
+        Assert.Single(loads);
+        Assert.Equal(BACKSTAGE_SELECT_TYPE.test, UrlReplaceModel.BACKSTAGE_SELECT);
+    }
+
+    [Fact]
+    public void ReleaseBuildLoadsTheGameWithoutTheDevMenu()
+    {
+        Const.IS_RELEASE = true;
+        List<Hashtable> loads = Listen("system:game_load");
+        Boot();
+        Assert.Single(loads);
+        Assert.Null(GameObject.Find("UI_root/AMeau_uiwindow"));
+    }
+
+    // Each reload starts again once (a reload after the first start loads the game): two reloads, two loads
+    [Fact]
+    public void ReloadStartsAgainOnceEachTime()
+    {
+        Boot();
+        GameObject manager = GameObject.Find("Manager");
+        List<Hashtable> loads = Listen("system:game_load");
+        MsgManager.Broadcast("system:reload");
+        PlayerLoop.Frames(2);
+        Assert.Single(loads);
+        Assert.True(manager == null);
+        Assert.NotNull(GameObject.Find("Manager"));
+        MsgManager.Broadcast("system:reload");
+        PlayerLoop.Frames(2);
+        Assert.Equal(2, loads.Count);
+    }
+
+    [Fact]
+    public void ResumeReloadsOnlyAfterTheReloadInterval()
+    {
+        Boot();
+        List<Hashtable> loads = Listen("system:game_load");
+        PlayerLoop.Pause(true);
+        PlayerLoop.Pause(false);
+        Assert.Empty(loads);
+
+        Const.RELOAD_INTERVAL = -1;
+        PlayerLoop.Pause(true);
+        PlayerLoop.Pause(false);
+        Assert.Single(loads);
+
+        Const.IS_IN_GAME = true;
+        m_undo.Add(() => Const.IS_IN_GAME = false);
+        PlayerLoop.Pause(true);
+        PlayerLoop.Pause(false);
+        Assert.Single(loads);
+    }
+
+    [Fact]
+    public void QuitStopsThePlaying()
+    {
+        Boot();
+        Application.Quit();
+        Assert.False(GameUtil.IsPlaying);
+    }
+}

@@ -1,0 +1,133 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Game.Tests.Battle;
+using UnityEngine;
+using Xunit;
+
+// TelnoNex, the helpers that Lua calls: md5, "[x]" params, JSON to messages, device tier, and the forwarders
+public class TelnoNexTests : IDisposable
+{
+    readonly List<Action> m_undo = new List<Action>();
+
+    public TelnoNexTests()
+    {
+        PlayerLoop.Reset();
+    }
+
+    public void Dispose()
+    {
+        m_undo.ForEach(a => a());
+        Application.platform = RuntimePlatform.LinuxPlayer;
+        PlayerLoop.Reset();
+    }
+
+    List<Hashtable> Listen(string msg)
+    {
+        List<Hashtable> got = new List<Hashtable>();
+        Callback<Hashtable> cbk = p => got.Add(p);
+        MsgManager.AddListener(msg, cbk);
+        m_undo.Add(() => MsgManager.RemoveListener(msg, cbk));
+        return got;
+    }
+
+    [Fact]
+    public void Md5OfBytesAndOfAFileIsLowerCaseHex()
+    {
+        Assert.Equal("900150983cd24fb0d6963f7d28e17f72", TelnoNex.GetMd5(Encoding.UTF8.GetBytes("abc")));
+        string file = Path.Combine(TelnoNex.GetPersistentDataPath(), "md5_test.txt");
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllText(file, "abc");
+        Assert.Equal("900150983cd24fb0d6963f7d28e17f72", TelnoNex.GetFileMd5(file));
+        File.Delete(file);
+        Exception e = Assert.Throws<Exception>(() => TelnoNex.GetFileMd5(file));
+        Assert.StartsWith("GetMD5HashFromFile() fail", e.Message);
+    }
+
+    [Fact]
+    public void ParamListsGoInAndOutOfNames()
+    {
+        Assert.Equal("[3][7]", TelnoNex.AddParamList(new object[] { 3, 7 }));
+        Assert.Equal(string.Empty, TelnoNex.AddParam(null));
+        Assert.Equal(new[] { "3", "7" }, TelnoNex.GetParamList("item[3][7]"));
+        Assert.Equal(new[] { "12" }, TelnoNex.GetParamList("item[12]"));
+        Assert.Empty(TelnoNex.GetParamList("item["));
+        Transform t = new GameObject("[3][7]item").transform;
+        TelnoNex.RemoveParamList(t);
+        Assert.Equal("item", t.name);
+    }
+
+    // [event, params: [key, type, value]]: the first of a key wins, unknown types are dropped
+    [Fact]
+    public void JsonBecomesMessagesWithTypedParams()
+    {
+        List<KeyValuePair<string, Hashtable>> got = new List<KeyValuePair<string, Hashtable>>();
+        TelnoNex.GetMsgParamsByString("[{\"event\":\"Shop:action_open\",\"params\":[[\"name\",\"string\",\"gem\"],[\"on\",\"bool\",\"true\"]," +
+            "[\"n\",\"int\",\"3\"],[\"f\",\"float\",\"1.5\"],[\"n\",\"int\",\"4\"],[\"x\",\"list\",\"q\"]]},{\"event\":\"Bag:action_open\",\"params\":[]}]",
+            (e, p) => got.Add(new KeyValuePair<string, Hashtable>(e, p)));
+        Assert.Equal(2, got.Count);
+        Assert.Equal("Shop:action_open", got[0].Key);
+        Hashtable p0 = got[0].Value;
+        Assert.Equal(4, p0.Count);
+        Assert.Equal("gem", p0["name"]);
+        Assert.Equal(true, p0["on"]);
+        Assert.Equal(3, p0["n"]);
+        Assert.Equal(1.5f, p0["f"]);
+        Assert.Empty(got[1].Value);
+
+        TelnoNex.GetMsgParamsByString("{\"event\":\"Shop:action_open\"}", (e, p) => got.Add(default));
+        TelnoNex.GetMsgParamsByString("not json", (e, p) => got.Add(default));
+        Assert.Equal(2, got.Count);
+    }
+
+    [Theory]
+    [InlineData(1400, 4000, 2048, "low")]
+    [InlineData(2000, 2000, 2048, "low")]
+    [InlineData(2400, 4000, 512, "low")]
+    [InlineData(2000, 3000, 1024, "medium")]
+    [InlineData(2400, 4000, 1024, "high")]
+    public void AndroidDeviceTierComesFromSystemInfo(int cpu, int mem, int gfx, string tier)
+    {
+        int[] old = { SystemInfo.processorFrequency, SystemInfo.systemMemorySize, SystemInfo.graphicsMemorySize };
+        m_undo.Add(() => { SystemInfo.processorFrequency = old[0]; SystemInfo.systemMemorySize = old[1]; SystemInfo.graphicsMemorySize = old[2]; });
+        SystemInfo.processorFrequency = cpu;
+        SystemInfo.systemMemorySize = mem;
+        SystemInfo.graphicsMemorySize = gfx;
+        Assert.False(TelnoNex.IsLowProfileDevice() || TelnoNex.IsMediumProfileDevice() || TelnoNex.IsHighProfileDevice());
+        Application.platform = RuntimePlatform.Android;
+        Assert.Equal(tier == "low", TelnoNex.IsLowProfileDevice());
+        Assert.Equal(tier == "medium", TelnoNex.IsMediumProfileDevice());
+        Assert.Equal(tier == "high", TelnoNex.IsHighProfileDevice());
+    }
+
+    [Fact]
+    public void StartBattleRunsTheCardBattleOfItsInput()
+    {
+        BattleInput input = new BattleInput();
+        input.players = BattleInput.Card(11, BattleTables.Knight, 3000, 1000, 120);
+        input.levels.Add(BattleInput.Card(21, BattleTables.Goblin, 300, 10, 100));
+        BattleTables.Load();
+        TelnoNex.StartBattle(input.ToString());
+        BSMDungeonInfo di = BattleStateManager.GetInstance().DungeonInfo;
+        Assert.True(di.is_end);
+        Assert.Equal(1, di.is_win);
+        Assert.Equal(11, di.static_info.player_list[0].base_info.id);
+    }
+
+    [Fact]
+    public void SlgAndDragonFeedForwardersSendTheirInputs()
+    {
+        List<Hashtable> slg = Listen("SLGBattle:action_start_battle");
+        List<Hashtable> feed = Listen("DragonFeed:action_start_feed");
+        List<Hashtable> echo = Listen("Test:action_echo");
+        TelnoNex.StartSLGBattle("{\"seed\":1}");
+        TelnoNex.StartDragonFeed("{\"dragon\":2}", "{\"food\":3}");
+        TelnoNex.BroadcastMsgToCsharp("Test:action_echo", "{\"auto\":true}");
+        Assert.Equal("{\"seed\":1}", Assert.Single(slg)["battle_input"]);
+        Assert.Equal("{\"dragon\":2}", Assert.Single(feed)["input"]);
+        Assert.Equal("{\"food\":3}", feed[0]["config"]);
+        Assert.Equal("{\"auto\":true}", Assert.Single(echo)["str"]);
+    }
+}
