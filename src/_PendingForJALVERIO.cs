@@ -10,6 +10,12 @@ public partial class TelnoNex
     public static bool IsiPhoneX() { return false; }
     public static int IPhoneXAdaptHeight() { return 60; }
 
+    // "[val]"
+    public static string AddParam(object val)
+    {
+        return val == null ? string.Empty : "[" + val.ToString() + "]";
+    }
+
     // "name[p1][p2]" -> "name"
     public static void RemoveParamList(Transform trans)
     {

@@ -159,25 +159,29 @@ public class UIDraggableCamera : MonoBehaviour
     // The project's own additions.
     public System.Action<bool> onPress;
     public System.Action onDrag;
+    // Bounds of the content in the camera parent's space, given by a scroll view whose content is not all widgets; when set,
+    // they replace the widgets under rootForBounds.
+    public System.Func<Bounds> onCalculateBounds;
 
     Bounds m_bounds;
 
     public void CalculateBounds()
     {
-        m_bounds = NGUIMath.CalculateRelativeWidgetBounds(transform.parent != null ? transform.parent : transform, rootForBounds);
+        m_bounds = onCalculateBounds != null ? onCalculateBounds()
+            : NGUIMath.CalculateRelativeWidgetBounds(transform.parent != null ? transform.parent : transform, rootForBounds);
     }
 
     // How far the camera's view reaches past the content bounds (0 inside; positive = beyond the right/top edge).
     public Vector3 GetCameraOffset()
     {
-        if (rootForBounds == null)
+        if (rootForBounds == null && onCalculateBounds == null)
         {
             return Vector3.zero;
         }
         Camera cam = GetComponent<Camera>();
         Vector3 ps = transform.parent != null ? transform.parent.lossyScale : Vector3.one;
         float half_h = cam != null ? cam.orthographicSize / (ps.y != 0f ? ps.y : 1f) : 0f;
-        float half_w = half_h * Screen.width / Mathf.Max(1, Screen.height);
+        float half_w = cam != null ? half_h * cam.aspect : 0f;
         Vector3 p = transform.localPosition;
         return new Vector3(scale.x != 0f ? Offset(p.x - half_w, p.x + half_w, m_bounds.min.x, m_bounds.max.x, false) : 0f,
             scale.y != 0f ? Offset(p.y - half_h, p.y + half_h, m_bounds.min.y, m_bounds.max.y, true) : 0f, 0f);
@@ -197,7 +201,7 @@ public class UIDraggableCamera : MonoBehaviour
         return vmax > bmax ? vmax - bmax : 0f;
     }
 
-    // Moves the camera back inside the bounds at once (this stand-in has no spring); true if it moved.
+    // Moves the camera back inside the bounds, at once or by a spring; true if it was outside.
     public bool ConstrainToBounds(bool immediate)
     {
         Vector3 offset = GetCameraOffset();
@@ -205,8 +209,15 @@ public class UIDraggableCamera : MonoBehaviour
         {
             return false;
         }
-        transform.localPosition -= offset;
         currentMomentum = Vector3.zero;
+        if (immediate)
+        {
+            transform.localPosition -= offset;
+        }
+        else
+        {
+            SpringPosition.Begin(gameObject, transform.localPosition - offset, 13f).worldSpace = false;
+        }
         return true;
     }
 
