@@ -1,4 +1,4 @@
-// Members of classes that other issues bring into the build (TelnoNex, KochavaUtil, SvrMetaManager,
+// Members of classes that other issues bring into the build (TelnoNex, KochavaUtil,
 // UrlReplaceModel: first-commit files still out; AccountUtil, UtilUserData: own classes not yet written), as far as the
 // networking files call them. The issue that brings the real class in deletes its part here.
 using UnityEngine;
@@ -12,11 +12,6 @@ public partial class TelnoNex
 public class KochavaUtil
 {
     public static string GetKochavaDid() { return string.Empty; }
-}
-
-public class SvrMetaManager
-{
-    public static string MetaVersion { get; set; }
 }
 
 public class AccountUtil

@@ -17,6 +17,7 @@ namespace Game.Tests.BSM
 
         public BsmHarness(int seed = 1)
         {
+            Game.Tests.Battle.BattleTables.Load();
             BattleStateManager m = BattleStateManager.GetInstance();
             BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
             typeof(BattleStateManager).GetField("m_dungeon_info", f).SetValue(m, di);
@@ -24,6 +25,10 @@ namespace Game.Tests.BSM
             BattleDisplayManager.IS_SIMULATOR = false;
             di.static_info.all_enemy_list.Add(new List<BSMCard>());
             di.cur_round_num = 1;
+            // AddBuffToTarget names effects from doc_skill_effect: an empty table, so each name is "not exist: id"
+            Database.Init();
+            DocmData.Init();
+            BinDatabase.AddTable("doc_skill_effect", 0, new byte[0]);
         }
 
         public RandomGeneraotr Random
