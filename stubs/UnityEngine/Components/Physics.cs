@@ -102,10 +102,29 @@ namespace UnityEngine
         internal override Bounds LocalBox { get { return new Bounds(center, new Vector3(2f * radius, Mathf.Max(height, 2f * radius), 2f * radius)); } }
     }
 
-    // No 2D shapes are kept in the stand-in, so nothing overlaps.
+    // A bare 2D collider has no shape, so nothing overlaps it.
     public class Collider2D : Behaviour
     {
         public virtual bool OverlapPoint(Vector2 point) { return false; }
+    }
+
+    // A polygon in the object's local XY plane; a world point overlaps when it falls inside (even-odd rule).
+    public class PolygonCollider2D : Collider2D
+    {
+        public Vector2[] points { get; set; } = new Vector2[0];
+
+        public override bool OverlapPoint(Vector2 point)
+        {
+            Vector3 l = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
+            float x = l.x, y = l.y;
+            bool inside = false;
+            for (int i = 0, j = points.Length - 1; i < points.Length; j = i++)
+            {
+                Vector2 a = points[i], b = points[j];
+                if ((a.y > y) != (b.y > y) && x < (b.x - a.x) * (y - a.y) / (b.y - a.y) + a.x) inside = !inside;
+            }
+            return enabled && inside;
+        }
     }
 
     // Over the enabled colliders of the active scene objects.
