@@ -65,10 +65,10 @@ public partial class ResMgr
         }
     }
 
-    // The texture Resources holds under icon_name, put on obj's UITexture; false when there is none.
+    // The texture Resources holds under texture/icon_name (the real file's TEXTURE_PATH), put on obj's UITexture; false when there is none.
     public static bool LoadIcon(Transform obj, string icon_name, string default_icon = "", bool is_default = false, Callback<Texture> call_back = null, bool is_syn = false)
     {
-        Texture tex = Resources.Load(icon_name, typeof(Texture)) as Texture;
+        Texture tex = Resources.Load("texture/" + icon_name, typeof(Texture)) as Texture;
         if (tex == null || obj == null)
         {
             return false;
