@@ -136,6 +136,42 @@ public class ListTests : IDisposable
     }
 
     [Fact]
+    public void Scroll_view_starts_at_the_top_springs_to_a_named_node_and_hides_its_bar_at_rest()
+    {
+        Transform sv = UiTree.Node(UiTree.Root("Shop_uiwindow"), "goods_scroll", typeof(BoxCollider));
+        UiTree.Rc(sv, null, 400, 300);
+        LYScrollView view = sv.gameObject.AddComponent<LYScrollView>();
+        view.m_camera_trans = UiTree.Node(sv, "camera", typeof(Camera), typeof(UIDraggableCamera));
+        view.m_objects_panel_trans = UiTree.Node(sv, "objects");
+        for (int i = 0; i < 6; i++)
+        {
+            UISprite goods = UiTree.Add<UISprite>(view.m_objects_panel_trans, "goods_" + i);
+            goods.width = 400;
+            goods.transform.localPosition = new Vector3(0, -50 - 100 * i, 0);
+        }
+        view.m_scroll_bar = UiTree.Add<UISprite>(sv, "bar");
+        view.m_scroll_bar.width = 10;
+        view.m_float_window = UiTree.Node(sv, "tip");
+        view.m_float_target = view.m_objects_panel_trans.Find("goods_5");
+        PlayerLoop.Frame();
+
+        view.UpdateView(true);
+        Assert.Equal(-150f, view.m_camera_trans.localPosition.y, 2);
+        Assert.Equal(150, view.m_scroll_bar.height);
+        Assert.True(view.m_scroll_bar.gameObject.activeSelf);
+
+        int done = 0;
+        Assert.True(view.PreviewTrans("goods_5", false, () => done++));
+        PlayerLoop.Advance(2f);
+        Assert.Equal(1, done);
+        Assert.Equal(-450f, view.m_camera_trans.localPosition.y, 1);
+        Assert.Equal(-75f, view.m_scroll_bar.transform.position.y, 1);
+        Assert.Equal(new Vector3(0, -100, 0), view.m_float_window.position);
+        Assert.False(view.m_scroll_bar.gameObject.activeSelf);
+        Assert.False(view.PreviewTrans("goods_9", true, null));
+    }
+
+    [Fact]
     public void Simple_list_shows_pooled_clones_and_takes_its_size()
     {
         Transform list = UiTree.Node(UiTree.Root("Mail_uiwindow"), "mail_list");
