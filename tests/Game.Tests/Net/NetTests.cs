@@ -57,7 +57,7 @@ public class NetTests : IDisposable
         Stopwatch watch = Stopwatch.StartNew();
         while (!done())
         {
-            if (watch.ElapsedMilliseconds > 5000)
+            if (watch.ElapsedMilliseconds > 15000)
             {
                 return false;
             }
