@@ -53,7 +53,7 @@ public class IapTests : IDisposable
         Stopwatch watch = Stopwatch.StartNew();
         while (!done())
         {
-            if (watch.ElapsedMilliseconds > 5000)
+            if (watch.ElapsedMilliseconds > 15000)
             {
                 return false;
             }

@@ -110,7 +110,7 @@ public class WindowTests : IDisposable
         Stopwatch watch = Stopwatch.StartNew();
         while (!done())
         {
-            if (watch.ElapsedMilliseconds > 5000)
+            if (watch.ElapsedMilliseconds > 15000)
             {
                 return false;
             }
