@@ -9,6 +9,8 @@ public partial class TelnoNex
 {
     public static bool IsiPhoneX() { return false; }
     public static int IPhoneXAdaptHeight() { return 60; }
+    public static string GetEditorDataTestPath() { return Application.dataPath + "/ResourceDev/TestData/ByteData/"; }
+    public static string GetDragonModelName(int id, int form_stage) { return "dragon_" + id + "_" + form_stage; }
 
     // "name[p1][p2]" -> "name"
     public static void RemoveParamList(Transform trans)
@@ -80,6 +82,23 @@ public class ResMgr
         return true;
     }
 
+    // SLG battle models and dragons: Resources "SLG_Character/<name>" and "character_hy/<name without _stage>"
+    // (the real ResMgr's folders, without its package and level parts); loaded at once, nothing pooled.
+    public static void LoadSLGBattleModel(string name, System.Action<object, Transform> call_back, object param, GameObject parent)
+    {
+        LoadPrefab("SLG_Character/" + name, call_back, param, parent);
+    }
+
+    public static void LoadDragon(string name, System.Action<object, Transform> call_back, object param, GameObject parent, bool low_level)
+    {
+        LoadPrefab("character_hy/" + name.Substring(0, name.LastIndexOf('_')), call_back, param, parent);
+    }
+
+    public static void UnLoadDragon(string name, bool low_level) { }
+    public static void UnloadSLGCharator(string name) { }
+    public static void SetSLGBattleCharactorCanRemove(bool can_remove) { }
+    public static bool IsLowProfileDevice() { return false; }
+    public static void ProcessAssetAltas(object obj) { }
     public static void AsynUnloadIcon(string icon_name) { }
     public static void SetWhiteList(string type, string path, bool add) { }
 }

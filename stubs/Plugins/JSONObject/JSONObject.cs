@@ -156,6 +156,16 @@ public class JSONObject
         }
     }
 
+    // Array element at index; missing elements before it are nulls (the scene fills an array by index).
+    public void SetField(int index, JSONObject obj)
+    {
+        while (list_count <= index)
+        {
+            AddField(new JSONObject());
+        }
+        list[index] = obj;
+    }
+
     public void AddField(JSONObject obj)
     {
         if (type == Type.NULL)

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Debug = Debuger;
+using Debug = SimpleFramework.Debuger;
 
 internal class SLGBattleMeleeSingle : MonoBehaviour
 {
