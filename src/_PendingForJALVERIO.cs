@@ -9,7 +9,6 @@ public partial class TelnoNex
 {
     public static bool IsiPhoneX() { return false; }
     public static int IPhoneXAdaptHeight() { return 60; }
-    public static string GetEditorDataTestPath() { return Application.dataPath + "/ResourceDev/TestData/ByteData/"; }
     public static string GetDragonModelName(int id, int form_stage) { return "dragon_" + id + "_" + form_stage; }
 
     // "name[p1][p2]" -> "name"
@@ -97,7 +96,6 @@ public partial class ResMgr
     public static void UnLoadDragon(string name, bool low_level) { }
     public static void UnloadSLGCharator(string name) { }
     public static void SetSLGBattleCharactorCanRemove(bool can_remove) { }
-    public static bool IsLowProfileDevice() { return false; }
     public static void ProcessAssetAltas(object obj) { }
     public static void AsynUnloadIcon(string icon_name) { }
     public static void SetWhiteList(string type, string path, bool add) { }

@@ -96,13 +96,17 @@ public partial class ResMgr
     }
 }
 
-// No sound loads yet.
+// No sound loads yet, so nothing plays (the SLG battle calls Play, PlayBG and Stop).
 public class SoundManager
 {
     public static AudioClip LoadMusic(string name)
     {
         return null;
     }
+
+    public static bool PlayBG(string sound_name, float wait_time = 0) { return false; }
+    public static bool Play(string sound_name, bool reset = false, bool loop = false, float weak_bg_time = 0) { return false; }
+    public static void Stop(string sound_name, float weak_time = 0) { }
 }
 
 // Init finds only what these members use.

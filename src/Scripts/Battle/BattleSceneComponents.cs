@@ -10,9 +10,15 @@ public class DropManager : MonoBehaviour
     }
 }
 
-// Lets a scene's particle systems run in real time whatever the battle's time scale.
+// Lets a scene's particle systems run in real time whatever the battle's time scale (at Speed times real time).
 public class ParticleSystemUnscaledTime : MonoBehaviour
 {
+    public float Speed = 1f;
+
+    void Update()
+    {
+        ParticleIgnoreTimeScale.Step(gameObject, Time.unscaledDeltaTime * Speed - Time.deltaTime);
+    }
 }
 
 // The battle simulator (IS_SIMULATOR), a developer tool: its tool window and its entry window.

@@ -64,7 +64,7 @@ namespace DG.Tweening
             }
             if (target is UnityEngine.Object && (UnityEngine.Object)target == null)
             {
-                Kill();
+                DoKill(false);
                 return;
             }
             if (elapsed == 0f && delay > 0f)
@@ -97,7 +97,7 @@ namespace DG.Tweening
             Call(onComplete);
             if (autoKill)
             {
-                Kill();
+                DoKill(false);
             }
         }
 
@@ -133,7 +133,7 @@ namespace DG.Tweening
             Finish();
         }
 
-        public void Kill(bool complete = false)
+        internal void DoKill(bool complete)
         {
             if (killed)
             {
@@ -161,6 +161,18 @@ namespace DG.Tweening
 
     public abstract class Tweener : Tween
     {
+    }
+
+    public static class TweenExtensions
+    {
+        // Stops the tween (completing it first if asked); a null tween is ignored.
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t != null)
+            {
+                t.DoKill(complete);
+            }
+        }
     }
 
     sealed class ValueTweener<T> : Tweener

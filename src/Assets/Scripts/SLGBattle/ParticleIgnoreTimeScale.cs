@@ -5,21 +5,10 @@ public class ParticleIgnoreTimeScale : MonoBehaviour
 {
     void Update()
     {
-        ParticleSystemUnscaledTime.Step(gameObject, Time.unscaledDeltaTime - Time.deltaTime);
-    }
-}
-
-// Runs the particle systems under its object at Speed times real time.
-public class ParticleSystemUnscaledTime : MonoBehaviour
-{
-    public float Speed = 1f;
-
-    void Update()
-    {
-        Step(gameObject, Time.unscaledDeltaTime * Speed - Time.deltaTime);
+        Step(gameObject, Time.unscaledDeltaTime - Time.deltaTime);
     }
 
-    // Moves the playing systems on by time on top of the game time they run with.
+    // Moves the playing systems under root on by time on top of the game time they run with.
     internal static void Step(GameObject root, float time)
     {
         ParticleSystem[] systems = root.GetComponentsInChildren<ParticleSystem>();

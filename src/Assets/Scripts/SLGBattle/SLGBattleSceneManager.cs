@@ -178,7 +178,13 @@ public class SLGBattleSceneManager : MonoBehaviour {
     }
 
     public void StartBattle(string json) {
-        SLGBattleInput input = SLGBattleUtil.ParseSLGBattleInput(json);
+        SLGBattleInput input;
+        try {
+            input = SLGBattleUtil.ParseSLGBattleInput(json);
+        } catch (Exception e) {
+            Debug.LogError("SLGBattle: bad battle input (" + e.Message + "): " + json);
+            return;
+        }
         m_last_input = input;
         CalculateBattle(input);
         InitBattle();

@@ -138,6 +138,14 @@ public class SLGBattleResourceConfig
         m_class = resClass;
         m_duration = duration;
     }
+}
+
+// Optional values of the card sub-configs: 0, false, "" or no effect when a key is missing.
+internal static class SLGConfigJson
+{
+    internal static float F(JSONObject json, string key) { return json.HasField(key) ? json[key].AsFloat() : 0f; }
+    internal static bool B(JSONObject json, string key) { return json.HasField(key) && json[key].AsBool(); }
+    internal static string S(JSONObject json, string key) { return json.HasField(key) ? json[key].AsString() : string.Empty; }
 
     // A card skill's effect: the resource type it names in "resource" ({"skill_effect": 1002}); null when 0 or missing.
     internal static SLGBattleResourceConfig Ref(JSONObject json, string key)
@@ -172,7 +180,7 @@ public class SLGBattleCardConfig
         SLGBattleCardConfig config = new SLGBattleCardConfig();
         config.scale = json["scale"].AsFloat();
         config.ScaleAnimationCurve = SLGBattleUtil.GetEnumValue(json["scale_animation_curve"].AsString());
-        config.SkillDefaultResource = SLGBattleResourceConfig.Ref(json, "skill_default_resource");
+        config.SkillDefaultResource = SLGConfigJson.Ref(json, "skill_default_resource");
         List<JSONObject> cards = json["cards"].AsArray();
         for (int i = 0; i < cards.Count; i++)
         {
@@ -260,19 +268,19 @@ public class CardAISkill
     public static CardAISkill ParseData(JSONObject json)
     {
         CardAISkill skill = new CardAISkill();
-        skill.Interval = json["interval"].AsFloat();
-        skill.Range = json["range"].AsFloat();
-        skill.TrajectoryFlyTime = json["trajectory_fly_time"].AsFloat();
-        skill.TrajectoryMaxHeight = json["trajectory_max_height"].AsFloat();
-        skill.TrajectorSpawnHeight = json["trajectory_spawn_height"].AsFloat();
-        skill.SkillFinishWaitTime = json["finish_wait_time"].AsFloat();
-        skill.ActionTrigger = json["action_trigger"].AsString();
-        skill.ActionAnimationState = json["action_state"].AsString();
-        skill.ModelScaleWhenReleaseSkill = json["scale_model"].AsBool();
-        skill.IsCameraShake = json["camera_shake"].AsBool();
-        skill.ReleaseEffect = SLGBattleResourceConfig.Ref(json, "release_effect");
-        skill.SkillEffect = SLGBattleResourceConfig.Ref(json, "skill_effect");
-        skill.TrajectoryEffect = SLGBattleResourceConfig.Ref(json, "trajectory_effect");
+        skill.Interval = SLGConfigJson.F(json, "interval");
+        skill.Range = SLGConfigJson.F(json, "range");
+        skill.TrajectoryFlyTime = SLGConfigJson.F(json, "trajectory_fly_time");
+        skill.TrajectoryMaxHeight = SLGConfigJson.F(json, "trajectory_max_height");
+        skill.TrajectorSpawnHeight = SLGConfigJson.F(json, "trajectory_spawn_height");
+        skill.SkillFinishWaitTime = SLGConfigJson.F(json, "finish_wait_time");
+        skill.ActionTrigger = SLGConfigJson.S(json, "action_trigger");
+        skill.ActionAnimationState = SLGConfigJson.S(json, "action_state");
+        skill.ModelScaleWhenReleaseSkill = SLGConfigJson.B(json, "scale_model");
+        skill.IsCameraShake = SLGConfigJson.B(json, "camera_shake");
+        skill.ReleaseEffect = SLGConfigJson.Ref(json, "release_effect");
+        skill.SkillEffect = SLGConfigJson.Ref(json, "skill_effect");
+        skill.TrajectoryEffect = SLGConfigJson.Ref(json, "trajectory_effect");
         return skill;
     }
 }
@@ -291,13 +299,13 @@ public class CardAIBigMove
     public static CardAIBigMove ParseData(JSONObject json)
     {
         CardAIBigMove bigMove = new CardAIBigMove();
-        bigMove.ActionTrigger = json["action_trigger"].AsString();
-        bigMove.ActionAnimationState = json["action_state"].AsString();
-        bigMove.SoundName = json["sound"].AsString();
-        bigMove.Range = json["range"].AsFloat();
-        bigMove.ReleaseEffect = SLGBattleResourceConfig.Ref(json, "release_effect");
-        bigMove.SkillEffect = SLGBattleResourceConfig.Ref(json, "skill_effect");
-        bigMove.HintEffect = SLGBattleResourceConfig.Ref(json, "hint_effect");
+        bigMove.ActionTrigger = SLGConfigJson.S(json, "action_trigger");
+        bigMove.ActionAnimationState = SLGConfigJson.S(json, "action_state");
+        bigMove.SoundName = SLGConfigJson.S(json, "sound");
+        bigMove.Range = SLGConfigJson.F(json, "range");
+        bigMove.ReleaseEffect = SLGConfigJson.Ref(json, "release_effect");
+        bigMove.SkillEffect = SLGConfigJson.Ref(json, "skill_effect");
+        bigMove.HintEffect = SLGConfigJson.Ref(json, "hint_effect");
         return bigMove;
     }
 }
