@@ -1,5 +1,5 @@
-// Members of first-commit classes that other issues bring into the build (TelnoNex: LY/TelnoNex.cs; LoginModel:
-// the window issue), as far as the asset update and data files call them, answering as those files do.
+// Members of first-commit classes that other issues bring into the build (TelnoNex: LY/TelnoNex.cs), as far as the
+// asset update and data files call them, answering as those files do.
 // The issue that brings the real class in deletes its part here.
 using System;
 using System.IO;
@@ -21,11 +21,4 @@ public partial class TelnoNex
     {
         return Application.dataPath + "/ResourceDev/TestData/ByteData/";
     }
-}
-
-// Util.GetCurLanguageString answers "english" for every language id
-public class LoginModel
-{
-    public static string GetCurDocName() { return "document_english.bytes.txt"; }
-    public static string GetCurSubDocName() { return "sub_document_english.bytes.txt"; }
 }

@@ -97,6 +97,10 @@ public partial class ResMgr
     public static void UnloadSLGCharator(string name) { }
     public static void SetSLGBattleCharactorCanRemove(bool can_remove) { }
     public static void ProcessAssetAltas(object obj) { }
+
+    // Every device counts as high end here (the real one sets the level from TelnoNex's device tier).
+    public static bool IsMediumProfileDevice() { return false; }
+
     public static void AsynUnloadIcon(string icon_name) { }
     public static void SetWhiteList(string type, string path, bool add) { }
 }
