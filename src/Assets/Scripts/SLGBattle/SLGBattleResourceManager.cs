@@ -179,10 +179,10 @@ public class SLGBattleResourceTimer : MonoBehaviour
 // A quadratic Bezier from m_from_pos over m_mid_pos to m_to_pos in m_duration seconds of game time.
 public class Curve
 {
-    public Vector3 m_from_pos;
     public Vector3 m_to_pos;
-    public Vector3 m_mid_pos;
-    public float m_duration;
+    private Vector3 m_from_pos;
+    private Vector3 m_mid_pos;
+    private float m_duration;
     private float m_start_time;
 
     public Curve(Vector3 from, Vector3 to, Vector3 mid, float duration)
