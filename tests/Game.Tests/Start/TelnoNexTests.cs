@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Game.Tests.Battle;
 using UnityEngine;
@@ -117,15 +118,32 @@ public class TelnoNexTests : IDisposable
     }
 
     [Fact]
-    public void SlgAndDragonFeedForwardersSendTheirInputs()
+    public void SlgForwardersStartPauseAndEndTheSiegeBattle()
     {
-        List<Hashtable> slg = Listen("SLGBattle:action_start_battle");
+        Game.Tests.SLG.SLGTables.Load();
+        GameObject scene = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("SLG/slg_battle_scene"));
+        Func<int> attackers = () => scene.GetComponentsInChildren<SLGBattleAITroop>().Where(t => t.IsAttacker).Sum(t => t.Group.m_current_num);
+        TelnoNex.StartSLGBattle(Game.Tests.SLG.SLGTables.Input(false, false));
+        Assert.Equal(2000, attackers());
+        for (int i = 0; i < 600 && attackers() == 2000; i++)
+        {
+            PlayerLoop.Frame();
+        }
+        Assert.True(attackers() < 2000);
+        TelnoNex.PauseSLGBattle();
+        Assert.Equal(0f, Time.timeScale);
+        TelnoNex.ResumeSLGBattle();
+        Assert.Equal(1f, Time.timeScale);
+        TelnoNex.EndSLGBattle(string.Empty);
+    }
+
+    [Fact]
+    public void DragonFeedForwarderAndLuaMessagesCarryTheirInputs()
+    {
         List<Hashtable> feed = Listen("DragonFeed:action_start_feed");
         List<Hashtable> echo = Listen("Test:action_echo");
-        TelnoNex.StartSLGBattle("{\"seed\":1}");
         TelnoNex.StartDragonFeed("{\"dragon\":2}", "{\"food\":3}");
         TelnoNex.BroadcastMsgToCsharp("Test:action_echo", "{\"auto\":true}");
-        Assert.Equal("{\"seed\":1}", Assert.Single(slg)["battle_input"]);
         Assert.Equal("{\"dragon\":2}", Assert.Single(feed)["input"]);
         Assert.Equal("{\"food\":3}", feed[0]["config"]);
         Assert.Equal("{\"auto\":true}", Assert.Single(echo)["str"]);
