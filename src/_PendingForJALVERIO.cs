@@ -23,7 +23,7 @@ public partial class TelnoNex
     }
 }
 
-// Loads from Resources at once; no pools, so no white lists and nothing to unload.
+// Loads from Resources at once, at the paths the real loader builds; no pools, so no white lists and nothing to unload.
 public class ResMgr
 {
     public static void LoadObject(string path, Action<object> call_back)
@@ -37,27 +37,72 @@ public class ResMgr
 
     public static void LoadEffect(string effect_name, Action<object, Transform> call_back, object param, GameObject parent)
     {
-        LoadPrefab(effect_name, call_back, param, parent);
+        LoadPrefab("3dui/high/effects/" + effect_name, call_back, param, parent);
     }
 
-    // An instance of the prefab under parent (null when there is none), given to call_back with param.
+    public static void LoadEffectAsyn(string effect_name, Action<object, Transform> call_back, object param, GameObject parent)
+    {
+        LoadEffect(effect_name, call_back, param, parent);
+    }
+
+    // An instance of the prefab (named as it) under parent, given to call_back with param; nothing when there is no such prefab.
     public static void LoadPrefab(string path, Action<object, Transform> call_back, object param, GameObject parent)
     {
         GameObject prefab = Resources.Load(path) as GameObject;
-        Transform trans = null;
-        if (prefab != null)
+        if (prefab == null)
         {
-            trans = ((GameObject)UnityEngine.Object.Instantiate(prefab)).transform;
-            if (parent != null)
-            {
-                trans.SetParent(parent.transform, false);
-            }
+            return;
         }
+        GameObject obj = parent != null ? JALVERIO.AddChild(parent, prefab) : (GameObject)UnityEngine.Object.Instantiate(prefab);
+        obj.name = prefab.name;
         if (call_back != null)
         {
-            call_back(param, trans);
+            call_back(param, obj.transform);
         }
     }
+
+    // The prefab itself; call_back only for a live Lua function, as in the real loader.
+    public static object GetPrefab(string path, Action<GameObject> call_back)
+    {
+        GameObject prefab = Resources.Load(path) as GameObject;
+        LuaInterface.LuaDelegate ld = call_back == null ? null : call_back.Target as LuaInterface.LuaDelegate;
+        if (prefab != null && !object.ReferenceEquals(ld, null) && ld.func.GetLuaState() != null)
+        {
+            call_back(prefab);
+        }
+        return prefab;
+    }
+
+    public static GameObject AddChild(string pool_key, string path, GameObject parent, GameObject obj)
+    {
+        return JALVERIO.AddChild(parent, obj);
+    }
+
+    // "name_xx" is model "name" with the look "name_xx".
+    public static void LoadDragon(string name, Action<object, Transform> call_back, object param, GameObject parent, bool low_level)
+    {
+        LoadPrefab("3dui/" + (low_level ? "low" : "high") + "/character_hy/" + name, call_back, param, parent);
+    }
+
+    public static GameObject GetBattleScene(string name, Action<object, Transform> call_back = null, object param = null, bool low_level = true)
+    {
+        GameObject prefab = Resources.Load("3dui/" + (low_level ? "low" : "high") + "/scene/" + name) as GameObject;
+        if (prefab == null)
+        {
+            return null;
+        }
+        GameObject obj = (GameObject)UnityEngine.Object.Instantiate(prefab);
+        obj.name = prefab.name;
+        if (call_back != null)
+        {
+            call_back(param, obj.transform);
+        }
+        return obj;
+    }
+
+    public static void UnLoadObject(string path) { }
+    public static void UnLoadEffect(string effect_name) { }
+    public static void UnLoadBattleScene(string name, bool low_level = true) { }
 
     // The texture Resources holds under icon_name, put on obj's UITexture; false when there is none.
     public static bool LoadIcon(Transform obj, string icon_name, string default_icon = "", bool is_default = false, Callback<Texture> call_back = null, bool is_syn = false)

@@ -10,7 +10,16 @@ namespace JsonUtils
     internal static class JsonUtilsNamespace { }
 }
 
-public class JSONObject
+namespace TinyJSON
+{
+    // The element type of JSONObject.AsArray as the game names it: a JSONObject seen through its int indexer.
+    public class Node
+    {
+        public Node this[int index] { get { return ((JSONObject)this)[index]; } }
+    }
+}
+
+public class JSONObject : TinyJSON.Node
 {
     public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL }
 
@@ -120,7 +129,7 @@ public class JSONObject
     public bool IsArray() { return type == Type.ARRAY; }
     public bool IsTable() { return type == Type.OBJECT; }
 
-    public JSONObject this[int index]
+    public new JSONObject this[int index]
     {
         get { return list != null && index >= 0 && index < list.Count ? list[index] : null; }
         set { list[index] = value; }
@@ -206,7 +215,7 @@ public class JSONObject
         }
     }
 
-    public List<JSONObject> AsArray() { return list ?? new List<JSONObject>(); }
+    public List<TinyJSON.Node> AsArray() { return list == null ? new List<TinyJSON.Node>() : new List<TinyJSON.Node>(list); }
     public int AsInt() { return (int)AsLong(); }
     public float AsFloat() { return (float)AsDouble(); }
     public string AsString() { return type == Type.STRING ? str : type == Type.NULL ? string.Empty : ToString(); }

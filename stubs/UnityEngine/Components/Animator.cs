@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.Animator: no state machine; it remembers parameter values and the state last played, whose time runs with the player loop (engine not available).
+// A trigger named "<current state>_<other>" moves to the other state, as the game's controllers name their transitions.
 using System.Collections.Generic;
 using System.Text;
 
@@ -42,7 +43,8 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
         public AnimatorUpdateMode updateMode { get; set; }
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        // A placeholder model's animator has an empty controller.
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
 
         // CRC-32 of the UTF-8 name; names seen here can be played back by hash.
         public static int StringToHash(string name)
@@ -68,7 +70,11 @@ namespace UnityEngine
                 return list.ToArray();
             }
         }
-        public void SetTrigger(string name) { m_params[name] = true; }
+        public void SetTrigger(string name)
+        {
+            m_params[name] = true;
+            if (m_state.Length > 0 && name.Length > m_state.Length + 1 && name.StartsWith(m_state + "_")) Play(name.Substring(m_state.Length + 1));
+        }
         public void ResetTrigger(string name) { m_params[name] = false; }
         public float GetFloat(string name)
         {
