@@ -42,29 +42,32 @@ namespace UnityEngine
             get
             {
                 // Rotation matrix R = Ry * Rx * Rz: m12 = -sin(x), m02/m22 give y, m10/m11 give z.
-                float m12 = 2f * (y * z - w * x);
-                float ex, ey, ez;
-                if (Math.Abs(m12) < 0.999999f)
+                // In double, so that a whole angle (as set) comes back whole.
+                double m12 = 2.0 * ((double)y * z - (double)w * x);
+                double ex, ey, ez;
+                if (Math.Abs(m12) < 0.999999)
                 {
-                    ex = (float)Math.Asin(-m12);
-                    ey = (float)Math.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
-                    ez = (float)Math.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
+                    ex = Math.Asin(-m12);
+                    ey = Math.Atan2(2.0 * ((double)x * z + (double)w * y), 1.0 - 2.0 * ((double)x * x + (double)y * y));
+                    ez = Math.Atan2(2.0 * ((double)x * y + (double)w * z), 1.0 - 2.0 * ((double)x * x + (double)z * z));
                 }
                 else
                 {
-                    ex = m12 < 0f ? Mathf.PI * 0.5f : -Mathf.PI * 0.5f;
-                    ey = (float)Math.Atan2(-2f * (x * z - w * y), 1f - 2f * (y * y + z * z));
-                    ez = 0f;
+                    ex = m12 < 0.0 ? Math.PI * 0.5 : -Math.PI * 0.5;
+                    ey = Math.Atan2(-2.0 * ((double)x * z - (double)w * y), 1.0 - 2.0 * ((double)y * y + (double)z * z));
+                    ez = 0.0;
                 }
-                return new Vector3(Wrap360(ex * Mathf.Rad2Deg), Wrap360(ey * Mathf.Rad2Deg), Wrap360(ez * Mathf.Rad2Deg));
+                return new Vector3(Wrap360(ex), Wrap360(ey), Wrap360(ez));
             }
             set { this = Euler(value); }
         }
 
-        static float Wrap360(float a)
+        // Radians to degrees in [0, 360).
+        static float Wrap360(double rad)
         {
-            a %= 360f;
-            return a < 0f ? a + 360f : a;
+            double a = rad * (180.0 / Math.PI) % 360.0;
+            float f = (float)(a < 0.0 ? a + 360.0 : a);
+            return f >= 360f ? 0f : f;
         }
 
         public static Quaternion LookRotation(Vector3 forward)
