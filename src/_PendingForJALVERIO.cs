@@ -24,7 +24,7 @@ public partial class TelnoNex
 }
 
 // Loads from Resources at once, at the paths the real loader builds; no pools, so no white lists and nothing to unload.
-public class ResMgr
+public partial class ResMgr
 {
     public static void LoadObject(string path, Action<object> call_back)
     {
@@ -124,6 +124,9 @@ public class ResMgr
         }
         return true;
     }
+
+    // Every device counts as high end here (the real one sets the level from TelnoNex's device tier).
+    public static bool IsMediumProfileDevice() { return false; }
 
     public static void AsynUnloadIcon(string icon_name) { }
     public static void SetWhiteList(string type, string path, bool add) { }
