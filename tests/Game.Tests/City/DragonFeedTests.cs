@@ -18,6 +18,7 @@ public class DragonFeedTests : IDisposable
     public DragonFeedTests()
     {
         PlayerLoop.Reset();
+        Manager.Init();
         MsgManager.SetMsgToLuaCbk((msg, json) => m_lua.Add(msg + " " + json));
         m_root = new GameObject("dragon_feed").transform;
         foreach (string path in new[] { "scene_root", "dragon_root", "food_root", "food_cache", "food_in_basket_cache", "effect_root",
@@ -41,6 +42,8 @@ public class DragonFeedTests : IDisposable
         MsgManager.Broadcast("DragonFeed:action_end_feed", new Hashtable());
         MsgManager.SetMsgToLuaCbk(null);
         Input.SetMouseButton(0, false);
+        GameUtil.IsPlaying = false;
+        Manager.UnInit();
         PlayerLoop.Reset();
     }
 

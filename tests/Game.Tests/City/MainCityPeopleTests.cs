@@ -14,6 +14,7 @@ public class MainCityPeopleTests : IDisposable
     {
         PlayerLoop.Reset();
         UnityEngine.Random.InitState(7);
+        Manager.Init();
         MsgManager.SetMsgToLuaCbk((msg, json) => m_lua.Add(msg + " " + json));
         Transform city = new GameObject("main_city").transform;
         foreach (string path in new[] { "people/model_root", "people/nav_point_root",
@@ -42,6 +43,8 @@ public class MainCityPeopleTests : IDisposable
     public void Dispose()
     {
         MsgManager.SetMsgToLuaCbk(null);
+        GameUtil.IsPlaying = false;
+        Manager.UnInit();
         PlayerLoop.Reset();
     }
 

@@ -11,6 +11,7 @@ public class MapTests : IDisposable
     {
         PlayerLoop.Reset();
         UnityEngine.Random.InitState(9);
+        Manager.Init();
     }
 
     public void Dispose()
@@ -19,6 +20,7 @@ public class MapTests : IDisposable
         LYMapUtil.ReleaseSampleBytes();
         GameUtil.IsPlaying = false;
         AssetUpdateManager.UnInit();
+        Manager.UnInit();
         PlayerLoop.Reset();
     }
 
@@ -103,7 +105,6 @@ public class MapTests : IDisposable
     public void Block_samples_are_read_by_name_from_the_blocksample_package()
     {
         // the install package's blocksample package, built from the shipped samples
-        GameUtil.IsPlaying = true;
         AssetUpdateTests.NoAssetFiles();
         string raw = Application.streamingAssetsPath + "/AssetSvr/Android/";
         string entries = "";
