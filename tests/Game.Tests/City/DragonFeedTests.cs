@@ -245,6 +245,7 @@ public class DragonFeedTests : IDisposable
         Assert.Contains(m_lua, s => s.StartsWith("DragonEatDetail:action_eat_food {"));
 
         FromLua("action_play_dragon_level_up_effect", "");
+        PlayerLoop.Frame();
         Assert.NotNull(Dragon.transform.Find("eff_longweiyangshengji"));
 
         m_camera.GetComponent<SceneCamera>().onClick(Dragon.gameObject);

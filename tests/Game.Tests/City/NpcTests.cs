@@ -74,6 +74,7 @@ public class NpcTests : IDisposable
     {
         PlayerLoop.Reset();
         UnityEngine.Random.InitState(3);
+        Manager.Init();
         MsgManager.SetMsgToLuaCbk((msg, json) => m_lua.Add(msg + " " + json));
         m_mgr = NpcWorld.Create();
     }
@@ -81,6 +82,8 @@ public class NpcTests : IDisposable
     public void Dispose()
     {
         MsgManager.SetMsgToLuaCbk(null);
+        GameUtil.IsPlaying = false;
+        Manager.UnInit();
         PlayerLoop.Reset();
     }
 
