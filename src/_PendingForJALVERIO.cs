@@ -9,6 +9,13 @@ public partial class TelnoNex
 {
     public static bool IsiPhoneX() { return false; }
     public static int IPhoneXAdaptHeight() { return 60; }
+    public static string GetDragonModelName(int id, int form_stage) { return "dragon_" + id + "_" + form_stage; }
+
+    // "[val]"
+    public static string AddParam(object val)
+    {
+        return val == null ? string.Empty : "[" + val.ToString() + "]";
+    }
 
     // "name[p1][p2]" -> "name"
     public static void RemoveParamList(Transform trans)
@@ -35,9 +42,11 @@ public partial class ResMgr
         }
     }
 
+    // The real path (3dui/high/effects/<name>) when Resources has it, else the name itself.
     public static void LoadEffect(string effect_name, Action<object, Transform> call_back, object param, GameObject parent)
     {
-        LoadPrefab("3dui/high/effects/" + effect_name, call_back, param, parent);
+        string path = "3dui/high/effects/" + effect_name;
+        LoadPrefab(Resources.Load(path) != null ? path : effect_name, call_back, param, parent);
     }
 
     public static void LoadEffectAsyn(string effect_name, Action<object, Transform> call_back, object param, GameObject parent)
@@ -78,12 +87,6 @@ public partial class ResMgr
         return JALVERIO.AddChild(parent, obj);
     }
 
-    // "name_xx" is model "name" with the look "name_xx".
-    public static void LoadDragon(string name, Action<object, Transform> call_back, object param, GameObject parent, bool low_level)
-    {
-        LoadPrefab("3dui/" + (low_level ? "low" : "high") + "/character_hy/" + name, call_back, param, parent);
-    }
-
     public static GameObject GetBattleScene(string name, Action<object, Transform> call_back = null, object param = null, bool low_level = true)
     {
         GameObject prefab = Resources.Load("3dui/" + (low_level ? "low" : "high") + "/scene/" + name) as GameObject;
@@ -104,10 +107,10 @@ public partial class ResMgr
     public static void UnLoadEffect(string effect_name) { }
     public static void UnLoadBattleScene(string name, bool low_level = true) { }
 
-    // The texture Resources holds under icon_name, put on obj's UITexture; false when there is none.
+    // The texture Resources holds under texture/icon_name (the real file's TEXTURE_PATH), put on obj's UITexture; false when there is none.
     public static bool LoadIcon(Transform obj, string icon_name, string default_icon = "", bool is_default = false, Callback<Texture> call_back = null, bool is_syn = false)
     {
-        Texture tex = Resources.Load(icon_name, typeof(Texture)) as Texture;
+        Texture tex = Resources.Load("texture/" + icon_name, typeof(Texture)) as Texture;
         if (tex == null || obj == null)
         {
             return false;
@@ -124,6 +127,25 @@ public partial class ResMgr
         }
         return true;
     }
+
+    // SLG battle models and dragons: Resources "SLG_Character/<name>" and "character_hy/<name without _stage>"
+    // (the real ResMgr's folders, without its package and level parts); loaded at once, nothing pooled.
+    public static void LoadSLGBattleModel(string name, System.Action<object, Transform> call_back, object param, GameObject parent)
+    {
+        LoadPrefab("SLG_Character/" + name, call_back, param, parent);
+    }
+
+    // The real path of the look (3dui/<level>/character_hy/<name>) when Resources has it, else the model folder.
+    public static void LoadDragon(string name, System.Action<object, Transform> call_back, object param, GameObject parent, bool low_level)
+    {
+        string path = "3dui/" + (low_level ? "low" : "high") + "/character_hy/" + name;
+        LoadPrefab(Resources.Load(path) != null ? path : "character_hy/" + name.Substring(0, name.LastIndexOf('_')), call_back, param, parent);
+    }
+
+    public static void UnLoadDragon(string name, bool low_level) { }
+    public static void UnloadSLGCharator(string name) { }
+    public static void SetSLGBattleCharactorCanRemove(bool can_remove) { }
+    public static void ProcessAssetAltas(object obj) { }
 
     // Every device counts as high end here (the real one sets the level from TelnoNex's device tier).
     public static bool IsMediumProfileDevice() { return false; }

@@ -97,7 +97,7 @@ public partial class ResMgr
     }
 }
 
-// No sound loads yet: playing one changes nothing.
+// No sound loads yet, so nothing plays (the SLG battle calls Play, PlayBG and Stop).
 public class SoundManager
 {
     public static AudioClip LoadMusic(string name)
@@ -105,10 +105,9 @@ public class SoundManager
         return null;
     }
 
-    public static bool Play(string sound_name, bool reset = false, bool loop = false, float weak_bg_time = 0)
-    {
-        return true;
-    }
+    public static bool PlayBG(string sound_name, float wait_time = 0) { return false; }
+    public static bool Play(string sound_name, bool reset = false, bool loop = false, float weak_bg_time = 0) { return false; }
+    public static void Stop(string sound_name, float weak_time = 0) { }
 }
 
 // Init finds only what these members use.

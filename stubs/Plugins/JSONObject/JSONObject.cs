@@ -166,6 +166,16 @@ public class JSONObject : TinyJSON.Node
         }
     }
 
+    // Array element at index; missing elements before it are nulls (the scene fills an array by index).
+    public void SetField(int index, JSONObject obj)
+    {
+        while (list_count <= index)
+        {
+            AddField(new JSONObject());
+        }
+        list[index] = obj;
+    }
+
     public void AddField(JSONObject obj)
     {
         if (type == Type.NULL)
