@@ -1,8 +1,9 @@
 // Classes whose first-commit files other issues bring into the build, with the members that the battle state
 // machine and the files it needs call, written as the real files have them where the build allows. The issue that
 // brings the real class in deletes its part here (ResMgr, SoundManager: the resources
-// issue; BattleSceneUtil, SummonerBattleStatus, Summoner, SkillShow, SkillShowModel: the battle display issue).
+// issue; BattleSceneUtil, CameraShake, SummonerBattleStatus, Summoner, SkillShow, SkillShowModel: the battle display issue).
 using System.Collections.Generic;
+using DG.Tweening;
 using UnityEngine;
 
 // The device level is high, as the real one starts; without its pools nothing loads and nothing is cleared.
@@ -145,6 +146,43 @@ public class BattleSceneUtil
             model_name = "SkillEff_" + id;
         }
         return model_name;
+    }
+
+    public static float GetAnimationClipLength(Animator animator, string clip_name, string state_name = "")
+    {
+        if (string.IsNullOrEmpty(state_name))
+        {
+            state_name = clip_name;
+        }
+        float time = 0;
+        foreach (AnimationClip ac in animator.runtimeAnimatorController.animationClips)
+        {
+            if (ac.name.Trim().Equals(clip_name))
+            {
+                time = ac.length;
+            }
+        }
+        float anim_speed = JALVERIO.GetAnimatorStateSpeed(animator, state_name);
+        if (anim_speed > 0)
+        {
+            time /= anim_speed;
+        }
+        return time;
+    }
+}
+
+// In BattleSceneUtil.cs too; LYMapUtil shakes the map camera with it.
+public class CameraShake : MonoBehaviour
+{
+    public void Shake(float duration, Vector3 strength, int vibrato)
+    {
+        StopShake();
+        transform.DOShakePosition(duration * 2.4f, strength, vibrato, 90f, false).SetUpdate(UpdateType.Late, false);
+    }
+
+    public void StopShake()
+    {
+        transform.DOKill(false);
     }
 }
 

@@ -138,14 +138,26 @@ public class TelnoNexTests : IDisposable
     }
 
     [Fact]
-    public void DragonFeedForwarderAndLuaMessagesCarryTheirInputs()
+    public void DragonFeedForwardersStartAndChangeTheDragon()
     {
-        List<Hashtable> feed = Listen("DragonFeed:action_start_feed");
+        // the feed scene as the city tests lay it out
+        using (new DragonFeedTests())
+        {
+            string config = Resources.Load<TextAsset>("ui/scene/dragonfeed/config").text;
+            Transform dragons = GameObject.Find("dragon_feed/dragon_root").transform;
+            TelnoNex.StartDragonFeed("{\"dragon_model_name\":\"dragon_10001_1\",\"dragon_type\":1,\"is_guiding\":true}", config);
+            Assert.Equal("dragon_10001_1", dragons.GetComponentInChildren<DragonFeedCtl>().name);
+            TelnoNex.ChangeFeedDragon("{\"dragon_model_name\":\"dragon_10002_1\",\"dragon_type\":2,\"is_guiding\":false}", config);
+            PlayerLoop.Frame();
+            Assert.Equal("dragon_10002_1", dragons.GetComponentInChildren<DragonFeedCtl>().name);
+        }
+    }
+
+    [Fact]
+    public void LuaMessagesCarryTheirJson()
+    {
         List<Hashtable> echo = Listen("Test:action_echo");
-        TelnoNex.StartDragonFeed("{\"dragon\":2}", "{\"food\":3}");
         TelnoNex.BroadcastMsgToCsharp("Test:action_echo", "{\"auto\":true}");
-        Assert.Equal("{\"dragon\":2}", Assert.Single(feed)["input"]);
-        Assert.Equal("{\"food\":3}", feed[0]["config"]);
         Assert.Equal("{\"auto\":true}", Assert.Single(echo)["str"]);
     }
 }
