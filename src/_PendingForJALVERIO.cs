@@ -1,5 +1,5 @@
-// Members of first-commit classes that other issues bring into the build (TelnoNex, ResMgr, ResourceManager), as far as JALVERIO
-// and the widgets it uses call them. The issue that brings the real class in deletes its part here
+// Members of first-commit classes that other issues bring into the build (TelnoNex), as far as JALVERIO,
+// the widgets it uses and ResMgr call them. The issue that brings the real class in deletes its part here
 // (and the TelnoNex part in _PendingForNet.cs).
 using System;
 using System.Collections.Generic;
@@ -9,6 +9,22 @@ public partial class TelnoNex
 {
     public static bool IsiPhoneX() { return false; }
     public static int IPhoneXAdaptHeight() { return 60; }
+
+    // Device grade for ResMgr; the real ones also grade iPhones, iPads and iPods by model.
+    public static bool IsLowProfileDevice()
+    {
+        return Application.platform == RuntimePlatform.Android && (SystemInfo.graphicsMemorySize < 1024 || SystemInfo.processorFrequency <= 1500 || SystemInfo.systemMemorySize <= 2000);
+    }
+
+    public static bool IsMediumProfileDevice()
+    {
+        return Application.platform == RuntimePlatform.Android && !IsHighProfileDevice() && !IsLowProfileDevice();
+    }
+
+    public static bool IsHighProfileDevice()
+    {
+        return Application.platform == RuntimePlatform.Android && SystemInfo.processorFrequency > 2200 && SystemInfo.systemMemorySize > 3000 && SystemInfo.graphicsMemorySize >= 1024;
+    }
 
     // "name[p1][p2]" -> "name"
     public static void RemoveParamList(Transform trans)
@@ -20,102 +36,5 @@ public partial class TelnoNex
         {
             trans.name = name.Remove(index, last - index + 1);
         }
-    }
-}
-
-// Loads from Resources at once; no pools, so no white lists and nothing to unload.
-public class ResMgr
-{
-    public static void LoadObject(string path, Action<object> call_back)
-    {
-        object obj = Resources.Load(path);
-        if (call_back != null)
-        {
-            call_back(obj);
-        }
-    }
-
-    public static void LoadEffect(string effect_name, Action<object, Transform> call_back, object param, GameObject parent)
-    {
-        LoadPrefab(effect_name, call_back, param, parent);
-    }
-
-    // An instance of the prefab under parent (null when there is none), given to call_back with param.
-    public static void LoadPrefab(string path, Action<object, Transform> call_back, object param, GameObject parent)
-    {
-        GameObject prefab = Resources.Load(path) as GameObject;
-        Transform trans = null;
-        if (prefab != null)
-        {
-            trans = ((GameObject)UnityEngine.Object.Instantiate(prefab)).transform;
-            if (parent != null)
-            {
-                trans.SetParent(parent.transform, false);
-            }
-        }
-        if (call_back != null)
-        {
-            call_back(param, trans);
-        }
-    }
-
-    // The texture Resources holds under icon_name, put on obj's UITexture; false when there is none.
-    public static bool LoadIcon(Transform obj, string icon_name, string default_icon = "", bool is_default = false, Callback<Texture> call_back = null, bool is_syn = false)
-    {
-        Texture tex = Resources.Load(icon_name, typeof(Texture)) as Texture;
-        if (tex == null || obj == null)
-        {
-            return false;
-        }
-        UITexture ui_texture = obj.GetComponent<UITexture>();
-        if (ui_texture == null)
-        {
-            ui_texture = obj.gameObject.AddComponent<UITexture>();
-        }
-        ui_texture.mainTexture = tex;
-        if (call_back != null)
-        {
-            call_back(tex);
-        }
-        return true;
-    }
-
-    public static void AsynUnloadIcon(string icon_name) { }
-    public static void SetWhiteList(string type, string path, bool add) { }
-}
-
-// Loads from Resources (no asset bundles), keeping what it loaded.
-public class ResourceManager
-{
-    private static Dictionary<string, UnityEngine.Object> s_loaded = new Dictionary<string, UnityEngine.Object>();
-
-    public static UnityEngine.Object Load(string path, Callback<UnityEngine.Object> func_callback = null)
-    {
-        UnityEngine.Object obj;
-        if (!s_loaded.TryGetValue(path, out obj) || obj == null)
-        {
-            obj = Resources.Load(path);
-            if (obj != null)
-            {
-                s_loaded[path] = obj;
-            }
-        }
-        if (func_callback != null)
-        {
-            func_callback(obj);
-        }
-        return obj;
-    }
-
-    public static GameObject LoadInstantiate(string path)
-    {
-        GameObject pre = Load(path) as GameObject;
-        if (pre == null)
-        {
-            return null;
-        }
-        GameObject copy = (GameObject)UnityEngine.Object.Instantiate(pre);
-        copy.name = pre.name;
-        return copy;
     }
 }

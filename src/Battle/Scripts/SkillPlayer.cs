@@ -332,7 +332,7 @@ public class SkillPlayer : MonoBehaviour
                 {
                     Summoner defender = m_defender;
 
-                    GameObject go = ResMgr.GetEffect(bullet_effect.fileName, root_creation_parent: BattleSceneUtil.GetEffectRoot());
+                    GameObject go = ResMgr.GetEffect(bullet_effect.fileName, parent: BattleSceneUtil.GetEffectRoot());
                     Vector3 hit_effect_position = Util.GetTrans(defender.transform, "stomach_socket").position;
 
                     go.transform.position = bullet_start_position;
@@ -368,7 +368,7 @@ public class SkillPlayer : MonoBehaviour
                 {
                     Summoner summoner = alive_target_camp[i];
 
-                    GameObject go = ResMgr.GetEffect(bullet_effect.fileName, root_creation_parent: BattleSceneUtil.GetEffectRoot());
+                    GameObject go = ResMgr.GetEffect(bullet_effect.fileName, parent: BattleSceneUtil.GetEffectRoot());
                     Vector3 hit_effect_position = Util.GetTrans(summoner.transform, "stomach_socket").position;
                     go.transform.position = bullet_start_position;
                     BattleSceneUtil.LookAtPosition(go.transform, hit_effect_position);
@@ -388,7 +388,7 @@ public class SkillPlayer : MonoBehaviour
             }
             else if(bullet.move_dest == BulletMoveDest.ENEMY_CAMP_CENTER)
             {
-                GameObject go = ResMgr.GetEffect(bullet_effect.fileName, root_creation_parent: BattleSceneUtil.GetEffectRoot());
+                GameObject go = ResMgr.GetEffect(bullet_effect.fileName, parent: BattleSceneUtil.GetEffectRoot());
                 
                 Vector3 hit_effect_position = GetCampCenter();
                 go.transform.position = bullet_start_position;
@@ -418,7 +418,7 @@ public class SkillPlayer : MonoBehaviour
                         var attackToOneCharacter = attackSegment.one2one_attack_list[attack_index];
                         Summoner attackee = battleGlobalData.GetSummonerByBattleCharacter(attackToOneCharacter.target);
 
-                        GameObject go = ResMgr.GetEffect(bullet_effect.fileName, root_creation_parent: BattleSceneUtil.GetEffectRoot());
+                        GameObject go = ResMgr.GetEffect(bullet_effect.fileName, parent: BattleSceneUtil.GetEffectRoot());
                         Vector3 hit_effect_position = Util.GetTrans(attackee.transform, "stomach_socket").position;
                         go.transform.position = bullet_start_position;
                         BattleSceneUtil.LookAtPosition(go.transform, hit_effect_position);

@@ -84,7 +84,7 @@ public class IconCtrl : MonoBehaviour
             }
         }
 
-        if (!is_load_default && !s_texture_pool.GetObject(GetDynTextureName(sp_name), out texture))
+        if (!is_load_default && !s_texture_pool.GetObject(GetDynTextureName(sp_name), ref texture))
         {
             // 外网
             s_param.Clear();
@@ -144,7 +144,7 @@ public class IconCtrl : MonoBehaviour
             }
         }
 
-        if (!change_default && !s_texture_pool.GetObject(sp_name, out texture))
+        if (!change_default && !s_texture_pool.GetObject(sp_name, ref texture))
         {
             // 游戏内部资源
             texture = LoadTexture(sp_name);
@@ -192,7 +192,7 @@ public class IconCtrl : MonoBehaviour
                         tran_list.Add(obj);
                     }
 
-                    s_texture_pool.GetObject(sp_name, out texture);
+                    s_texture_pool.GetObject(sp_name, ref texture);
                     return true;
                 }
             }
@@ -215,7 +215,7 @@ public class IconCtrl : MonoBehaviour
             s_tran_list.Add(sp_name, tran_list);
         }
 
-        if (!s_texture_pool.GetObject(sp_name, out texture))
+        if (!s_texture_pool.GetObject(sp_name, ref texture))
         {
             s_texture_pool.AddObject(sp_name, texture);
         }

@@ -40,7 +40,7 @@ public class PrefabCtrl
         }
 
         Object game_object = null;
-        if (!m_gameObject_pool.GetObject(path, out game_object))
+        if (!m_gameObject_pool.GetObject(path, ref game_object))
         {
             s_param.Clear();
 
@@ -151,7 +151,7 @@ public class PrefabCtrl
         s_call_back_dict[path].Add(callback);
 
         Object game_object = null;
-        if (!m_gameObject_pool.GetObject(path, out game_object))
+        if (!m_gameObject_pool.GetObject(path, ref game_object))
         {
             s_param.Clear();
 

@@ -334,12 +334,12 @@ public class RPGSelectChapterManager : MonoBehaviour {
                 m_monster_trans = trans;               
             };
             string prefab_name = "dragon_" + cardType + "_" + stage;
-            ResMgr.LoadDragon(prefab_name, m_DragonLoaded, null, m_monster_model_root.gameObject, isUI: false);
+            ResMgr.LoadDragon(prefab_name, m_DragonLoaded, null, m_monster_model_root.gameObject, low_level: false);
             if (m_monster_trans == null)
             {
                 prefab_name = "dragon_10021_1";
                 m_old_monster_card_type = 10021;
-                ResMgr.LoadDragon(prefab_name, m_DragonLoaded, null, m_monster_model_root.gameObject, isUI: false);
+                ResMgr.LoadDragon(prefab_name, m_DragonLoaded, null, m_monster_model_root.gameObject, low_level: false);
             }
         }
         

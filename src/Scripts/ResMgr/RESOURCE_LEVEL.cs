@@ -1,0 +1,7 @@
+// Device grade that ResMgr picks from TelnoNex's device checks.
+public enum RESOURCE_LEVEL
+{
+    low,
+    medium,
+    high
+}
