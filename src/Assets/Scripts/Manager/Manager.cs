@@ -28,11 +28,16 @@ public class Manager : MonoBehaviour
         NetHttpProtocol.Init();
         AssetUpdateManager.Init();
         SvrMetaManager.Init();
+        ResMgr.Init();
+        ResourceManager.Init();
+        SoundManager.Init();
+        MusicManager.Init();
     }
 
     // Drops the helpers of the last run; Init makes a fresh "Manager" object.
     public static void UnInit()
     {
+        SoundManager.UnInit();
         if (s_manager_obj != null)
         {
             Destroy(s_manager_obj);
