@@ -33,7 +33,8 @@ public class ObjectPoolPro
     Dictionary<string, BetterList<GameObject>> m_trans_dic = new Dictionary<string, BetterList<GameObject>>();
     Dictionary<string, string> m_obj_ab_dic = new Dictionary<string, string>();
     Dictionary<string, AssetBundle> m_ab_dic = new Dictionary<string, AssetBundle>();
-    HashSet<string> m_white_list = new HashSet<string>();
+    // keys are lower case; ResMgr.SetEffectWhiteList and SetCharacterWhiteList give paths before lower-casing
+    HashSet<string> m_white_list = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase);
     Dictionary<string, int> m_retry_dic = new Dictionary<string, int>();
     Dictionary<string, List<Callback>> m_ab_callback_dic = new Dictionary<string, List<Callback>>();
     Dictionary<string, List<Callback>> m_obj_callback_dic = new Dictionary<string, List<Callback>>();
