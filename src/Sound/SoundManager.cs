@@ -177,8 +177,11 @@ public class SoundManager
 			float cur_length = cur_source.clip.length;
 			s_helper.TweenVolume(cur_source, 1, weak_bg_time, 0, null);
 			cur_source.volume = 0;
-			s_helper.TweenVolume(s_cur_bgm, 0.05f, weak_bg_time, 0, null);
-			s_helper.TweenVolume(s_cur_bgm, 1, weak_bg_time, cur_length - weak_bg_time, null);
+			// SoundHelper keeps one tween per clip, so the rise starts when the dip ends
+			AudioSource cur_bgm = s_cur_bgm;
+			s_helper.TweenVolume(cur_bgm, 0.05f, weak_bg_time, 0, ()=>{
+				s_helper.TweenVolume(cur_bgm, 1, weak_bg_time, Mathf.Max(0, cur_length - 2 * weak_bg_time), null);
+			});
 			cur_source.Play();
 		}
 		else
