@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// UI cameras from the prefab/ui/UICamera and scroll_view_camera_tmp prefabs: one per window, one per scroll view
+// UI cameras from the prefab/ui/UICamera and scroll_view_camera_tmp prefabs under UI_root: one per window,
+// one per scroll view
 public class CameraTests : IDisposable
 {
     readonly Transform m_root;
@@ -13,8 +14,7 @@ public class CameraTests : IDisposable
         PlayerLoop.Reset();
         AssetUpdateTests.NoAssetFiles();
         Manager.Init();
-        m_root = new GameObject("UIRoot").transform;
-        m_cameras.Init(m_root);
+        m_root = GameObject.Find(WindowManager.UI_ROOT_NAME).transform;      // WindowManager.Init gave it its cameras
     }
 
     public void Dispose()
