@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// One ResMgr pool: the loaded assets by key (least recently used first out), the instances made
-/// from them, the asset bundles they came from, and the async loads that DynamicLoadHelp runs
-/// (at most ResMgr.m_max_load_num at a time). A load that finds nothing does not call back.
-/// </summary>
+// One ResMgr pool: the loaded assets by key (least recently used first out), the instances made
+// from them, the asset bundles they came from, and the async loads that DynamicLoadHelp runs
+// (at most ResMgr.m_max_load_num at a time). A load that finds nothing does not call back.
 public class ObjectPoolPro
 {
     public delegate bool CheckFunc(string key, BetterList<GameObject> trans_list);
