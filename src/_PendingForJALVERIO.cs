@@ -9,6 +9,13 @@ public partial class TelnoNex
 {
     public static bool IsiPhoneX() { return false; }
     public static int IPhoneXAdaptHeight() { return 60; }
+    public static string GetDragonModelName(int id, int form_stage) { return "dragon_" + id + "_" + form_stage; }
+
+    // "[val]"
+    public static string AddParam(object val)
+    {
+        return val == null ? string.Empty : "[" + val.ToString() + "]";
+    }
 
     // Device grade for ResMgr; the real ones also grade iPhones, iPads and iPods by model.
     public static bool IsLowProfileDevice()

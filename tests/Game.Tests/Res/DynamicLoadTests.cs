@@ -29,6 +29,7 @@ public class DynamicLoadTests : IDisposable
         Manager.UnInit();
         m_host.Dispose();
         PlayerLoop.Reset();
+        AssetUpdateTests.NoAssetFiles();
     }
 
     // a 32x16 PNG header: all the texture stand-in reads
