@@ -1,8 +1,6 @@
 // Members of first-commit classes that other issues bring into the build (TelnoNex), as far as JALVERIO,
 // the widgets it uses and ResMgr call them. The issue that brings the real class in deletes its part here
 // (and the TelnoNex part in _PendingForNet.cs).
-using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public partial class TelnoNex

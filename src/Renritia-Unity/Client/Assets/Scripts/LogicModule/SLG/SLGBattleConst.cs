@@ -181,7 +181,7 @@ public class SLGBattleCardConfig
         config.scale = json["scale"].AsFloat();
         config.ScaleAnimationCurve = SLGBattleUtil.GetEnumValue(json["scale_animation_curve"].AsString());
         config.SkillDefaultResource = SLGConfigJson.Ref(json, "skill_default_resource");
-        List<JSONObject> cards = json["cards"].AsArray();
+        List<JSONObject> cards = json["cards"].AsArray().ConvertAll(n => (JSONObject)n);
         for (int i = 0; i < cards.Count; i++)
         {
             config.m_card_dict[cards[i]["card_type"].AsInt()] = CardAIInfo.ParseData(cards[i]);
@@ -214,7 +214,7 @@ public class CardAIInfo
         CardAIInfo info = new CardAIInfo();
         info.MoveSpeed = json["move_speed"].AsFloat();
         info.ModelScaleAnimation = CardAIModelScaleAnimation.ParseData(json["model_scale_animation"]);
-        List<JSONObject> skills = json["skills"].AsArray();
+        List<JSONObject> skills = json["skills"].AsArray().ConvertAll(n => (JSONObject)n);
         for (int i = 0; i < skills.Count; i++)
         {
             info.CardAISkills.Add(CardAISkill.ParseData(skills[i]));
