@@ -1,80 +1,10 @@
 // Classes whose first-commit files other issues bring into the build, with the members that the battle state
 // machine and the files it needs call, written as the real files have them where the build allows. The issue that
-// brings the real class in deletes its part here (ResMgr, SoundManager: the resources
-// issue; BattleSceneUtil, CameraShake, SummonerBattleStatus, Summoner, SkillShow, SkillShowModel: the battle display issue).
+// brings the real class in deletes its part here (BattleSceneUtil, CameraShake,
+// SummonerBattleStatus, Summoner, SkillShow, SkillShowModel: the battle display issue).
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
-
-// The device level is high, as the real one starts; without its pools nothing loads and nothing is cleared.
-public partial class ResMgr
-{
-    public static string GetResourceLevelPath()
-    {
-        return "high";
-    }
-
-    public static bool IsLowProfileDevice()
-    {
-        return false;
-    }
-
-    public static bool IsHighProfileDevice()
-    {
-        return true;
-    }
-
-    public static string GetRPGBattleSceneModelNameBySceneName(string name)
-    {
-        return name.Substring(0, name.LastIndexOf("_"));
-    }
-
-    public static GameObject GetRPGBattleScene(string name, System.Action<object, Transform> call_back = null, object param = null, bool low_level = true)
-    {
-        return null;
-    }
-
-    public static void PreLoadEffectAsync(string effect_name, System.Action<object> call_back, object param = null)
-    {
-    }
-
-    public static void SetEffectCanRemove(bool can_remove)
-    {
-    }
-
-    public static void SetCharactorCanRemove(bool can_remove)
-    {
-    }
-
-    public static void SetBattleSceneCanRemove(bool can_remove)
-    {
-    }
-
-    public static void ClearCharactorObjList()
-    {
-    }
-
-    public static void ClearEffectObjList()
-    {
-    }
-
-    public static void ClearBattleSceneObjList()
-    {
-    }
-}
-
-// No sound loads yet, so nothing plays (the SLG battle calls Play, PlayBG and Stop).
-public class SoundManager
-{
-    public static AudioClip LoadMusic(string name)
-    {
-        return null;
-    }
-
-    public static bool PlayBG(string sound_name, float wait_time = 0) { return false; }
-    public static bool Play(string sound_name, bool reset = false, bool loop = false, float weak_bg_time = 0) { return false; }
-    public static void Stop(string sound_name, float weak_time = 0) { }
-}
 
 // Init finds only what these members use.
 public class BattleSceneUtil

@@ -9,10 +9,13 @@ public class WidgetTests : IDisposable
     public WidgetTests()
     {
         PlayerLoop.Reset();
+        Manager.Init();      // the loaders start with the game
     }
 
     public void Dispose()
     {
+        GameUtil.IsPlaying = false;
+        Manager.UnInit();
         PlayerLoop.Reset();
     }
 

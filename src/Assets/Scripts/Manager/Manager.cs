@@ -36,6 +36,10 @@ public class Manager : MonoBehaviour
         NetHttpProtocol.Init();
         AssetUpdateManager.Init();
         SvrMetaManager.Init();
+        ResMgr.Init();
+        ResourceManager.Init();
+        SoundManager.Init();
+        MusicManager.Init();
         PluginManager.Init();
         foreach (string p in s_ui_plugins)
         {
@@ -53,6 +57,7 @@ public class Manager : MonoBehaviour
     // Drops the helpers of the last run; Init makes a fresh "Manager" object.
     public static void UnInit()
     {
+        SoundManager.UnInit();
         WindowManager.UnInit();
         PluginManager.UnInit();
         if (s_manager_obj != null)
