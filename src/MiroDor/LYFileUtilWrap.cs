@@ -258,7 +258,7 @@ public class LYFileUtilWrap
 			ToLua.CheckArgsCount(L, 2);
 			string filename = ToLua.CheckString(L, 1);
 			string inValue = ToLua.CheckString(L, 2);
-			int in_num = LYFileUtil.SaveEncryptString(filename, inValue);
+			int in_num = LYFileUtil.SaveEncryptString(inValue, filename);
 			LuaDLL.lua_pushinteger(L, in_num);
 			result = 1;
 		}

@@ -1,12 +1,15 @@
+using LuaInterface;
 using UnityEngine;
 
 /// <summary>
 /// 管理器基类: owns the "Manager" GameObject that the managers put their helpers on.
-/// GameLua (LuaState) joins when the ToLua stand-in exists; the other managers join Init/UnInit with their issues.
+/// GameLua is the program's LuaState (LuaManager); the other managers join Init/UnInit with their issues.
 /// </summary>
 public class Manager : MonoBehaviour
 {
     private static GameObject s_manager_obj;
+
+    public static LuaState GameLua;
 
     public static GameObject GetManagerObj()
     {
@@ -28,6 +31,7 @@ public class Manager : MonoBehaviour
         NetHttpProtocol.Init();
         AssetUpdateManager.Init();
         SvrMetaManager.Init();
+        (GameObject.Find("Game") ?? GetManagerObj()).AddComponent<LuaManager>();
     }
 
     // Drops the helpers of the last run; Init makes a fresh "Manager" object.
