@@ -24,7 +24,7 @@ public partial class TelnoNex
 }
 
 // Loads from Resources at once; no pools, so no white lists and nothing to unload.
-public class ResMgr
+public partial class ResMgr
 {
     public static void LoadObject(string path, Action<object> call_back)
     {
