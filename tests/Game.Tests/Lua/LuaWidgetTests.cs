@@ -64,4 +64,24 @@ public class LuaWidgetTests : LuaTestBase
         Assert.IsType<LYSvrMapUtil>(r[0]);
         Assert.Equal("city_1", root.GetChild(0).name);
     }
+
+    [Fact]
+    public void ItemPoolHandsOutCopiesOfItsTemplates()
+    {
+        Transform root = new GameObject("root").transform;
+        new GameObject("cell").transform.SetParent(root, false);
+        object[] r = Run(@"local root = ...
+            local pool = LYItemPool.New()
+            pool:Init(root)
+            local a = pool:GetItem('cell', 0)
+            local b = pool:GetItem('cell', 1)
+            return pool:HasItem('cell'), pool:HasItem('none'), a, b, pool:GetParent()", root);
+        Assert.Equal(true, r[0]);
+        Assert.Equal(false, r[1]);
+        Transform a = Assert.IsType<Transform>(r[2]);
+        Assert.NotSame(a, r[3]);
+        Assert.Equal("cell", a.name);
+        Assert.Same(root, a.parent);
+        Assert.Same(root, r[4]);
+    }
 }

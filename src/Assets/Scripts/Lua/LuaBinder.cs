@@ -16,6 +16,7 @@ public static class LuaBinder
         LYTweenLabelWrap.Register(L);
         LYDragWrap.Register(L);
         LYSvrMapUtilWrap.Register(L);
+        LYItemPoolWrap.Register(L);
         UnityEngine_QueueModeWrap.Register(L);
     }
 }
