@@ -1,15 +1,19 @@
-using LuaInterface;
 using UnityEngine;
 
 /// <summary>
 /// 管理器基类: owns the "Manager" GameObject that the managers put their helpers on.
-/// GameLua is the program's LuaState (LuaManager); the other managers join Init/UnInit with their issues.
+/// The other managers join Init/UnInit with their issues.
 /// </summary>
 public class Manager : MonoBehaviour
 {
     private static GameObject s_manager_obj;
 
-    public static LuaState GameLua;
+    // The game's Lua state (the Lua manager sets it): Lua plugins are its global tables.
+    public static LuaInterface.LuaState GameLua;
+
+    // The C# plugins: windows (<name>Ctl + <name>View) and systems (a <name>Ctl object); their static Init runs on registration.
+    private static readonly string[] s_ui_plugins = { "AMeau", "Maintain", "Debug", "AccountLogin", "Loading" };
+    private static readonly string[] s_system_plugins = { "LogUtil" };
 
     public static GameObject GetManagerObj()
     {
@@ -32,11 +36,25 @@ public class Manager : MonoBehaviour
         AssetUpdateManager.Init();
         SvrMetaManager.Init();
         (GameObject.Find("Game") ?? GetManagerObj()).AddComponent<LuaManager>();
+        PluginManager.Init();
+        foreach (string p in s_ui_plugins)
+        {
+            PluginManager.RegistPlugin(p, (int)Plugin.EnumPluginType.UI);
+        }
+        foreach (string p in s_system_plugins)
+        {
+            PluginManager.RegistPlugin(p, (int)Plugin.EnumPluginType.SYSTEM);
+        }
+        WindowManager.Init();
+        UrlReplaceModel.Init();
+        UserLinkerModel.Init();
     }
 
     // Drops the helpers of the last run; Init makes a fresh "Manager" object.
     public static void UnInit()
     {
+        WindowManager.UnInit();
+        PluginManager.UnInit();
         if (s_manager_obj != null)
         {
             Destroy(s_manager_obj);
