@@ -10,7 +10,16 @@ namespace JsonUtils
     internal static class JsonUtilsNamespace { }
 }
 
-public class JSONObject
+namespace TinyJSON
+{
+    // The element type of JSONObject.AsArray as the game names it: a JSONObject seen through its int indexer.
+    public class Node
+    {
+        public Node this[int index] { get { return ((JSONObject)this)[index]; } }
+    }
+}
+
+public class JSONObject : TinyJSON.Node
 {
     public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL }
 
@@ -121,7 +130,7 @@ public class JSONObject
     public bool IsArray() { return type == Type.ARRAY; }
     public bool IsTable() { return type == Type.OBJECT; }
 
-    public JSONObject this[int index]
+    public new JSONObject this[int index]
     {
         get { return list != null && index >= 0 && index < list.Count ? list[index] : null; }
         set { list[index] = value; }
@@ -155,6 +164,16 @@ public class JSONObject
         {
             list[i] = obj;
         }
+    }
+
+    // Array element at index; missing elements before it are nulls (the scene fills an array by index).
+    public void SetField(int index, JSONObject obj)
+    {
+        while (list_count <= index)
+        {
+            AddField(new JSONObject());
+        }
+        list[index] = obj;
     }
 
     public void AddField(JSONObject obj)
@@ -207,7 +226,7 @@ public class JSONObject
         }
     }
 
-    public List<JSONObject> AsArray() { return list ?? new List<JSONObject>(); }
+    public List<TinyJSON.Node> AsArray() { return list == null ? new List<TinyJSON.Node>() : new List<TinyJSON.Node>(list); }
     public int AsInt() { return (int)AsLong(); }
     public float AsFloat() { return (float)AsDouble(); }
     public string AsString() { return type == Type.STRING ? str : type == Type.NULL ? string.Empty : ToString(); }
