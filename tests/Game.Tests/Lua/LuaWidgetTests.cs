@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -83,5 +84,88 @@ public class LuaWidgetTests : LuaTestBase
         Assert.Equal("cell", a.name);
         Assert.Same(root, a.parent);
         Assert.Same(root, r[4]);
+    }
+
+    [Fact]
+    public void AnimatorEventCallsTheLuaCallbackWithTheEvent()
+    {
+        Transform door = UiTree.Node(UiTree.Root("Bag_uiwindow"), "door", typeof(Animator), typeof(LYAnimatorEvent));
+        door.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = "Door_Ctrl" };
+        try
+        {
+            Run("LYAnimatorEvent.SetAnimCallback(function(msg, ctrl, id) ev = msg .. '|' .. ctrl .. '|' .. id end); (...):TriggerEvent('open')",
+                door.GetComponent<LYAnimatorEvent>());
+            Assert.Equal("Bag:action_anim_event|door_ctrl|open", Eval("ev"));
+        }
+        finally
+        {
+            LYAnimatorEvent.SetAnimCallback(null);
+        }
+    }
+
+    [Fact]
+    public void SelectPlacesTheLuaItemsAndCallsLuaForEach()
+    {
+        LYSelect sel = UiTree.Root("Select").gameObject.AddComponent<LYSelect>();
+        sel.m_objects_panel_trans = UiTree.Node(sel.transform, "objects");
+        UiTree.Node(sel.m_objects_panel_trans, "hero");
+        object[] r = Run(@"local sel = ...
+            placed = {}
+            sel:SetOffsetListData(2, '-50,0;50,0')
+            sel:AddItems('hero', { 'a', 'b' }, function(t, data, idx) placed[#placed + 1] = data .. '@' .. idx end)
+            sel:UpdateView()
+            return table.concat(placed, ' '), sel.offset_list_2", sel);
+        Assert.Equal("a@0 b@1", r[0]);
+        Assert.Same(sel.offset_list_2, r[1]);
+        List<float> xs = new List<float>();
+        foreach (Transform t in sel.m_objects_panel_trans)
+        {
+            if (t.gameObject.activeSelf)
+            {
+                xs.Add(t.localPosition.x);
+            }
+        }
+        xs.Sort();
+        Assert.Equal(new[] { -50f, 50f }, xs);
+    }
+
+    [Fact]
+    public void GridTakesItsSettingsAndItemsFromLua()
+    {
+        Transform root = UiTree.Root("Rank_uiwindow");
+        UiTree.Rc(root, null, 600, 600);
+        Transform grid = UiTree.Node(root, "grid");
+        UiTree.Rc(grid, null, 600, 0);
+        LYGrid ly = grid.gameObject.AddComponent<LYGrid>();
+        Transform pool = UiTree.Node(grid, "pool");
+        foreach (string bg in new[] { "dark_bg", "highlight_bg", "normal_bg", "header_bg" })
+        {
+            UiTree.Node(pool, "grid_list_item/row_bg_status/" + bg, typeof(UISprite));
+        }
+        UiTree.Node(pool, "grid_list_item/row_bg_status", typeof(LYTabGroup));
+        UiTree.Node(pool, "grid_list_item/cell_content/cell_line_content");
+        UiTree.Node(pool, "grid_list_item/cell_content/cell_item_content");
+        UiTree.Node(pool, "row_line_item");
+        UiTree.Node(pool, "cell_item");
+        UiTree.Node(pool, "cell_line", typeof(UISprite));
+        UiTree.Add<UILabel>(pool, "score").height = 40;
+
+        object[] r = Run(@"local grid, root, objects, pool = ...
+            grid.m_grid_root_trans = root
+            grid.m_objects_panel_trans = objects
+            grid.m_grid_pool_root = pool
+            grid.m_col_style = '1:1'
+            grid.m_row_width = 600
+            grid.m_row_min_height = 60
+            filled = {}
+            grid:AddItems('score', { 10, 20, 30 }, function(t, data, idx) filled[#filled + 1] = string.format('%d@%d', data, idx) end, nil)
+            return grid.m_col_style, grid.m_row_width", ly, grid, UiTree.Node(grid, "objects"), pool);
+        Assert.Same(grid, ly.m_grid_root_trans);
+        Run("(...):UpdateView(2, 0)", ly);
+        Assert.Equal("1:1", r[0]);
+        Assert.Equal(600.0, r[1]);
+        Assert.Equal("10@0 20@1 30@2", Eval("table.concat(filled, ' ')"));
+        Assert.NotNull(ly.m_objects_panel_trans.Find("grid_list_item[1]"));
+        Assert.Null(ly.m_objects_panel_trans.Find("grid_list_item[2]"));
     }
 }

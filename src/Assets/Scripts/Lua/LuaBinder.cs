@@ -17,6 +17,9 @@ public static class LuaBinder
         LYDragWrap.Register(L);
         LYSvrMapUtilWrap.Register(L);
         LYItemPoolWrap.Register(L);
+        LYAnimatorEventWrap.Register(L);
+        LYSelectWrap.Register(L);
+        LYGridWrap.Register(L);
         UnityEngine_QueueModeWrap.Register(L);
     }
 }
