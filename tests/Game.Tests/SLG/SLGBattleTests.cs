@@ -20,6 +20,7 @@ namespace Game.Tests.SLG
         public SLGBattleTests()
         {
             PlayerLoop.Reset();
+            Manager.Init();      // the loaders start with the game
             UnityEngine.Random.InitState(7);
             // game time starts again at 0 in each test; the troops' last UI update time is a static of the process
             typeof(SLGBattleAITroop).GetField("m_last_ui_update_time", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
@@ -32,6 +33,8 @@ namespace Game.Tests.SLG
         {
             Send("action_quit_battle");
             MsgManager.SetMsgToLuaCbk(null);
+            GameUtil.IsPlaying = false;
+            Manager.UnInit();
             PlayerLoop.Reset();
         }
 
