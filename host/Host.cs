@@ -23,6 +23,7 @@ public static class Host
             {
                 continue;
             }
+            Console.WriteLine("> " + line.Trim());
             if (a[0] == "quit")
             {
                 break;
