@@ -1,8 +1,8 @@
 // Classes whose first-commit files other issues bring into the build, with the members that the battle state
-// machine and the files it needs call, written as the real files have them where the build allows. The issue that
-// brings the real class in deletes its part here (TelnoNex: the start issue; ResMgr, SoundManager: the resources
-// issue; BattleSceneUtil, SummonerBattleStatus, Summoner, SkillShow, SkillShowModel: the battle display issue).
+// machine and display call, written as the real files have them where the build allows. The issue that brings the
+// real class in deletes its part here (TelnoNex: the start issue; ResMgr, SoundManager: the resources issue).
 using System.Collections.Generic;
+using System.Text;
 using UnityEngine;
 
 // Partial, as in the other pending files. BattleCamAnimatorCtl calls IsHighScreen.
@@ -13,6 +13,25 @@ public partial class TelnoNex
         float w = Screen.width;
         float h = Screen.height;
         return (w / h > 2.164f);
+    }
+
+    public static void AddJsonFloat(ref StringBuilder ab,string key,float value)
+    {
+        ab.Append("\"");
+        ab.Append(key);
+        ab.Append("\":");
+        ab.Append(value);
+        ab.Append(",");
+    }
+
+    public static void AddJsonBool(ref StringBuilder ab,string key,bool value)
+    {
+        string val = value ? "true" : "false";
+        ab.Append("\"");
+        ab.Append(key);
+        ab.Append("\":");
+        ab.Append(val);
+        ab.Append(",");
     }
 
     // The real one also turns off the particles' ParticleIgnoreTimeScale, which is not in the build yet.
@@ -67,6 +86,20 @@ public partial class ResMgr
         return null;
     }
 
+    public static GameObject GetEffect(string effect_name, System.Action<object, Transform> call_back = null, object param = null, Transform parent = null)
+    {
+        return null;
+    }
+
+    public static void LoadEffectAsyn(string effect_name, System.Action<object, Transform> call_back, object param, GameObject parent)
+    {
+    }
+
+    public static GameObject GetDragon(string name, System.Action<object, Transform> call_back = null, object param = null, bool low_level = true)
+    {
+        return null;
+    }
+
     public static void PreLoadEffectAsync(string effect_name, System.Action<object> call_back, object param = null)
     {
     }
@@ -99,107 +132,13 @@ public partial class ResMgr
 // No sound loads yet.
 public class SoundManager
 {
+    public static bool Play(string sound_name, bool reset = false, bool loop = false, float weak_bg_time = 0)
+    {
+        return false;
+    }
+
     public static AudioClip LoadMusic(string name)
     {
         return null;
-    }
-}
-
-// Init finds only what these members use.
-public class BattleSceneUtil
-{
-    private static Transform scene_root;
-    private static DropManager drop_manager;
-    private static Dictionary<int, string> m_doc_label_dict = new Dictionary<int, string>();
-
-    public static void Init()
-    {
-        scene_root = GameObject.Find("CardBattle_scene").transform;
-        drop_manager = scene_root.Find("ScriptContainer").GetComponent<DropManager>();
-    }
-
-    public static GameObject AddChild(GameObject parent, GameObject go)
-    {
-        if (go != null && parent != null)
-        {
-            Transform t = go.transform;
-            t.parent = parent.transform;
-            t.localPosition = Vector3.zero;
-            t.localRotation = Quaternion.identity;
-            t.localScale = Vector3.one;
-            JALVERIO.SetLayer(parent.layer, go.transform, null);
-        }
-        return go;
-    }
-
-    public static void NotifyNewHandGuide()
-    {
-        MsgManager.BroadcastToLua(MsgHelper.Action("user", "action_card_battle_newhand_dialogue"), string.Empty);
-    }
-
-    public static BattleCamAnimatorCtl GetBattleCamAnimatorCtl()
-    {
-        return scene_root.Find("UICamera").GetComponent<BattleCamAnimatorCtl>();
-    }
-
-    public static DropManager GetDropManager()
-    {
-        return drop_manager;
-    }
-
-    public static void InitDocLabelDict(Dictionary<string, string> doc_label_dict)
-    {
-        m_doc_label_dict = new Dictionary<int, string>();
-        foreach (KeyValuePair<string, string> kvp in doc_label_dict)
-        {
-            m_doc_label_dict.Add(int.Parse(kvp.Key), kvp.Value);
-        }
-    }
-
-    public static string GetEffectModelNameByEffectName(string eff_name)
-    {
-        string model_name = eff_name;
-        if (eff_name.Contains("SkillEff_"))
-        {
-            string[] t = eff_name.Split('_');
-            string id = t[1];
-            model_name = "SkillEff_" + id;
-        }
-        return model_name;
-    }
-}
-
-// No buff icons exist yet, so none is left to destroy.
-public class SummonerBattleStatus : MonoBehaviour
-{
-    public static void ClearUnusedBuff()
-    {
-    }
-}
-
-// The state machine only reads a summoner's transform.
-public class Summoner : MonoBehaviour
-{
-}
-
-// The fields that BattleStateManager reads: sounds and effect names to preload.
-public class SkillShow
-{
-    public List<List<ShootBulletInfo>> bulletList;
-    public EffectInfo cast_effect;
-    public EffectInfo move_effect;
-    public EffectInfo attack_effect;
-    public List<PlayAttackEffectInfo> play_attack_effect_info_list;
-    public string cast_sound_effect;
-    public string cast_maximum_sound;
-    public string hit_sound;
-}
-
-// The default effects (table op_default_skill_effect) come with the real file; none yet.
-public class SkillShowModel
-{
-    public static List<EffectInfo> GetDefaultEffectInfoList()
-    {
-        return new List<EffectInfo>();
     }
 }

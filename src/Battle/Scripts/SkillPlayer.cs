@@ -332,7 +332,7 @@ public class SkillPlayer : MonoBehaviour
                 {
                     Summoner defender = m_defender;
 
-                    GameObject go = ResMgr.GetEffect(bullet_effect.fileName, root_creation_parent: BattleSceneUtil.GetEffectRoot());
+                    GameObject go = ResMgr.GetEffect(bullet_effect.fileName, parent: BattleSceneUtil.GetEffectRoot());
                     Vector3 hit_effect_position = Util.GetTrans(defender.transform, "stomach_socket").position;
 
                     go.transform.position = bullet_start_position;
@@ -368,7 +368,7 @@ public class SkillPlayer : MonoBehaviour
                 {
                     Summoner summoner = alive_target_camp[i];
 
-                    GameObject go = ResMgr.GetEffect(bullet_effect.fileName, root_creation_parent: BattleSceneUtil.GetEffectRoot());
+                    GameObject go = ResMgr.GetEffect(bullet_effect.fileName, parent: BattleSceneUtil.GetEffectRoot());
                     Vector3 hit_effect_position = Util.GetTrans(summoner.transform, "stomach_socket").position;
                     go.transform.position = bullet_start_position;
                     BattleSceneUtil.LookAtPosition(go.transform, hit_effect_position);
@@ -388,7 +388,7 @@ public class SkillPlayer : MonoBehaviour
             }
             else if(bullet.move_dest == BulletMoveDest.ENEMY_CAMP_CENTER)
             {
-                GameObject go = ResMgr.GetEffect(bullet_effect.fileName, root_creation_parent: BattleSceneUtil.GetEffectRoot());
+                GameObject go = ResMgr.GetEffect(bullet_effect.fileName, parent: BattleSceneUtil.GetEffectRoot());
                 
                 Vector3 hit_effect_position = GetCampCenter();
                 go.transform.position = bullet_start_position;
@@ -418,7 +418,7 @@ public class SkillPlayer : MonoBehaviour
                         var attackToOneCharacter = attackSegment.one2one_attack_list[attack_index];
                         Summoner attackee = battleGlobalData.GetSummonerByBattleCharacter(attackToOneCharacter.target);
 
-                        GameObject go = ResMgr.GetEffect(bullet_effect.fileName, root_creation_parent: BattleSceneUtil.GetEffectRoot());
+                        GameObject go = ResMgr.GetEffect(bullet_effect.fileName, parent: BattleSceneUtil.GetEffectRoot());
                         Vector3 hit_effect_position = Util.GetTrans(attackee.transform, "stomach_socket").position;
                         go.transform.position = bullet_start_position;
                         BattleSceneUtil.LookAtPosition(go.transform, hit_effect_position);
@@ -501,7 +501,7 @@ public class SkillPlayer : MonoBehaviour
 
             if (attack_effect_info.target == 0)
             {
-                m_defender.PlayEffectAsync(attack_effect_info.effect, scale: m_defender.battleCharacterInfo.base_info.scale);
+                m_defender.PlayEffectAsync(attack_effect_info.effect, particle_scale: m_defender.battleCharacterInfo.base_info.scale);
             }
             else if (attack_effect_info.target == 1)
             {
@@ -540,7 +540,7 @@ public class SkillPlayer : MonoBehaviour
 
                 foreach (Summoner summoner in alive_target_camp)
                 {
-                    summoner.PlayEffectAsync(attack_effect_info.effect, scale: summoner.battleCharacterInfo.base_info.scale);
+                    summoner.PlayEffectAsync(attack_effect_info.effect, particle_scale: summoner.battleCharacterInfo.base_info.scale);
                 }
             }
             else if(attack_effect_info.target == 2)
@@ -556,7 +556,7 @@ public class SkillPlayer : MonoBehaviour
                     foreach (BDAttack1v1 attackToOneCharacter in attackSegment.one2one_attack_list)
                     {    
                         Summoner attackee = battleGlobalData.GetSummonerByBattleCharacter(attackToOneCharacter.target);
-                        attackee.PlayEffectAsync(attack_effect_info.effect, scale: attackee.battleCharacterInfo.base_info.scale);
+                        attackee.PlayEffectAsync(attack_effect_info.effect, particle_scale: attackee.battleCharacterInfo.base_info.scale);
                     }
                 }
             }
@@ -579,7 +579,7 @@ public class SkillPlayer : MonoBehaviour
 
                 if (attack_effect_info.target == 0)
                 {
-                    m_defender.PlayEffectAsync(attack_effect_info.effect, scale: m_defender.battleCharacterInfo.base_info.scale);
+                    m_defender.PlayEffectAsync(attack_effect_info.effect, particle_scale: m_defender.battleCharacterInfo.base_info.scale);
                 }
                 else if (attack_effect_info.target == 1)
                 {
@@ -618,7 +618,7 @@ public class SkillPlayer : MonoBehaviour
 
                     foreach (Summoner summoner in alive_target_camp)
                     {
-                        summoner.PlayEffectAsync(attack_effect_info.effect, scale: summoner.battleCharacterInfo.base_info.scale);
+                        summoner.PlayEffectAsync(attack_effect_info.effect, particle_scale: summoner.battleCharacterInfo.base_info.scale);
                     }
                 }
                 else if(attack_effect_info.target == 2)
@@ -634,7 +634,7 @@ public class SkillPlayer : MonoBehaviour
                         foreach (BDAttack1v1 attackToOneCharacter in attackSegment.one2one_attack_list)
                         {    
                             Summoner attackee = battleGlobalData.GetSummonerByBattleCharacter(attackToOneCharacter.target);
-                            attackee.PlayEffectAsync(attack_effect_info.effect, scale: attackee.battleCharacterInfo.base_info.scale);
+                            attackee.PlayEffectAsync(attack_effect_info.effect, particle_scale: attackee.battleCharacterInfo.base_info.scale);
                         }
                     }
                 }
@@ -847,7 +847,7 @@ public class SkillPlayer : MonoBehaviour
 
         yield return new WaitForSeconds(GetDark(BattleSceneUtil.GetBattleSceneConfig().dark_curve));
 
-        m_attacker.PlayGeneralEffectAsync(BDGeneralEffectId.FeatureCameraFocus, scale_provider: (obj) => {
+        m_attacker.PlayGeneralEffectAsync(BDGeneralEffectId.FeatureCameraFocus, load_callback: (obj) => {
             BattleSceneUtil.ScaleParticle(obj, 0.6f);
         });
 

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Animator: no state machine; it remembers parameter values and the state last played, whose time runs with the player loop (engine not available).
+// Stand-in for UnityEngine.Animator: no state machine; it remembers parameter values and the state last played, whose time runs with the player loop
+// and fires its clip's events; a trigger that names a clip of the controller plays that clip (engine not available).
 using System.Collections.Generic;
 using System.Text;
 
@@ -68,7 +69,13 @@ namespace UnityEngine
                 return list.ToArray();
             }
         }
-        public void SetTrigger(string name) { m_params[name] = true; }
+        public void SetTrigger(string name)
+        {
+            m_params[name] = true;
+            if (runtimeAnimatorController != null)
+                foreach (AnimationClip c in runtimeAnimatorController.animationClips)
+                    if (c != null && c.name == name) { Play(name, 0, 0f); return; }
+        }
         public void ResetTrigger(string name) { m_params[name] = false; }
         public float GetFloat(string name)
         {
@@ -127,7 +134,15 @@ namespace UnityEngine
         {
             if (m_state.Length == 0) return;
             float dt = updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
-            m_time += dt * speed / StateLength();
+            string state = m_state;
+            float length = StateLength(), from = m_time * length;
+            m_time += dt * speed / length;
+            AnimationClip c = Clip();
+            if (c == null) return;
+            // Events of the clip's first pass, in order, while the state lasts (a handler may play another state).
+            foreach (AnimationEvent e in c.events)
+                if (m_state == state && e.time >= from && e.time < m_time * length)
+                    gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
         }
     }
 }

@@ -167,9 +167,17 @@ namespace UnityEngine
         }
     }
 
+    // An event of a clip: the Animator stand-in sends functionName to its object when the clip's time passes time.
+    public class AnimationEvent
+    {
+        public float time { get; set; }
+        public string functionName { get; set; }
+    }
+
     public class AnimationClip : Object
     {
         public float length { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
 
         public void SampleAnimation(GameObject go, float time)
         {

@@ -5,9 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using DG.Tweening;
-using Renvoro.Battle.BattleService.View;
-using game_main.game_data_stc;
-using Renvoro.Utility;
 
 public struct FogSetting
 {

@@ -1,37 +1,63 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 
-// The card battle's show tables, read from the table store (Database) when first asked: op_skill_show (the skill
-// shows, by skill id) and op_dungeon_scene (the scenes of each floor).
+// The card battle's show tables, read from the table store (Database) when first asked, and again when the store
+// holds new bytes: op_skill_show (the skill shows, by skill id), op_dungeon_scene (the scenes of each floor),
+// op_general_effect and op_default_skill_effect (effects by id).
 public class CardBattleConfigData
 {
-    private static Dictionary<string, game_main.op_skill_show.SkillShow> m_skill_show_dic;
-    private static Dictionary<int, List<string>> m_floor_scene_dic;
+    private static Dictionary<string, KeyValuePair<byte[], object>> m_table_dic = new Dictionary<string, KeyValuePair<byte[], object>>();
+
+    public static void PreLoadSkillShow()
+    {
+        SkillShowDic();
+    }
+
+    public static void PreLoadGeneralEffect()
+    {
+        EffectDic("op_general_effect");
+    }
+
+    public static void PreLoadDefaultEffect()
+    {
+        EffectDic("op_default_skill_effect");
+    }
 
     // An awakened card shows its skills as a plain one does (a plain choice: the table has one show per skill).
+    // A fresh copy each time: callers set its skillId and trigger.
     public static bool TryGetSkillShowById(int skill_id, bool is_awaken, out SkillShow show)
     {
         show = null;
-        if (m_skill_show_dic == null)
-        {
-            game_main.op_skill_show table = Load<game_main.op_skill_show>("op_skill_show");
-            if (table == null)
-            {
-                return false;
-            }
-            m_skill_show_dic = new Dictionary<string, game_main.op_skill_show.SkillShow>();
-            foreach (game_main.op_skill_show.SkillShow item in table.list)
-            {
-                m_skill_show_dic[item.id] = item;
-            }
-        }
+        Dictionary<string, game_main.op_skill_show.SkillShow> dic = SkillShowDic();
         game_main.op_skill_show.SkillShow data;
-        if (!m_skill_show_dic.TryGetValue(skill_id.ToString(), out data))
+        if (dic == null || !dic.TryGetValue(skill_id.ToString(), out data))
         {
             return false;
         }
         show = new SkillShow();
-        show.cast_sound_effect = data.cast_sound_effect;
+        if (data.move != null)
+        {
+            show.move = new MoveInfo();
+            show.move.dest = (Destination)data.move.move_dest;
+            show.move.destFrontDistance = data.move.distance_from_dest;
+            show.move.move_curve = (EnumMoveCurve)data.move.move_curve;
+        }
+        List<ShootBulletInfo> bullet_list = new List<ShootBulletInfo>();
+        foreach (game_main.op_skill_show.SkillShow.ShootBulletInfo item in data.bullet_sequence)
+        {
+            ShootBulletInfo info = new ShootBulletInfo();
+            info.shootTime = item.interval_time;
+            if (item.bullet != null)
+            {
+                info.bullet = new Bullet();
+                info.bullet.effect = ToEffectInfo(item.bullet.effect);
+                info.bullet.move_dest = (BulletMoveDest)item.bullet.move_dest;
+            }
+            bullet_list.Add(info);
+        }
+        show.bulletList = new List<List<ShootBulletInfo>>();
+        show.bulletList.Add(bullet_list);
         show.cast_effect = ToEffectInfo(data.cast_effect);
         show.move_effect = ToEffectInfo(data.move_effect);
         show.attack_effect = ToEffectInfo(data.attack_effect);
@@ -39,41 +65,83 @@ public class CardBattleConfigData
         foreach (game_main.op_skill_show.SkillShow.PlayAttackEffectInfo item in data.damage_sequence)
         {
             PlayAttackEffectInfo info = new PlayAttackEffectInfo();
+            info.play_time = item.interval_time;
             info.attack_effect_info = new AttackEffectInfo();
-            info.attack_effect_info.effect = item.damage == null ? null : ToEffectInfo(item.damage.effect);
+            if (item.damage != null)
+            {
+                info.attack_effect_info.effect = ToEffectInfo(item.damage.effect);
+                info.attack_effect_info.target = item.damage.target;
+                info.attack_effect_info.damage_interval_list = new List<float>(item.damage.damage_interval);
+            }
             show.play_attack_effect_info_list.Add(info);
         }
-        List<ShootBulletInfo> bullet_list = new List<ShootBulletInfo>();
-        foreach (game_main.op_skill_show.SkillShow.ShootBulletInfo item in data.bullet_sequence)
-        {
-            ShootBulletInfo info = new ShootBulletInfo();
-            info.bullet = new Bullet();
-            info.bullet.effect = item.bullet == null ? null : ToEffectInfo(item.bullet.effect);
-            bullet_list.Add(info);
-        }
-        show.bulletList = new List<List<ShootBulletInfo>>();
-        show.bulletList.Add(bullet_list);
+        show.cast_sound_effect = data.cast_sound_effect;
+        show.feature_camera = data.feature_camera;
+        show.feature_camera_time = new List<float>(data.feature_camera_time);
+        show.close_action_complete_delay = data.close_action_complete_delay;
+        show.before_play_skill_delay = data.before_play_skill_delay;
+        show.is_focus = data.is_focus;
         return true;
     }
 
     // The floor's scene names by level; none for a floor the table lacks.
     public static List<string> GetFloorScenario(int floor_id)
     {
-        if (m_floor_scene_dic == null)
+        Dictionary<int, List<string>> dic = Table<game_main.op_dungeon_scene, Dictionary<int, List<string>>>("op_dungeon_scene", table =>
         {
-            game_main.op_dungeon_scene table = Load<game_main.op_dungeon_scene>("op_dungeon_scene");
-            if (table == null)
-            {
-                return new List<string>();
-            }
-            m_floor_scene_dic = new Dictionary<int, List<string>>();
+            Dictionary<int, List<string>> d = new Dictionary<int, List<string>>();
             foreach (game_main.op_dungeon_scene.DungeonScene item in table.list)
             {
-                m_floor_scene_dic[item.id] = item.scene_list;
+                d[item.id] = item.scene_list;
             }
-        }
+            return d;
+        });
         List<string> scene_list;
-        return m_floor_scene_dic.TryGetValue(floor_id, out scene_list) ? new List<string>(scene_list) : new List<string>();
+        return dic != null && dic.TryGetValue(floor_id, out scene_list) ? new List<string>(scene_list) : new List<string>();
+    }
+
+    // null for an id the table lacks
+    public static EffectInfo GetGeneralEffectById(int id)
+    {
+        return GetEffect("op_general_effect", id);
+    }
+
+    public static EffectInfo GetDefaultEffectById(int id)
+    {
+        return GetEffect("op_default_skill_effect", id);
+    }
+
+    private static EffectInfo GetEffect(string table_name, int id)
+    {
+        Dictionary<int, game_main.EffectInfo> dic = EffectDic(table_name);
+        game_main.EffectInfo data;
+        return dic != null && dic.TryGetValue(id, out data) ? ToEffectInfo(data) : null;
+    }
+
+    private static Dictionary<int, game_main.EffectInfo> EffectDic(string table_name)
+    {
+        return Table<game_main.op_general_effect, Dictionary<int, game_main.EffectInfo>>(table_name, table =>
+        {
+            Dictionary<int, game_main.EffectInfo> d = new Dictionary<int, game_main.EffectInfo>();
+            foreach (game_main.EffectInfo item in table.list)
+            {
+                d[item.id] = item;
+            }
+            return d;
+        });
+    }
+
+    private static Dictionary<string, game_main.op_skill_show.SkillShow> SkillShowDic()
+    {
+        return Table<game_main.op_skill_show, Dictionary<string, game_main.op_skill_show.SkillShow>>("op_skill_show", table =>
+        {
+            Dictionary<string, game_main.op_skill_show.SkillShow> d = new Dictionary<string, game_main.op_skill_show.SkillShow>();
+            foreach (game_main.op_skill_show.SkillShow item in table.list)
+            {
+                d[item.id] = item;
+            }
+            return d;
+        });
     }
 
     private static EffectInfo ToEffectInfo(game_main.EffectInfo data)
@@ -84,19 +152,31 @@ public class CardBattleConfigData
         }
         EffectInfo info = new EffectInfo();
         info.fileName = data.name;
+        info.duration = data.duration;
+        info.round_end_time_point = data.round_end_time;
+        info.feature_camera_round_end_time_point = data.feature_camera_round_end_time;
+        info.mount_point_name = data.mount_point_name;
+        info.original_length = data.original_length;
         return info;
     }
 
-    private static T Load<T>(string table_name) where T : class, ProtoBuf.IExtensible
+    // The table's lookup, built again when the store holds other bytes; null while the store lacks the table.
+    private static D Table<T, D>(string table_name, Func<T, D> build) where T : class, ProtoBuf.IExtensible where D : class
     {
         TableItem tbl = Database.GetTable(table_name);
         if (tbl.m_data == null)
         {
             return null;
         }
-        using (MemoryStream ms = new MemoryStream(tbl.m_data))
+        KeyValuePair<byte[], object> cached;
+        if (!m_table_dic.TryGetValue(table_name, out cached) || cached.Key != tbl.m_data)
         {
-            return ProtoBuf.Serializer.Deserialize<T>(ms);
+            using (MemoryStream ms = new MemoryStream(tbl.m_data))
+            {
+                cached = new KeyValuePair<byte[], object>(tbl.m_data, build(ProtoBuf.Serializer.Deserialize<T>(ms)));
+            }
+            m_table_dic[table_name] = cached;
         }
+        return (D)cached.Value;
     }
 }
