@@ -8,9 +8,11 @@ public class SimpleObjectPool
 
     private Dictionary<string, GameObject> m_pool = new Dictionary<string, GameObject>();
 
+    // A scene destroyed meanwhile (the battle scene closed) is gone from the pool.
     public bool IsExist(string name)
     {
-        return m_pool.ContainsKey(name);
+        GameObject obj;
+        return m_pool.TryGetValue(name, out obj) && obj != null;
     }
 
     public void AddToPool(GameObject obj)
@@ -22,7 +24,7 @@ public class SimpleObjectPool
     public GameObject AcquireFromPool(string name)
     {
         GameObject obj;
-        if (!m_pool.TryGetValue(name, out obj))
+        if (!m_pool.TryGetValue(name, out obj) || obj == null)
         {
             return null;
         }

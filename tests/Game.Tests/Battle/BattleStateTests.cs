@@ -9,7 +9,7 @@ namespace Game.Tests.Battle
 {
     // The card battle's state machine from BattleStateManager.StartCopy to dungeon_end.
     [Collection("BSM")]
-    public class BattleStateTests
+    public class BattleStateTests : System.IDisposable
     {
         private static BSMRoundInfo LastRound(BSMDungeonInfo di)
         {
@@ -126,13 +126,36 @@ namespace Game.Tests.Battle
             Assert.Equal(3000, di.static_info.verify_info.start_player_info[11]);
         }
 
+        public void Dispose()
+        {
+            BattleScene.Close();
+        }
+
+        // A displayed battle (BattleDisplayTests) that waits for the player's choice in its first round.
+        public static BSMDungeonInfo StartDisplayed(BattleInput input)
+        {
+            input.skip_show = false;
+            input.display = BattleInput.Display;
+            BattleScene.Open(input);
+            BattleStateManager.GetInstance().StartCopy(input.ToString());
+            BSMDungeonInfo di = BattleStateManager.GetInstance().DungeonInfo;
+            PlayerLoop.Advance(2f);
+            return di;
+        }
+
+        // Frames until the battle ends (at most a minute of game time).
+        public static void RunToEnd(BSMDungeonInfo di)
+        {
+            for (int i = 0; i < 120 && !di.is_end; i++)
+            {
+                PlayerLoop.Advance(0.5f);
+            }
+        }
+
         private static BSMDungeonInfo StartDisplayed()
         {
-            BattleScene.Build();
-            BattleInput input = OneLevel(BattleInput.Card(11, BattleTables.Knight, 3000, 1000, 200),
-                BattleInput.Card(21, BattleTables.Goblin, 300, 10, 100));
-            input.skip_show = false;
-            BSMDungeonInfo di = input.Run();
+            BSMDungeonInfo di = StartDisplayed(OneLevel(BattleInput.Card(11, BattleTables.Knight, 3000, 1000, 200),
+                BattleInput.Card(21, BattleTables.Goblin, 300, 10, 100)));
             Assert.False(di.is_end);
             Assert.Equal(11, LastRound(di).attacker.base_info.id);
             Assert.Null(LastRound(di).selected_skill);
@@ -149,7 +172,7 @@ namespace Game.Tests.Battle
             choice.Add("selected_target", di.cur_level_info.enemy_list[0]);
             choice.Add("is_player_select_skill", true);
             BattleStateManager.GetInstance().Resume(choice);
-            PlayerLoop.Reset();
+            RunToEnd(di);
 
             Assert.True(di.is_end);
             Assert.Equal(1, di.is_win);
@@ -164,7 +187,7 @@ namespace Game.Tests.Battle
             Hashtable param = new Hashtable();
             param.Add("str", "{\"is_fight_auto\":true}");
             MsgManager.Broadcast("CardBattle:action_fight_mode_change", param);
-            PlayerLoop.Reset();
+            RunToEnd(di);
 
             Assert.True(di.is_auto_battle);
             Assert.True(di.is_end);
@@ -177,7 +200,7 @@ namespace Game.Tests.Battle
         {
             BSMDungeonInfo di = StartDisplayed();
             MsgManager.Broadcast("CardBattle:action_finish_battle", new Hashtable());
-            PlayerLoop.Reset();
+            RunToEnd(di);
 
             Assert.True(di.is_end);
             Assert.Equal(0, di.is_win);

@@ -40,9 +40,81 @@ namespace Game.Tests.Battle
             Add("game_card_skill", skills);
             Add("game_card_dob", cards);
             Add("doc_skill_effect", new doc_main.doc_skill_effect());
+            AddShowTables();
             GameData.GetCardByID(Knight);
             GameData.GetCardSkillByID(Strike);
             DocmData.GetSkillEffectNameById(0);
+        }
+
+        public const int Model = 1001;           // every card shows on the model dragon_1001
+        public const int DefaultShow = 1013;     // the show of a skill without one
+        public const string Scene = "bt_forest_01";
+        public const string HitEffect = "Eff_hit";
+
+        // Skill shows: Strike hits its target 0.1 s after the attack, its segment 0.1 s later; Blast shoots a bullet
+        // at each enemy, which flies 0.2 s, then hits the camp; Hush has no show (the default one plays). Every general and default
+        // effect is Eff_hit. Floor 10101 is fought in bt_forest_01.
+        private static void AddShowTables()
+        {
+            op_skill_show shows = new op_skill_show();
+            shows.list.Add(Show(Strike, Damage(0, 0.1f, 0.1f)));
+            op_skill_show.SkillShow blast = Show(Blast, Damage(1, 0f, 0.1f));
+            op_skill_show.SkillShow.ShootBulletInfo shot = new op_skill_show.SkillShow.ShootBulletInfo();
+            shot.interval_time = 0.1f;
+            shot.bullet = new op_skill_show.SkillShow.ShootBulletInfo.Bullet();
+            shot.bullet.effect = Effect(HitEffect, 0.2f);
+            shot.bullet.move_dest = (int)BulletMoveDest.ENEMY_CAMP_EVERYONE;
+            blast.bullet_sequence.Add(shot);
+            shows.list.Add(blast);
+            shows.list.Add(Show(DefaultShow, Damage(0, 0.1f, 0.1f)));
+            Add("op_skill_show", shows);
+
+            op_general_effect effects = new op_general_effect();
+            foreach (int id in System.Enum.GetValues(typeof(BDGeneralEffectId)))
+            {
+                effects.list.Add(Effect(HitEffect, 0.5f, id));
+            }
+            Add("op_general_effect", effects);
+            op_general_effect defaults = new op_general_effect();
+            for (int id = 1; id <= 7; id++)
+            {
+                defaults.list.Add(Effect(HitEffect, 0.5f, id));
+            }
+            Add("op_default_skill_effect", defaults);
+
+            op_dungeon_scene scenes = new op_dungeon_scene();
+            scenes.list.Add(new op_dungeon_scene.DungeonScene { id = 10101 });
+            scenes.list[0].scene_list.Add(Scene);
+            Add("op_dungeon_scene", scenes);
+        }
+
+        private static op_skill_show.SkillShow Show(int skill_id, op_skill_show.SkillShow.PlayAttackEffectInfo damage)
+        {
+            op_skill_show.SkillShow show = new op_skill_show.SkillShow();
+            show.id = skill_id.ToString();
+            show.damage_sequence.Add(damage);
+            return show;
+        }
+
+        // A hit on the target (0) or its camp (1) after the interval, its segments after the damage intervals.
+        private static op_skill_show.SkillShow.PlayAttackEffectInfo Damage(int target, float interval, params float[] damage_intervals)
+        {
+            op_skill_show.SkillShow.PlayAttackEffectInfo info = new op_skill_show.SkillShow.PlayAttackEffectInfo();
+            info.interval_time = interval;
+            info.damage = new op_skill_show.SkillShow.PlayAttackEffectInfo.AttackEffectInfo();
+            info.damage.effect = Effect(HitEffect, 0.3f);
+            info.damage.target = target;
+            info.damage.damage_interval.AddRange(damage_intervals);
+            return info;
+        }
+
+        private static game_main.EffectInfo Effect(string name, float duration, int id = 0)
+        {
+            game_main.EffectInfo effect = new game_main.EffectInfo();
+            effect.id = id;
+            effect.name = name;
+            effect.duration = duration;
+            return effect;
         }
 
         private static void Add<T>(string name, T table)
@@ -76,7 +148,7 @@ namespace Game.Tests.Battle
         {
             game_card_dob.Card card = new game_card_dob.Card();
             card.id = id;
-            card.a.AddRange(new int[] { id, id, 0 });
+            card.a.AddRange(new int[] { Model, id, 0, 0, 0, 0 });
             foreach (int skill in skills)
             {
                 card.s.Add(Nums(skill, 1));
@@ -100,6 +172,12 @@ namespace Game.Tests.Battle
         public string players = "";
         public List<string> levels = new List<string>();
         public string extra = "";
+        public string display = "null";
+
+        // Display settings of a displayed battle at normal speed.
+        public const string Display = "{\"battle_time_scale\":1,\"feature_camera_time_scale\":1,\"round_interval\":0.2," +
+            "\"enemy_move_time\":1,\"enemy_attack_time\":1,\"camera_shake\":true,\"is_drop_mana_stone\":true," +
+            "\"doc_label\":{\"1\":\"Crit\",\"4\":\"Heal\"}}";
 
         // "a": [id, type, rank, _, scale%, boss, hp, atk, def, speed, crit, crit hurt, hit, resist, star]
         public static string Card(int id, int type, int hp, int atk, int speed, string newhand_cd = null)
@@ -114,7 +192,7 @@ namespace Game.Tests.Battle
                 "\"monster_nest_lv\":0,\"monster_nest_type\":0,\"is_simulate\":false,\"level_count\":" + levels.Count +
                 ",\"is_skip_show\":" + (skip_show ? "true" : "false") + ",\"random_seed\":" + seed +
                 ",\"is_floor_need_protect\":false,\"is_video\":false,\"is_win_in_video\":false,\"player_max_num\":5," +
-                "\"display_setting\":null,\"challenge_task\":[],\"players_enemies\":{\"players\":[" + players +
+                "\"display_setting\":" + display + ",\"challenge_task\":[],\"players_enemies\":{\"players\":[" + players +
                 "],\"enemies\":[[" + string.Join("],[", levels) + "]]}" + extra + "}";
         }
 
@@ -126,30 +204,26 @@ namespace Game.Tests.Battle
         }
     }
 
-    // The card battle scene that a displayed battle (no skip-show) loads into: CardBattle_scene with its camera,
-    // scene root and script container, and the level scene "scene_1" waiting in the pool.
+    // Lua's part before a displayed battle: it preloads the dungeon's assets and level scenes (into the pool) and
+    // opens CardBattle_scene; ResMgr (Manager.Init) loads the placeholder scenes, models and effects.
     public static class BattleScene
     {
-        public static void Build()
+        public static void Open(BattleInput input)
         {
             PlayerLoop.Reset();
-            GameObject root = new GameObject("CardBattle_scene");
-            GameObject cam = new GameObject("UICamera");
-            cam.transform.SetParent(root.transform);
-            cam.AddComponent<Camera>();
-            cam.AddComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>();
-            cam.AddComponent<Animator>();
-            cam.AddComponent<BattleCamAnimatorCtl>();
-            new GameObject("scene_root").transform.SetParent(root.transform);
-            GameObject scripts = new GameObject("ScriptContainer");
-            scripts.transform.SetParent(root.transform);
-            scripts.AddComponent<BattleDisplayManager>();
-            scripts.AddComponent<DropManager>();
+            Manager.Init();
+            BattleTables.Load();
+            BattleStateManager.GetInstance().PreLoadDungeonAssets(input.ToString());
+            BattleStateManager.GetInstance().PreloadBattleSceneAssets(input.ToString());
+            GameObject scene = Object.Instantiate(Resources.Load<GameObject>("prefab/battle/CardBattle_scene"));
+            scene.name = "CardBattle_scene";
+        }
 
-            GameObject scene = new GameObject("scene_1");
-            new GameObject("rotate_root").transform.SetParent(scene.transform);
-            SimpleObjectPool.instance.AddToPool(scene);
-            BattleStateManager.GetInstance().SceneNameList = new List<string> { "scene_1" };
+        public static void Close()
+        {
+            GameUtil.IsPlaying = false;
+            Manager.UnInit();
+            PlayerLoop.Reset();
         }
     }
 }
