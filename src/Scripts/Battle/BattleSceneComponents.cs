@@ -85,11 +85,19 @@ public class FeatureCameraParticleSystem : MonoBehaviour
         m_particle_list.RemoveAll(go => go == null);
         foreach (GameObject go in m_particle_list)
         {
-            foreach (ParticleSystem ps in go.GetComponentsInChildren<ParticleSystem>())
-            {
-                ps.Simulate(Time.unscaledDeltaTime * Speed, false, false);
-            }
+            ParticleIgnoreTimeScale.Step(go, Time.unscaledDeltaTime * Speed - Time.deltaTime);
         }
+    }
+}
+
+// Lets a scene's particle systems run in real time whatever the battle's time scale (at Speed times real time).
+public class ParticleSystemUnscaledTime : MonoBehaviour
+{
+    public float Speed = 1f;
+
+    void Update()
+    {
+        ParticleIgnoreTimeScale.Step(gameObject, Time.unscaledDeltaTime * Speed - Time.deltaTime);
     }
 }
 
