@@ -40,6 +40,12 @@ namespace Game.Tests.Battle
             Add("game_card_skill", skills);
             Add("game_card_dob", cards);
             Add("doc_skill_effect", new doc_main.doc_skill_effect());
+            // the other tables that a displayed battle preloads (GameData/DocmData.PreLoad), empty
+            Add("game_skill_effect", new game_skill_effect());
+            Add("game_battle_const", new game_battle_const());
+            Add("game_card_ability_new", new game_card_ability_new());
+            Add("doc_card", new doc_main.doc_card());
+            Add("doc_card_skill", new doc_main.doc_card_skill());
             AddShowTables();
             GameData.GetCardByID(Knight);
             GameData.GetCardSkillByID(Strike);
@@ -175,9 +181,12 @@ namespace Game.Tests.Battle
         public string display = "null";
 
         // Display settings of a displayed battle at normal speed.
-        public const string Display = "{\"battle_time_scale\":1,\"feature_camera_time_scale\":1,\"round_interval\":0.2," +
-            "\"enemy_move_time\":1,\"enemy_attack_time\":1,\"camera_shake\":true,\"is_drop_mana_stone\":true," +
-            "\"doc_label\":{\"1\":\"Crit\",\"4\":\"Heal\"}}";
+        public const string Display = "{\"battle_time_scale\":1,\"critical_strike_trigger_feature_camera\":false," +
+            "\"enemy_attack_time\":1,\"feature_camera_time_scale\":1,\"enemy_move_time\":1,\"no_feature_camera\":false," +
+            "\"round_interval\":0.2,\"camera_shake\":true,\"have_seen_boss\":false,\"mana_stone_drop_config_index\":0," +
+            "\"silence_time_after_feature_camera\":1,\"max_silence_time_before_feature_camera\":3,\"is_has_speed_up_buff\":false," +
+            "\"doc_label\":{\"1\":\"Crit\",\"4\":\"Heal\"},\"enable_realtime_shadow\":false,\"is_drop_mana_stone\":true," +
+            "\"stay_time_before_attack\":100,\"is_use_new_sound\":false}";
 
         // "a": [id, type, rank, _, scale%, boss, hp, atk, def, speed, crit, crit hurt, hit, resist, star]
         public static string Card(int id, int type, int hp, int atk, int speed, string newhand_cd = null)
