@@ -1,7 +1,5 @@
-// Classes whose first-commit files other issues bring into the build, with the members that the battle state
-// machine and display call, written as the real files have them where the build allows. The issue that brings the
-// real class in deletes its part here (TelnoNex: the start issue; ResMgr, SoundManager: the resources issue).
-using System.Collections.Generic;
+// Members of TelnoNex, whose first-commit file the start issue brings into the build, that the battle state machine
+// and display call, written as the real file has them. The start issue deletes this part.
 using System.Text;
 using UnityEngine;
 
@@ -34,11 +32,16 @@ public partial class TelnoNex
         ab.Append(",");
     }
 
-    // The real one also turns off the particles' ParticleIgnoreTimeScale, which is not in the build yet.
     public static void SetLowProfile(GameObject go)
     {
         if (go == null)
             return;
+
+        ParticleIgnoreTimeScale[] timeScaleComponents = go.GetComponentsInChildren<ParticleIgnoreTimeScale>(true);
+        for (int i = 0; i < timeScaleComponents.Length; i++)
+        {
+            timeScaleComponents[i].enabled = false;
+        }
 
         ParticleSystemUnscaledTime[] unscaleComponents = go.GetComponentsInChildren<ParticleSystemUnscaledTime>(true);
         for (int i = 0; i < unscaleComponents.Length; i++)
@@ -56,88 +59,4 @@ public partial class TelnoNex
             GameObject.DestroyImmediate(particles[i]);
         }
     }
-}
-
-// The device level is high, as the real one starts; without its pools nothing loads and nothing is cleared.
-public partial class ResMgr
-{
-    public static string GetResourceLevelPath()
-    {
-        return "high";
-    }
-
-    public static bool IsLowProfileDevice()
-    {
-        return false;
-    }
-
-    public static bool IsHighProfileDevice()
-    {
-        return true;
-    }
-
-    public static string GetRPGBattleSceneModelNameBySceneName(string name)
-    {
-        return name.Substring(0, name.LastIndexOf("_"));
-    }
-
-    public static GameObject GetRPGBattleScene(string name, System.Action<object, Transform> call_back = null, object param = null, bool low_level = true)
-    {
-        return null;
-    }
-
-    public static GameObject GetEffect(string effect_name, System.Action<object, Transform> call_back = null, object param = null, Transform parent = null)
-    {
-        return null;
-    }
-
-    public static void LoadEffectAsyn(string effect_name, System.Action<object, Transform> call_back, object param, GameObject parent)
-    {
-    }
-
-    public static GameObject GetDragon(string name, System.Action<object, Transform> call_back = null, object param = null, bool low_level = true)
-    {
-        return null;
-    }
-
-    public static void PreLoadEffectAsync(string effect_name, System.Action<object> call_back, object param = null)
-    {
-    }
-
-    public static void SetEffectCanRemove(bool can_remove)
-    {
-    }
-
-    public static void SetCharactorCanRemove(bool can_remove)
-    {
-    }
-
-    public static void SetBattleSceneCanRemove(bool can_remove)
-    {
-    }
-
-    public static void ClearCharactorObjList()
-    {
-    }
-
-    public static void ClearEffectObjList()
-    {
-    }
-
-    public static void ClearBattleSceneObjList()
-    {
-    }
-}
-
-// No sound loads yet, so nothing plays (the SLG battle calls Play, PlayBG and Stop).
-public class SoundManager
-{
-    public static AudioClip LoadMusic(string name)
-    {
-        return null;
-    }
-
-    public static bool PlayBG(string sound_name, float wait_time = 0) { return false; }
-    public static bool Play(string sound_name, bool reset = false, bool loop = false, float weak_bg_time = 0) { return false; }
-    public static void Stop(string sound_name, float weak_time = 0) { }
 }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Animator: no state machine; it remembers parameter values and the state last played, whose time runs with the player loop
-// and fires its clip's events; a trigger that names a clip of the controller plays that clip (engine not available).
+// and fires its clip's events (engine not available). A trigger named "<current state>_<other>" moves to the other state, as the game's
+// controllers name their transitions; a trigger that names a clip of the controller plays that clip.
 using System.Collections.Generic;
 using System.Text;
 
@@ -43,7 +44,8 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
         public AnimatorUpdateMode updateMode { get; set; }
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        // A placeholder model's animator has an empty controller.
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
 
         // CRC-32 of the UTF-8 name; names seen here can be played back by hash.
         public static int StringToHash(string name)
@@ -72,6 +74,7 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             m_params[name] = true;
+            if (m_state.Length > 0 && name.Length > m_state.Length + 1 && name.StartsWith(m_state + "_")) { Play(name.Substring(m_state.Length + 1)); return; }
             if (runtimeAnimatorController != null)
                 foreach (AnimationClip c in runtimeAnimatorController.animationClips)
                     if (c != null && c.name == name) { Play(name, 0, 0f); return; }

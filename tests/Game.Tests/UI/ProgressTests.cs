@@ -9,10 +9,13 @@ public class ProgressTests : IDisposable
     public ProgressTests()
     {
         PlayerLoop.Reset();
+        Manager.Init();      // the loaders start with the game
     }
 
     public void Dispose()
     {
+        GameUtil.IsPlaying = false;
+        Manager.UnInit();
         PlayerLoop.Reset();
     }
 
