@@ -214,6 +214,7 @@ public class BattleDisplayManager : MonoBehaviour
 
         foreach (Summoner s in m_global_data.enemyList)
         {
+            m_global_data.summoner_dict.Remove(s.battleCharacterInfo);
             Destroy(s.gameObject);
         }
         m_global_data.enemyList.Clear();

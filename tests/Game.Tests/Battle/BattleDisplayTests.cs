@@ -99,6 +99,7 @@ namespace Game.Tests.Battle
             Assert.Equal(win, end["is_win"].AsBool());
             Assert.Equal(dead_monsters, end["dead_monster_num"].AsInt());
             Assert.Equal(dead_players, end["dead_player_num"].AsInt());
+            Assert.Equal(win, end.HasField("enemy_center_pos_x"));     // where the dead enemies stood
             Summoner last_goblin = Of(di.static_info.all_enemy_list[1][0]);
             Assert.Equal(win, last_goblin.is_die);
             Assert.Equal(!win, knight.is_die);
@@ -145,7 +146,7 @@ namespace Game.Tests.Battle
                 }
             }
             Assert.Equal(0, effect_root.childCount);
-            Assert.Equal(1 - 300f / 3000, Of(right).statusView.hpPercent, 3);
+            Assert.Equal(1 - 200f / 3000, Of(right).statusView.hpPercent, 3);     // Blast and Hush
         }
 
         [Fact]
