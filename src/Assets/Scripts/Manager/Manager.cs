@@ -39,6 +39,7 @@ public class Manager : MonoBehaviour
         ResourceManager.Init();
         SoundManager.Init();
         MusicManager.Init();
+        (GameObject.Find("Game") ?? GetManagerObj()).AddComponent<LuaManager>();
         PluginManager.Init();
         foreach (string p in s_ui_plugins)
         {
