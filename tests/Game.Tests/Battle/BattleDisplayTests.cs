@@ -14,11 +14,6 @@ namespace Game.Tests.Battle
     {
         private readonly List<KeyValuePair<string, string>> m_lua = new List<KeyValuePair<string, string>>();
 
-        public BattleDisplayTests()
-        {
-            MsgManager.SetMsgToLuaCbk((msg, json) => m_lua.Add(new KeyValuePair<string, string>(msg, json)));
-        }
-
         public void Dispose()
         {
             MsgManager.SetMsgToLuaCbk(null);
@@ -83,7 +78,7 @@ namespace Game.Tests.Battle
             input.players = BattleInput.Card(11, BattleTables.Knight, 3000, 1000, 200);
             input.levels.Add(BattleInput.Card(21, BattleTables.Goblin, 300, 10, 100));
             input.levels.Add(BattleInput.Card(22, BattleTables.Goblin, 300, last_goblin_atk, 300));
-            BSMDungeonInfo di = BattleStateTests.StartDisplayed(input);
+            BSMDungeonInfo di = BattleStateTests.StartDisplayed(input, (msg, json) => m_lua.Add(new KeyValuePair<string, string>(msg, json)));
             Assert.False(di.is_end);
             Summoner knight = Of(di.static_info.player_list[0]);
             Assert.NotNull(knight);

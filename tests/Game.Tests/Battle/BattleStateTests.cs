@@ -132,11 +132,11 @@ namespace Game.Tests.Battle
         }
 
         // A displayed battle (BattleDisplayTests) that waits for the player's choice in its first round.
-        public static BSMDungeonInfo StartDisplayed(BattleInput input)
+        public static BSMDungeonInfo StartDisplayed(BattleInput input, System.Action<string, string> to_lua = null)
         {
             input.skip_show = false;
             input.display = BattleInput.Display;
-            BattleScene.Open(input);
+            BattleScene.Open(input, to_lua);
             BattleStateManager.GetInstance().StartCopy(input.ToString());
             BSMDungeonInfo di = BattleStateManager.GetInstance().DungeonInfo;
             PlayerLoop.Advance(2f);

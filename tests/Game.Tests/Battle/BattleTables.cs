@@ -217,10 +217,15 @@ namespace Game.Tests.Battle
     // opens CardBattle_scene; ResMgr (Manager.Init) loads the placeholder scenes, models and effects.
     public static class BattleScene
     {
-        public static void Open(BattleInput input)
+        // to_lua: what Lua is sent from here on (in place of the Lua manager that Manager.Init starts).
+        public static void Open(BattleInput input, System.Action<string, string> to_lua = null)
         {
             PlayerLoop.Reset();
             Manager.Init();
+            if (to_lua != null)
+            {
+                MsgManager.SetMsgToLuaCbk(to_lua);
+            }
             BattleTables.Load();
             BattleStateManager.GetInstance().PreLoadDungeonAssets(input.ToString());
             BattleStateManager.GetInstance().PreloadBattleSceneAssets(input.ToString());
