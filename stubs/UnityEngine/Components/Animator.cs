@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Animator: no state machine; it remembers parameter values and the state last played, whose time runs with the player loop (engine not available).
-// A trigger named "<current state>_<other>" moves to the other state, as the game's controllers name their transitions.
+// Stand-in for UnityEngine.Animator: no state machine; it remembers parameter values and the state last played, whose time runs with the player loop
+// and fires its clip's events (engine not available). A trigger named "<current state>_<other>" moves to the other state, as the game's
+// controllers name their transitions; a trigger that names a clip of the controller plays that clip.
 using System.Collections.Generic;
 using System.Text;
 
@@ -73,7 +74,10 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             m_params[name] = true;
-            if (m_state.Length > 0 && name.Length > m_state.Length + 1 && name.StartsWith(m_state + "_")) Play(name.Substring(m_state.Length + 1));
+            if (m_state.Length > 0 && name.Length > m_state.Length + 1 && name.StartsWith(m_state + "_")) { Play(name.Substring(m_state.Length + 1)); return; }
+            if (runtimeAnimatorController != null)
+                foreach (AnimationClip c in runtimeAnimatorController.animationClips)
+                    if (c != null && c.name == name) { Play(name, 0, 0f); return; }
         }
         public void ResetTrigger(string name) { m_params[name] = false; }
         public float GetFloat(string name)
@@ -133,7 +137,15 @@ namespace UnityEngine
         {
             if (m_state.Length == 0) return;
             float dt = updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
-            m_time += dt * speed / StateLength();
+            string state = m_state;
+            float length = StateLength(), from = m_time * length;
+            m_time += dt * speed / length;
+            AnimationClip c = Clip();
+            if (c == null) return;
+            // Events of the clip's first pass, in order, while the state lasts (a handler may play another state).
+            foreach (AnimationEvent e in c.events)
+                if (m_state == state && e.time >= from && e.time < m_time * length)
+                    gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
         }
     }
 }
