@@ -57,20 +57,23 @@ public static class Host
             return true;
         }
         string[] p = string.Join(" ", a, 1, a.Length - 1).Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        GameObject go = p.Length > 0 ? GameObject.Find(p[0]) : null;
+        if (Array.IndexOf(new[] { "click", "press", "drag" }, a[0]) < 0 || p.Length == 0 || (a[0] == "drag" && p.Length < 3))
+        {
+            return false;
+        }
+        GameObject go = GameObject.Find(p[0]);
         if (go == null)
         {
-            Console.WriteLine("host: no active object at " + (p.Length > 0 ? p[0] : "(none)"));
-            return p.Length > 0;
+            Console.WriteLine("host: no active object at " + p[0]);
+            return true;
         }
         switch (a[0])
         {
             case "click": UICamera.Click(go); break;
             case "press": UICamera.Press(go, true); UICamera.Press(go, false); break;
-            case "drag" when p.Length > 2:
+            default:
                 UICamera.Drag(go, new Vector2(float.Parse(p[1], CultureInfo.InvariantCulture), float.Parse(p[2], CultureInfo.InvariantCulture)));
                 break;
-            default: return false;
         }
         PlayerLoop.Frame();
         return true;
