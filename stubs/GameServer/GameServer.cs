@@ -117,11 +117,13 @@ public class GameServer : IDisposable
         }
     }
 
-    // Closes every client connection (the listener stays open)
+    // Closes every client connection (the listener stays open), also one the client already counts as open
+    // while it still waits in the listen queue
     public void DropClients()
     {
         lock (m_clients)
         {
+            TakePending();
             m_clients.ForEach(s => s.Socket.Close());
             m_clients.Clear();
         }
@@ -129,8 +131,11 @@ public class GameServer : IDisposable
 
     public void Dispose()
     {
-        m_listener.Stop();
-        DropClients();
+        lock (m_clients)
+        {
+            DropClients();
+            m_listener.Stop();
+        }
     }
 
     // Writes raw bytes (frames built with Frame, or anything else) to every client
@@ -138,6 +143,7 @@ public class GameServer : IDisposable
     {
         lock (m_clients)
         {
+            TakePending();
             m_clients.ForEach(s => Write(s, bytes));
         }
     }
@@ -155,24 +161,35 @@ public class GameServer : IDisposable
         return frame;
     }
 
+    // Connections are only taken under the lock, so DropClients and Send see every one the client sees as open
     void Accept()
     {
+        Socket listen = m_listener.Server;
         try
         {
             while (true)
             {
-                TcpClient client = m_listener.AcceptTcpClient();
-                NetworkStream stream = client.GetStream();
+                listen.Poll(100000, SelectMode.SelectRead);
                 lock (m_clients)
                 {
-                    m_clients.Add(stream);
+                    TakePending();
                 }
-                new Thread(() => Serve(client, stream)) { IsBackground = true }.Start();
             }
         }
         catch (Exception)
         {
             // stopped
+        }
+    }
+
+    void TakePending()
+    {
+        while (m_listener.Pending())
+        {
+            TcpClient client = m_listener.AcceptTcpClient();
+            NetworkStream stream = client.GetStream();
+            m_clients.Add(stream);
+            new Thread(() => Serve(client, stream)) { IsBackground = true }.Start();
         }
     }
 
