@@ -94,7 +94,7 @@ namespace Game.Tests.Battle
             Add("op_dungeon_scene", scenes);
         }
 
-        private static op_skill_show.SkillShow Show(int skill_id, op_skill_show.SkillShow.PlayAttackEffectInfo damage)
+        internal static op_skill_show.SkillShow Show(int skill_id, op_skill_show.SkillShow.PlayAttackEffectInfo damage)
         {
             op_skill_show.SkillShow show = new op_skill_show.SkillShow();
             show.id = skill_id.ToString();
@@ -103,7 +103,7 @@ namespace Game.Tests.Battle
         }
 
         // A hit on the target (0) or its camp (1) after the interval, its segments after the damage intervals.
-        private static op_skill_show.SkillShow.PlayAttackEffectInfo Damage(int target, float interval, params float[] damage_intervals)
+        internal static op_skill_show.SkillShow.PlayAttackEffectInfo Damage(int target, float interval, params float[] damage_intervals)
         {
             op_skill_show.SkillShow.PlayAttackEffectInfo info = new op_skill_show.SkillShow.PlayAttackEffectInfo();
             info.interval_time = interval;
@@ -114,7 +114,7 @@ namespace Game.Tests.Battle
             return info;
         }
 
-        private static game_main.EffectInfo Effect(string name, float duration, int id = 0)
+        internal static game_main.EffectInfo Effect(string name, float duration, int id = 0)
         {
             game_main.EffectInfo effect = new game_main.EffectInfo();
             effect.id = id;
@@ -123,7 +123,7 @@ namespace Game.Tests.Battle
             return effect;
         }
 
-        private static void Add<T>(string name, T table)
+        internal static void Add<T>(string name, T table)
         {
             MemoryStream ms = new MemoryStream();
             ProtoBuf.Serializer.Serialize(ms, table);
