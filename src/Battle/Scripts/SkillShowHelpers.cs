@@ -2,30 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-// Moves a transform (a bullet, a card) straight to a point in the given time, then calls back with the extra data.
-public static class TransformExt
-{
-    public static IEnumerator Ext_Move(this Transform trans, Vector3 dest, float time, Action<Transform, object> on_arrive = null, object extra = null)
-    {
-        Vector3 start = trans.position;
-        float elapse = 0f;
-        while (elapse < time && trans != null)
-        {
-            trans.position = Vector3.Lerp(start, dest, elapse / time);
-            yield return null;
-            elapse += Time.deltaTime;
-        }
-        if (trans != null)
-        {
-            trans.position = dest;
-        }
-        if (on_arrive != null)
-        {
-            on_arrive(trans, extra);
-        }
-    }
-}
-
 // The camera closes on a summoner about to use a big skill, stays a moment, then the show goes on.
 public static class FocusSummoner
 {
