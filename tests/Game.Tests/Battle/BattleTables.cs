@@ -235,9 +235,7 @@ namespace Game.Tests.Battle
 
         public static void Close()
         {
-            GameUtil.IsPlaying = false;
-            Manager.UnInit();
-            PlayerLoop.Reset();
+            TestSupport.StopGame();
         }
     }
 }

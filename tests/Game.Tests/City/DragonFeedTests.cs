@@ -42,9 +42,7 @@ public class DragonFeedTests : IDisposable
         MsgManager.Broadcast("DragonFeed:action_end_feed", new Hashtable());
         MsgManager.SetMsgToLuaCbk(null);
         Input.SetMouseButton(0, false);
-        GameUtil.IsPlaying = false;
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        TestSupport.StopGame();
     }
 
     static Transform Child(Transform parent, string name)

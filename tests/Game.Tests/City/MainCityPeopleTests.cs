@@ -16,26 +16,11 @@ public class MainCityPeopleTests : IDisposable
         UnityEngine.Random.InitState(7);
         Manager.Init();
         MsgManager.SetMsgToLuaCbk((msg, json) => m_lua.Add(msg + " " + json));
-        Transform city = new GameObject("main_city").transform;
-        foreach (string path in new[] { "people/model_root", "people/nav_point_root",
-            "mesh_baker_root/[1]sub_scene_baker_root/walker_baker", "mesh_baker_root/[1]sub_scene_baker_root/walker_shadow_baker" })
-        {
-            Transform parent = city;
-            foreach (string name in path.Split('/'))
-            {
-                Transform next = parent.Find(name);
-                if (next == null)
-                {
-                    next = new GameObject(name).transform;
-                    next.SetParent(parent, false);
-                }
-                parent = next;
-            }
-            if (parent.name.EndsWith("_baker"))
-            {
-                parent.gameObject.AddComponent<MB3_MeshBaker>();
-            }
-        }
+        Transform city = UiTree.Root("main_city");
+        UiTree.Node(city, "people/model_root");
+        UiTree.Node(city, "people/nav_point_root");
+        UiTree.Node(city, "mesh_baker_root/[1]sub_scene_baker_root/walker_baker", typeof(MB3_MeshBaker));
+        UiTree.Node(city, "mesh_baker_root/[1]sub_scene_baker_root/walker_shadow_baker", typeof(MB3_MeshBaker));
         m_people = city.Find("people");
         m_people.gameObject.AddComponent<MainCityPeopleManager>();
     }
@@ -43,9 +28,7 @@ public class MainCityPeopleTests : IDisposable
     public void Dispose()
     {
         MsgManager.SetMsgToLuaCbk(null);
-        GameUtil.IsPlaying = false;
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        TestSupport.StopGame();
     }
 
     static readonly Vector3[] Vertex = { new Vector3(0, 0, 0), new Vector3(10, 0, 0), new Vector3(20, 0, 0), new Vector3(10, 0, 10), new Vector3(10, 0, -10) };

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Security.Cryptography;
 using UnityEngine;
 using Xunit;
 
@@ -18,10 +16,8 @@ public class MapTests : IDisposable
     {
         LYMapUtil.UnInit();
         LYMapUtil.ReleaseSampleBytes();
-        GameUtil.IsPlaying = false;
         AssetUpdateManager.UnInit();
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        TestSupport.StopGame();
     }
 
     static SpriteRenderer Sprite(Transform parent, string name, Sprite sprite, Vector3 position)
@@ -105,20 +101,19 @@ public class MapTests : IDisposable
     public void Block_samples_are_read_by_name_from_the_blocksample_package()
     {
         // the install package's blocksample package, built from the shipped samples
-        AssetUpdateTests.NoAssetFiles();
-        string raw = Application.streamingAssetsPath + "/AssetSvr/Android/";
+        TestSupport.NoAssetFiles();
+        string raw = TestSupport.Raw;
         string entries = "";
         byte[][] samples = new byte[2][];
         for (int i = 0; i < 2; i++)
         {
             string name = "BlockData" + (i + 1);
             samples[i] = Resources.Load<TextAsset>("blocksample/" + name).bytes;
-            AssetUpdateTests.Write(raw + "blocksample/" + name.ToLower() + ".bytes", samples[i]);
-            entries += (i > 0 ? "," : "") + "\"" + name.ToLower() + ".bytes---.force\":{\"md5\":\""
-                + Convert.ToHexString(MD5.HashData(samples[i])).ToLowerInvariant() + "\",\"size\":" + samples[i].Length + ",\"ts\":1}";
+            TestSupport.Write(raw + "blocksample/" + name.ToLower() + ".bytes", samples[i]);
+            entries += (i > 0 ? "," : "") + "\"" + name.ToLower() + ".bytes---.force\":" + TestSupport.Entry(samples[i]);
         }
         string files = "{\"blocksample\":{" + entries + "}}";
-        AssetUpdateTests.InstallManifests("http://127.0.0.1:9", "{\"blocksample\":{\"md5\":\"p\",\"size\":1,\"ts\":\"1\",\"op_md5\":\"o\"}}", files, files);
+        TestSupport.InstallManifests("http://127.0.0.1:9", "{\"blocksample\":{\"md5\":\"p\",\"size\":1,\"ts\":\"1\",\"op_md5\":\"o\"}}", files, files);
         AssetUpdateManager.Init();
         AssetUpdateManager.CheckBaseFile(new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>>());
 

@@ -82,9 +82,7 @@ public class NpcTests : IDisposable
     public void Dispose()
     {
         MsgManager.SetMsgToLuaCbk(null);
-        GameUtil.IsPlaying = false;
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        TestSupport.StopGame();
     }
 
     [Fact]

@@ -1,14 +1,11 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
-using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
+using static TestSupport;
 
 // Manifests, package updates and downloads through AssetUpdateManager, files from a FileHost on 127.0.0.1
 public class AssetUpdateTests : IDisposable
@@ -24,57 +21,12 @@ public class AssetUpdateTests : IDisposable
         AssetUpdateManager.UpdateInterval = 1;
     }
 
-    // no sandbox files, no install package manifests
-    internal static void NoAssetFiles()
-    {
-        foreach (string dir in new[] { Sandbox, Raw })
-        {
-            if (Directory.Exists(dir))
-            {
-                Directory.Delete(dir, true);
-            }
-        }
-    }
-
     public void Dispose()
     {
-        GameUtil.IsPlaying = false;
         AssetUpdateManager.UnInit();
         AssetUpdateManager.UpdateInterval = 200;
-        Manager.UnInit();
         m_host.Dispose();
-        PlayerLoop.Reset();
-    }
-
-    static string Sandbox
-    {
-        get { return Application.persistentDataPath + "/AssetBundles/Android/"; }
-    }
-
-    static string Raw
-    {
-        get { return Application.streamingAssetsPath + "/AssetSvr/Android/"; }
-    }
-
-    internal static void Write(string path, byte[] bytes)
-    {
-        Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.WriteAllBytes(path, bytes);
-    }
-
-    internal static void Write(string path, string text)
-    {
-        Write(path, Encoding.UTF8.GetBytes(text));
-    }
-
-    static string Md5(byte[] bytes)
-    {
-        return Convert.ToHexString(MD5.HashData(bytes)).ToLowerInvariant();
-    }
-
-    static string Entry(byte[] bytes, int ts = 1)
-    {
-        return "{\"md5\":\"" + Md5(bytes) + "\",\"size\":" + bytes.Length + ",\"ts\":" + ts + "}";
+        StopGame();
     }
 
     static byte[] Zip(params string[] name_text)
@@ -93,33 +45,9 @@ public class AssetUpdateTests : IDisposable
         return ms.ToArray();
     }
 
-    // the install package's manifests: packages, the server file list (its "pkg" part) and the files it holds
-    internal static void InstallManifests(string url, string pkg, string files, string raw_files = "{}")
-    {
-        Write(Raw + "asset_info_pkg.json", "{\"pkg\":" + pkg + "}");
-        Write(Raw + "svr_file_list.json", "{\"url\":\"" + url + "\",\"url_bak\":\"" + url + "_bak\",\"pkg\":" + files + "}");
-        Write(Raw + "asset_info_file.json", raw_files);
-    }
-
     static string Meta(string url, string pkg, int reload_flag)
     {
         return "{\"pkg\":" + pkg + ",\"url\":\"" + url + "\",\"url_bak\":\"" + url + "_bak\",\"version\":\"1.2\",\"base_version\":\"3\",\"reload_flag\":" + reload_flag + "}";
-    }
-
-    // frames of 10 ms while the downloads run in real time; false after 10 s
-    static bool Pump(Func<bool> done)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        while (!done())
-        {
-            if (watch.ElapsedMilliseconds > 10000)
-            {
-                return false;
-            }
-            PlayerLoop.Frame(0.01f);
-            Thread.Sleep(2);
-        }
-        return true;
     }
 
     static Dictionary<string, List<string>> Prefixes(string pkg, params string[] prefixes)
@@ -183,17 +111,15 @@ public class AssetUpdateTests : IDisposable
         AssetUpdateManager.LoadMeta();
 
         Assert.Equal(m_host.Url + "/pkg/dyn/dyn.3.zip.7", AssetUpdateManager.GetRealUrl(AssetUpdateManager.GetAssetInfo("dyn", "dyn.3.zip")));
-        Assert.True(Pump(() => m_host.Count("/pkg/dyn/dyn.3.zip.7") > 0));
+        Assert.True(Pump(() => m_host.Count("/pkg/dyn/dyn.3.zip.7") > 0, 10000, 2));
         Assert.Equal(0, m_host.Count("/pkg/base/base.3.zip.9"));
 
-        int reloads = 0;
-        Callback<Hashtable> on_reload = delegate { reloads++; };
-        MsgManager.AddListener("system:reload", on_reload);
+        Heard reloads = new Heard("system:reload");
         BinDatabase.LoginOver = true;
         BinDatabase.AddTable("op_new_meta", 0, Encoding.UTF8.GetBytes(meta));
         MsgManager.Broadcast("data:action_op_new_meta_update");
-        MsgManager.RemoveListener("system:reload", on_reload);
-        Assert.Equal(1, reloads);
+        reloads.Dispose();
+        Assert.Single(reloads.Got);
     }
 
     [Fact]
@@ -209,7 +135,7 @@ public class AssetUpdateTests : IDisposable
         AssetUpdateManager.GetUpdateProgress(ref cur, ref total);
         Assert.Equal(cfg.Length, total);
 
-        Assert.True(Pump(AssetUpdateManager.IsFinishedBaseUpdate));
+        Assert.True(Pump(AssetUpdateManager.IsFinishedBaseUpdate, 10000, 2));
         string path = AssetUpdateManager.GetAssetLoadFullPath("base", "cfg.bytes");
         Assert.Equal(Md5(cfg), Md5(File.ReadAllBytes(path)));
         Assert.False(File.Exists(path + ".cdel"));
@@ -234,7 +160,7 @@ public class AssetUpdateTests : IDisposable
 
         AssetUpdateManager.LoadMeta();
 
-        Assert.True(Pump(() => AssetUpdateManager.IsAssetDownloaded("dyn", "a.bytes") && AssetUpdateManager.IsFinishedBaseUpdate()));
+        Assert.True(Pump(() => AssetUpdateManager.IsAssetDownloaded("dyn", "a.bytes") && AssetUpdateManager.IsFinishedBaseUpdate(), 10000, 2));
         Assert.Equal(a, File.ReadAllText(AssetUpdateManager.GetAssetLoadFullPath("dyn", "a.bytes")));
         Assert.False(File.Exists(AssetUpdateManager.GetAssetFullName("dyn", "dyn.3.zip.cdel")));
         AssetUpdateManager.CheckBaseFile(Prefixes("dyn"));
@@ -254,7 +180,7 @@ public class AssetUpdateTests : IDisposable
 
         AssetUpdateManager.CheckBaseFile(Prefixes("base"));
 
-        Assert.True(Pump(() => m_host.Count("/files_bak/base/bad.bytes---.force.1") > 0 && m_host.Count("/files/base/gone.bytes---.force.1") > 1));
+        Assert.True(Pump(() => m_host.Count("/files_bak/base/bad.bytes---.force.1") > 0 && m_host.Count("/files/base/gone.bytes---.force.1") > 1, 10000, 2));
         Assert.Equal(5, m_host.Count("/files/base/bad.bytes---.force.1"));
         Assert.False(File.Exists(AssetUpdateManager.GetAssetFullName("base", "bad.bytes")));
         Assert.False(File.Exists(AssetUpdateManager.GetAssetFullName("base", "gone.bytes")));

@@ -17,19 +17,17 @@ public class StaticDataTests : IDisposable
         Database.Init();
         GameData.Init();
         DocmData.Init();
-        AssetUpdateTests.NoAssetFiles();
+        TestSupport.NoAssetFiles();
     }
 
     public void Dispose()
     {
-        GameUtil.IsPlaying = false;
         AssetUpdateManager.UnInit();
-        Manager.UnInit();
+        TestSupport.StopGame();
         BinDatabase.Init();
         Database.Init();
         GameData.Init();
         DocmData.Init();
-        PlayerLoop.Reset();
     }
 
     static byte[] Proto<T>(T t)
@@ -65,15 +63,15 @@ public class StaticDataTests : IDisposable
             list.Append(list.Length == 0 ? "" : ",").Append("\"" + f + ".bytes.txt---.option\":{\"md5\":\"m\",\"size\":1,\"ts\":1}");
         }
         string pkg = "{\"static_files\":{" + list + "}}";
-        AssetUpdateTests.InstallManifests("http://127.0.0.1:1", "{}", pkg, pkg);
+        TestSupport.InstallManifests("http://127.0.0.1:1", "{}", pkg, pkg);
         string dir = Application.streamingAssetsPath + "/AssetSvr/Android/static_files/";
         foreach (string f in files)
         {
-            AssetUpdateTests.Write(dir + f + ".bytes.txt", f.StartsWith("op_") ? Encoding.UTF8.GetBytes("{\"" + f + "\":1}") : new byte[0]);
+            TestSupport.Write(dir + f + ".bytes.txt", f.StartsWith("op_") ? Encoding.UTF8.GetBytes("{\"" + f + "\":1}") : new byte[0]);
         }
         client_netio_protocol.ClientResponse game = new client_netio_protocol.ClientResponse();
         game.table_dom_data.Add(Table("game_card_dob", Cards()));
-        AssetUpdateTests.Write(dir + "game.bytes.txt", Proto(game));
+        TestSupport.Write(dir + "game.bytes.txt", Proto(game));
         AssetUpdateManager.Init();
         AssetUpdateManager.CheckBaseFile(new Dictionary<string, List<string>>());
 

@@ -1,12 +1,11 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Prime31;
 using UnityEngine;
 using Xunit;
+using static TestSupport;
 
 // Purchase jobs against the billing stand-in (unpaid unless a test pays) and the stand-in game server on 127.0.0.1
 public class IapTests : IDisposable
@@ -34,43 +33,15 @@ public class IapTests : IDisposable
     public void Dispose()
     {
         Application.platform = m_platform;
-        GameUtil.IsPlaying = false;
         NetSocket.DisConnect();
         m_server.Dispose();
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        StopGame();
         // IapUtil keeps its start-up state in statics that only store answers reset
         IapUtil.Clear();
         typeof(IapUtil).GetField("hasReceivedEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         typeof(IapUtil).GetField("m_can_init_iab", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
         typeof(IOSPurchaseHelper).GetField("m_iap_init", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Directory.Delete(m_dir, true);
-    }
-
-    // Frames of 10 ms game time while the network works in real time; false after 5 s of real time
-    static bool Pump(Func<bool> done)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        while (!done())
-        {
-            if (watch.ElapsedMilliseconds > 15000)
-            {
-                return false;
-            }
-            PlayerLoop.Frame(0.01f);
-            Thread.Sleep(1);
-        }
-        return true;
-    }
-
-    void Connect()
-    {
-        for (int i = 0; i < 3 && !NetSocket.IsConnected(); i++)
-        {
-            NetSocket.Connect("127.0.0.1", m_server.Port);
-            Pump(() => NetSocket.IsConnected() || NetSocket.needReconnect);
-        }
-        Assert.True(NetSocket.IsConnected());
     }
 
     GameServer.Request[] Sent(string command)
@@ -112,7 +83,7 @@ public class IapTests : IDisposable
     [Fact]
     public void PurchaseCancelledInTheStoreEnds10110WithoutServerRequest()
     {
-        Connect();
+        Connect(m_server);
         InitStore();
         IapPurchase.AsyncPurchase("50gems2", 11, 22, false, 7, 33);
         Assert.True(Pump(IapPurchase.GetLastPurchaseStatus));
@@ -127,9 +98,8 @@ public class IapTests : IDisposable
     [InlineData(30001)]
     public void PaidPurchaseIsRecordedConsumedAndSettledByTheServer(int ret_code)
     {
-        Directory.CreateDirectory(Path.Combine(m_dir, "gem_recharge"));
-        File.WriteAllText(Path.Combine(m_dir, "gem_recharge", "_reply.json"), "{\"ret_code\":" + ret_code + "}");
-        Connect();
+        Reply(m_dir, "gem_recharge", "_reply.json", "{\"ret_code\":" + ret_code + "}");
+        Connect(m_server);
         InitStore();
         GoogleIAB.PayNextPurchase();
         IapPurchase.AsyncPurchase("50gems2", 11, 22, false, 7, 33);
@@ -158,7 +128,7 @@ public class IapTests : IDisposable
             m_gem_num = 1100, m_step = 2, user_id = 7, m_package_name = "com.game.test"
         });
         Assert.NotEqual(string.Empty, IapPurchase.GetRecentLocalIap());
-        Connect();
+        Connect(m_server);
         IapGem iap_gem = new IapGem(0);
         IapPurchase.AsyncDelayPurchase(iap_gem);
         Assert.True(Pump(() => !IapPurchase.m_is_delay_purchasing));

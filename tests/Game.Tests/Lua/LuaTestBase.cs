@@ -16,9 +16,7 @@ public abstract class LuaTestBase : IDisposable
 
     public virtual void Dispose()
     {
-        GameUtil.IsPlaying = false;
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        TestSupport.StopGame();
     }
 
     // The chunk is the body of a function; its arguments are `...`.

@@ -138,17 +138,7 @@ public class LuaWidgetTests : LuaTestBase
         UiTree.Rc(grid, null, 600, 0);
         LYGrid ly = grid.gameObject.AddComponent<LYGrid>();
         Transform pool = UiTree.Node(grid, "pool");
-        foreach (string bg in new[] { "dark_bg", "highlight_bg", "normal_bg", "header_bg" })
-        {
-            UiTree.Node(pool, "grid_list_item/row_bg_status/" + bg, typeof(UISprite));
-        }
-        UiTree.Node(pool, "grid_list_item/row_bg_status", typeof(LYTabGroup));
-        UiTree.Node(pool, "grid_list_item/cell_content/cell_line_content");
-        UiTree.Node(pool, "grid_list_item/cell_content/cell_item_content");
-        UiTree.Node(pool, "row_line_item");
-        UiTree.Node(pool, "cell_item");
-        UiTree.Node(pool, "cell_line", typeof(UISprite));
-        UiTree.Add<UILabel>(pool, "score").height = 40;
+        UiTree.GridPool(pool, 40);
 
         object[] r = Run(@"local grid, root, objects, pool = ...
             grid.m_grid_root_trans = root

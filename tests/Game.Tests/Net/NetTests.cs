@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -9,6 +7,7 @@ using System.Text;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static TestSupport;
 
 // Socket and HTTP jobs against the stand-in game server on 127.0.0.1 (port from the OS)
 public class NetTests : IDisposable
@@ -31,40 +30,16 @@ public class NetTests : IDisposable
 
     public void Dispose()
     {
-        GameUtil.IsPlaying = false;
         NetSocket.DisConnect();
         m_server.Dispose();
         m_udp_log.Close();
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        StopGame();
         Directory.Delete(m_dir, true);
-    }
-
-    void Data(string command, string file, string text)
-    {
-        Directory.CreateDirectory(Path.Combine(m_dir, command));
-        File.WriteAllText(Path.Combine(m_dir, command, file), text);
     }
 
     string HttpHost
     {
         get { return "http://127.0.0.1:" + m_server.Port + "/game"; }
-    }
-
-    // Frames of 10 ms game time while the network works in real time; false after 5 s of real time
-    static bool Pump(Func<bool> done)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        while (!done())
-        {
-            if (watch.ElapsedMilliseconds > 15000)
-            {
-                return false;
-            }
-            PlayerLoop.Frame(0.01f);
-            Thread.Sleep(1);
-        }
-        return true;
     }
 
     // A few frames and 200 ms for anything still under way to arrive
@@ -77,17 +52,6 @@ public class NetTests : IDisposable
         }
     }
 
-    void Connect()
-    {
-        // the client resolves 127.0.0.1 through the host list: if ::1 comes first, the next try takes the other address
-        for (int i = 0; i < 3 && !NetSocket.IsConnected(); i++)
-        {
-            NetSocket.Connect("127.0.0.1", m_server.Port);
-            Pump(() => NetSocket.IsConnected() || NetSocket.needReconnect);
-        }
-        Assert.True(NetSocket.IsConnected());
-    }
-
     static string Text(string table)
     {
         return Encoding.UTF8.GetString(BinDatabase.GetTable(table).m_data);
@@ -96,7 +60,7 @@ public class NetTests : IDisposable
     [Fact]
     public void ConnectsAndReconnectsAfterTheServerCloses()
     {
-        Connect();
+        Connect(m_server);
         IPEndPoint from = null;
         m_udp_log.Client.ReceiveTimeout = 5000;
         Assert.EndsWith("[Socket]: start connect: 127.0.0.1:" + m_server.Port, Encoding.UTF8.GetString(m_udp_log.Receive(ref from)));
@@ -112,29 +76,27 @@ public class NetTests : IDisposable
     [Fact]
     public void LoginGetSetsTheUserStoresTheTableAndBroadcasts()
     {
-        Data("login_get", "_reply.json", "{\"uid\":7,\"sid\":3}");
-        Data("login_get", "svr_login.json", "{\"name\":\"p7\"}");
-        Hashtable update = null;
-        Callback<Hashtable> listener = p => update = p;
-        MsgManager.AddListener("data:action_svr_login_update", listener);
-        Connect();
+        Reply(m_dir, "login_get", "_reply.json", "{\"uid\":7,\"sid\":3}");
+        Reply(m_dir, "login_get", "svr_login.json", "{\"name\":\"p7\"}");
+        Heard update = new Heard("data:action_svr_login_update");
+        Connect(m_server);
         NetReq req = new NetReq(Const.s_server_url, "login_get");
         NetSocketProtocol.AddRequest(req);
         Assert.True(Pump(() => req.isDone));
-        MsgManager.RemoveListener("data:action_svr_login_update", listener);
+        update.Dispose();
         Assert.Equal(0, req.m_err_code);
         Assert.Equal(7, BinDatabase.UserId);
         Assert.Equal(3, BinDatabase.ServerId);
         Assert.Equal("{\"name\":\"p7\"}", Text("svr_login"));
-        Assert.NotNull(update);
+        Assert.NotNull(update.Got.LastOrDefault());
     }
 
     [Fact]
     public void ServerErrorAndMissingAnswerReachTheRequest()
     {
-        Data("gem_recharge", "_reply.json", "{\"ret_code\":30001}");
-        Data("guild_get", "_reply.json", "{\"silent\":true}");
-        Connect();
+        Reply(m_dir, "gem_recharge", "_reply.json", "{\"ret_code\":30001}");
+        Reply(m_dir, "guild_get", "_reply.json", "{\"silent\":true}");
+        Connect(m_server);
         NetReq refused = new NetReq(Const.s_server_url, "gem_recharge", 1);
         NetReq lost = new NetReq(Const.s_server_url, "guild_get", 2);
         NetSocketProtocol.AddRequest(refused);
@@ -152,9 +114,9 @@ public class NetTests : IDisposable
     [Fact]
     public void SplitAndMergedFramesGiveWholePackages()
     {
-        Data("rank_get", "rank_list.json", "{\"r\":\"" + new string('r', 3000) + "\"}");
-        Data("chat_get", "chat_list.json", "{\"n\":1}");
-        Connect();
+        Reply(m_dir, "rank_get", "rank_list.json", "{\"r\":\"" + new string('r', 3000) + "\"}");
+        Reply(m_dir, "chat_get", "chat_list.json", "{\"n\":1}");
+        Connect(m_server);
         m_server.SplitAt = 5;  // the 17-byte head and the body come in pieces
         NetReq split = new NetReq(Const.s_server_url, "chat_get", 1);
         NetSocketProtocol.AddRequest(split);
@@ -177,7 +139,7 @@ public class NetTests : IDisposable
     [Fact]
     public void BadAndUnknownFramesAreDroppedWithoutLosingTheStream()
     {
-        Connect();
+        Connect(m_server);
         NetReq first = new NetReq(Const.s_server_url, "chat_get", 1);
         NetSocketProtocol.AddRequest(first);
         Assert.True(Pump(() => first.isDone));
@@ -198,7 +160,7 @@ public class NetTests : IDisposable
     [Fact]
     public void HeartbeatGoesOutEvery20SecondsOnceLoggedIn()
     {
-        Connect();
+        Connect(m_server);
         BinDatabase.LoginOver = true;
         BinDatabase.UserId = 7;
         Func<int> beats = () => m_server.Requests().Count(r => r.service_type == 2001 && r.Param("command") == "heart_beat");
@@ -214,9 +176,9 @@ public class NetTests : IDisposable
     [Fact]
     public void HttpRequestGetsRetCodeAndTables()
     {
-        Data("mail_get", "mail_list.json", "{\"mails\":[1,2]}");
-        Data("mail_get", "mail_count.json", "{\"n\":2}");
-        Data("shop_buy", "_reply.json", "{\"ret_code\":20007}");
+        Reply(m_dir, "mail_get", "mail_list.json", "{\"mails\":[1,2]}");
+        Reply(m_dir, "mail_get", "mail_count.json", "{\"n\":2}");
+        Reply(m_dir, "shop_buy", "_reply.json", "{\"ret_code\":20007}");
         NetReq ok = new NetReq(HttpHost, "mail_get", 1);
         NetReq refused = new NetReq(HttpHost, "shop_buy", 2);
         NetHttpProtocol.AddRequest(ok);
@@ -231,8 +193,8 @@ public class NetTests : IDisposable
     [Fact]
     public void EncryptedRequestAndEncryptedTablesBlock()
     {
-        Data("bag_get", "_reply.json", "{\"enc\":1}");
-        Data("bag_get", "bag_items.json", "{\"items\":[3]}");
+        Reply(m_dir, "bag_get", "_reply.json", "{\"enc\":1}");
+        Reply(m_dir, "bag_get", "bag_items.json", "{\"items\":[3]}");
         Const.WITH_ENCRYPT = true;
         NetReq req = new NetReq(HttpHost, "bag_get");
         NetHttpProtocol.AddRequest(req);

@@ -12,16 +12,14 @@ public class CameraTests : IDisposable
     public CameraTests()
     {
         PlayerLoop.Reset();
-        AssetUpdateTests.NoAssetFiles();
+        TestSupport.NoAssetFiles();
         Manager.Init();
         m_root = GameObject.Find(WindowManager.UI_ROOT_NAME).transform;      // WindowManager.Init gave it its cameras
     }
 
     public void Dispose()
     {
-        GameUtil.IsPlaying = false;
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        TestSupport.StopGame();
     }
 
     Transform Window(string name)

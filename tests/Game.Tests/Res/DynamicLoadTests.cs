@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -17,19 +14,17 @@ public class DynamicLoadTests : IDisposable
     public DynamicLoadTests()
     {
         PlayerLoop.Reset();
-        AssetUpdateTests.NoAssetFiles();
+        TestSupport.NoAssetFiles();
     }
 
     public void Dispose()
     {
         BinDatabase.LoginOver = m_login_over;
-        GameUtil.IsPlaying = false;
         AssetUpdateManager.UnInit();
         AssetUpdateManager.UpdateInterval = 200;
-        Manager.UnInit();
         m_host.Dispose();
-        PlayerLoop.Reset();
-        AssetUpdateTests.NoAssetFiles();
+        TestSupport.StopGame();
+        TestSupport.NoAssetFiles();
     }
 
     // a 32x16 PNG header: all the texture stand-in reads
@@ -38,30 +33,13 @@ public class DynamicLoadTests : IDisposable
     // the server lists name in pkg (not downloaded yet) and the host serves bytes for it
     string Serve(string pkg, string name, byte[] bytes)
     {
-        string md5 = Convert.ToHexString(MD5.HashData(bytes)).ToLowerInvariant();
         m_host.Add("/files/" + pkg + "/" + name + "---.option.1", bytes);
-        return "\"" + pkg + "\":{\"" + name + "---.option\":{\"md5\":\"" + md5 + "\",\"size\":" + bytes.Length + ",\"ts\":1}}";
+        return "\"" + pkg + "\":{\"" + name + "---.option\":" + TestSupport.Entry(bytes) + "}";
     }
 
     static byte[] Prefab(string name)
     {
         return Encoding.UTF8.GetBytes("{\"name\":\"" + name + "\",\"components\":[]}");
-    }
-
-    // frames of 10 ms while the downloads run in real time; false after 10 s
-    static bool Pump(Func<bool> done)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        while (!done())
-        {
-            if (watch.ElapsedMilliseconds > 10000)
-            {
-                return false;
-            }
-            PlayerLoop.Frame(0.01f);
-            Thread.Sleep(2);
-        }
-        return true;
     }
 
     [Fact]
@@ -114,7 +92,7 @@ public class DynamicLoadTests : IDisposable
         string files = "{" + Serve("dyn_resource_icon", "1001-99.assetbundle", s_png) + ","
             + Serve("asset_bundle", "ui%dyn_box.assetbundle", Prefab("dyn_box")) + ","
             + Serve("3dui", "3dui%high%effects%eff_dyn.assetbundle", Prefab("eff_dyn")) + "}";
-        AssetUpdateTests.InstallManifests(m_host.Url + "/files", "{}", files);
+        TestSupport.InstallManifests(m_host.Url + "/files", "{}", files);
         AssetUpdateManager.UpdateInterval = 1;
         BinDatabase.LoginOver = true;
         Manager.Init();
@@ -137,7 +115,7 @@ public class DynamicLoadTests : IDisposable
         ResMgr.LoadEffect("eff_dyn", (p, t) => eff = t, null, eff_parent);
         Assert.Null(eff);
 
-        Assert.True(Pump(() => icon.GetComponent<DynamicLoadIcon>() == null && box != null && helped && eff != null));
+        Assert.True(TestSupport.Pump(() => icon.GetComponent<DynamicLoadIcon>() == null && box != null && helped && eff != null, 10000, 2));
         Assert.Equal("dyn_1001-99", tex.mainTexture.name);
         Assert.Equal(32, tex.mainTexture.width);
         Assert.Equal(box_parent.transform, box.transform.parent);

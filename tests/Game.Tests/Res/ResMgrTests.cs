@@ -12,16 +12,14 @@ public class ResMgrTests : IDisposable
     public ResMgrTests()
     {
         PlayerLoop.Reset();
-        AssetUpdateTests.NoAssetFiles();
+        TestSupport.NoAssetFiles();
     }
 
     public void Dispose()
     {
         Application.platform = m_platform;
         SystemInfo.systemMemorySize = m_memory;
-        GameUtil.IsPlaying = false;
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        TestSupport.StopGame();
     }
 
     static bool InPool(string pool, string key)

@@ -11,7 +11,7 @@ public class RpgChapterTests : IDisposable
     public RpgChapterTests()
     {
         PlayerLoop.Reset();
-        AssetUpdateTests.NoAssetFiles();
+        TestSupport.NoAssetFiles();
         Manager.Init();
         m_root = new GameObject("rpg_select_chapter").transform;
         Transform model_root = new GameObject("model_root").transform;
@@ -28,9 +28,7 @@ public class RpgChapterTests : IDisposable
 
     public void Dispose()
     {
-        GameUtil.IsPlaying = false;
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        TestSupport.StopGame();
     }
 
     static void Send(string json)

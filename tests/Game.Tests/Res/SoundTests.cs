@@ -10,7 +10,7 @@ public class SoundTests : IDisposable
     public SoundTests()
     {
         PlayerLoop.Reset();
-        AssetUpdateTests.NoAssetFiles();
+        TestSupport.NoAssetFiles();
         Clip("Battle_Ranged").length = 2f;
         Clip("Battle_Scene").length = 30f;
         Clip("Card_Dragon_Eat").length = 30f;
@@ -21,9 +21,7 @@ public class SoundTests : IDisposable
     {
         Const.USE_WWISE = false;
         NewSoundManager.UnInit();
-        GameUtil.IsPlaying = false;
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        TestSupport.StopGame();
     }
 
     static AudioClip Clip(string name)

@@ -33,9 +33,7 @@ namespace Game.Tests.SLG
         {
             Send("action_quit_battle");
             MsgManager.SetMsgToLuaCbk(null);
-            GameUtil.IsPlaying = false;
-            Manager.UnInit();
-            PlayerLoop.Reset();
+            TestSupport.StopGame();
         }
 
         static void Send(string action, Hashtable param = null)
@@ -270,18 +268,11 @@ namespace Game.Tests.SLG
         [Fact]
         public void MalformedBattleInputIsReportedAndTheNextInputStillStarts()
         {
-            List<string> errors = new List<string>();
-            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Error) errors.Add(text); };
-            Application.logMessageReceived += log;
-            try
+            using (Errors errors = new Errors())
             {
                 Send("action_start_battle", new Hashtable { { "battle_input", "{\"attacker_card_type\":1}" } });
+                Assert.Contains(errors.Got, e => e.StartsWith("SLGBattle: bad battle input"));
             }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
-            Assert.Contains(errors, e => e.StartsWith("SLGBattle: bad battle input"));
             Assert.Empty(AIs<SLGBattleAI>());
 
             Start(false, false);

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -58,19 +57,17 @@ namespace Game.Tests.SLG
             GameObject model = new GameObject("dragon_10142");
             Animator animator = model.AddComponent<Animator>();
             SLGAnimationEvent relay = model.AddComponent<SLGAnimationEvent>();
-            List<Hashtable> got = new List<Hashtable>();
-            Callback<Hashtable> listener = param => got.Add(param);
-            MsgManager.AddListener("SLGAICard:action_anim_event", listener);
+            Heard heard = new Heard("SLGAICard:action_anim_event");
 
             relay.Attack();
             relay.RegisterEvent("SLGAICard", "action_anim_event");
             relay.Attack();
             relay.CastMaximum();
             relay.PlayCastEffect();
-            MsgManager.RemoveListener("SLGAICard:action_anim_event", listener);
+            heard.Dispose();
 
-            Assert.Equal(new[] { "Attack", "CastMaximum", "PlayCastEffect" }, got.Select(p => (string)p["event_name"]));
-            Assert.All(got, p => Assert.Equal(animator.GetHashCode(), (int)p["animator_id"]));
+            Assert.Equal(new[] { "Attack", "CastMaximum", "PlayCastEffect" }, heard.Got.Select(p => (string)p["event_name"]));
+            Assert.All(heard.Got, p => Assert.Equal(animator.GetHashCode(), (int)p["animator_id"]));
         }
 
         [Fact]

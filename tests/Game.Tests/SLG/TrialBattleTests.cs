@@ -23,9 +23,7 @@ namespace Game.Tests.SLG
 
         public void Dispose()
         {
-            GameUtil.IsPlaying = false;
-            Manager.UnInit();
-            PlayerLoop.Reset();
+            TestSupport.StopGame();
         }
 
         TrialBattleCardCtl Card(float x, int skill_id)

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 // The analytics: TelnoNex.TrackMATAction routes an event by its value; MATStat counts the first open of each day

@@ -24,23 +24,12 @@ public class GameMainTests : IDisposable
         {
             MsgManager.RemoveListener("system:reload", new Callback(m_main.Reload));
         }
-        GameUtil.IsPlaying = false;
         NetSocket.DisConnect();
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        TestSupport.StopGame();
         Const.GAME_INIT_FINISH = false;
         Const.IS_RELEASE = false;
         Const.RELOAD_INTERVAL = 300;
         UrlReplaceModel.BACKSTAGE_SELECT = BACKSTAGE_SELECT_TYPE.invalid;
-    }
-
-    List<Hashtable> Listen(string msg)
-    {
-        List<Hashtable> got = new List<Hashtable>();
-        Callback<Hashtable> cbk = p => got.Add(p);
-        MsgManager.AddListener(msg, cbk);
-        m_undo.Add(() => MsgManager.RemoveListener(msg, cbk));
-        return got;
     }
 
     void Boot()
@@ -52,7 +41,7 @@ public class GameMainTests : IDisposable
     [Fact]
     public void StartOpensTheDevMenuWhoseTestButtonLoadsTheGame()
     {
-        List<Hashtable> loads = Listen("system:game_load");
+        List<Hashtable> loads = TestSupport.Listen("system:game_load", m_undo);
         Boot();
         GameObject menu = GameObject.Find("UI_root/AMeau_uiwindow");
         Assert.NotNull(menu);
@@ -73,7 +62,7 @@ public class GameMainTests : IDisposable
     public void ReleaseBuildLoadsTheGameWithoutTheDevMenu()
     {
         Const.IS_RELEASE = true;
-        List<Hashtable> loads = Listen("system:game_load");
+        List<Hashtable> loads = TestSupport.Listen("system:game_load", m_undo);
         Boot();
         Assert.Single(loads);
         Assert.Null(GameObject.Find("UI_root/AMeau_uiwindow"));
@@ -85,7 +74,7 @@ public class GameMainTests : IDisposable
     {
         Boot();
         GameObject manager = GameObject.Find("Manager");
-        List<Hashtable> loads = Listen("system:game_load");
+        List<Hashtable> loads = TestSupport.Listen("system:game_load", m_undo);
         MsgManager.Broadcast("system:reload");
         PlayerLoop.Frames(2);
         Assert.Single(loads);
@@ -100,7 +89,7 @@ public class GameMainTests : IDisposable
     public void ResumeReloadsOnlyAfterTheReloadInterval()
     {
         Boot();
-        List<Hashtable> loads = Listen("system:game_load");
+        List<Hashtable> loads = TestSupport.Listen("system:game_load", m_undo);
         PlayerLoop.Pause(true);
         PlayerLoop.Pause(false);
         Assert.Empty(loads);

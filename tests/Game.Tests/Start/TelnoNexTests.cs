@@ -25,15 +25,6 @@ public class TelnoNexTests : IDisposable
         PlayerLoop.Reset();
     }
 
-    List<Hashtable> Listen(string msg)
-    {
-        List<Hashtable> got = new List<Hashtable>();
-        Callback<Hashtable> cbk = p => got.Add(p);
-        MsgManager.AddListener(msg, cbk);
-        m_undo.Add(() => MsgManager.RemoveListener(msg, cbk));
-        return got;
-    }
-
     [Fact]
     public void Md5OfBytesAndOfAFileIsLowerCaseHex()
     {
@@ -156,7 +147,7 @@ public class TelnoNexTests : IDisposable
     [Fact]
     public void LuaMessagesCarryTheirJson()
     {
-        List<Hashtable> echo = Listen("Test:action_echo");
+        List<Hashtable> echo = TestSupport.Listen("Test:action_echo", m_undo);
         TelnoNex.BroadcastMsgToCsharp("Test:action_echo", "{\"auto\":true}");
         Assert.Equal("{\"auto\":true}", Assert.Single(echo)["str"]);
     }

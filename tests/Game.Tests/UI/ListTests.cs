@@ -209,17 +209,7 @@ public class ListTests : IDisposable
         ly.m_row_width = 900;
         ly.m_row_min_height = 60;
         Transform pool = ly.m_grid_pool_root;
-        foreach (string bg in new[] { "dark_bg", "highlight_bg", "normal_bg", "header_bg" })
-        {
-            UiTree.Node(pool, "grid_list_item/row_bg_status/" + bg, typeof(UISprite));
-        }
-        UiTree.Node(pool, "grid_list_item/row_bg_status", typeof(LYTabGroup));
-        UiTree.Node(pool, "grid_list_item/cell_content/cell_line_content");
-        UiTree.Node(pool, "grid_list_item/cell_content/cell_item_content");
-        UiTree.Node(pool, "row_line_item");
-        UiTree.Node(pool, "cell_item");
-        UiTree.Node(pool, "cell_line", typeof(UISprite));
-        UiTree.Add<UILabel>(pool, "score").height = 80;
+        UiTree.GridPool(pool, 80);
         ly.m_cell_tb_padding = 5;
 
         ly.AddItems("score", new object[] { 1, 2, 3, 4, 5, 6 }, (t, data, idx) => t.GetComponent<UILabel>().text = data.ToString(), null);

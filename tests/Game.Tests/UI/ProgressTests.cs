@@ -14,9 +14,7 @@ public class ProgressTests : IDisposable
 
     public void Dispose()
     {
-        GameUtil.IsPlaying = false;
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        TestSupport.StopGame();
     }
 
     static UISlider Slider(Transform root, string path, int width)

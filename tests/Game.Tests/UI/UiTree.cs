@@ -1,9 +1,7 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
-// Builds UI trees for the widget tests and catches what the game broadcasts and logs.
+// Builds UI trees for the widget tests.
 internal static class UiTree
 {
     // The node at path under root (made where missing), with the components given (added where missing).
@@ -47,51 +45,20 @@ internal static class UiTree
         rc.m_size = new Vector2(w, h);
         return rc;
     }
-}
 
-// Records the messages broadcast under one name while alive.
-internal sealed class Heard : IDisposable
-{
-    readonly string m_msg;
-    public readonly List<Hashtable> Got = new List<Hashtable>();
-
-    public Heard(string msg)
+    // A LYGrid's pool: the row and cell templates, and a "score" label cell score_height high
+    public static void GridPool(Transform pool, int score_height)
     {
-        m_msg = msg;
-        MsgManager.AddListener(msg, On);
-    }
-
-    void On(Hashtable param)
-    {
-        Got.Add(param);
-    }
-
-    public void Dispose()
-    {
-        MsgManager.RemoveListener(m_msg, On);
-    }
-}
-
-// Records the error logs while alive.
-internal sealed class Errors : IDisposable
-{
-    public readonly List<string> Got = new List<string>();
-
-    public Errors()
-    {
-        Application.logMessageReceived += On;
-    }
-
-    void On(string condition, string stack, LogType type)
-    {
-        if (type == LogType.Error || type == LogType.Exception)
+        foreach (string bg in new[] { "dark_bg", "highlight_bg", "normal_bg", "header_bg" })
         {
-            Got.Add(condition);
+            Node(pool, "grid_list_item/row_bg_status/" + bg, typeof(UISprite));
         }
-    }
-
-    public void Dispose()
-    {
-        Application.logMessageReceived -= On;
+        Node(pool, "grid_list_item/row_bg_status", typeof(LYTabGroup));
+        Node(pool, "grid_list_item/cell_content/cell_line_content");
+        Node(pool, "grid_list_item/cell_content/cell_item_content");
+        Node(pool, "row_line_item");
+        Node(pool, "cell_item");
+        Node(pool, "cell_line", typeof(UISprite));
+        Add<UILabel>(pool, "score").height = score_height;
     }
 }

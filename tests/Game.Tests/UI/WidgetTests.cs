@@ -14,9 +14,7 @@ public class WidgetTests : IDisposable
 
     public void Dispose()
     {
-        GameUtil.IsPlaying = false;
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        TestSupport.StopGame();
     }
 
     [Fact]

@@ -1,13 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
+using static TestSupport;
 
 // Window jobs: NGUI events on the plain window prefabs reach the controllers and views through MsgManager;
 // the network ones go to the stand-in game server on 127.0.0.1 (port from the OS)
@@ -37,24 +36,12 @@ public class WindowTests : IDisposable
         ConfigUtil.ModifyField(ConfigType.USE_QUICK_LOGIN, new JSONObject(false));
         ConfigUtil.ModifyField(ConfigType.QUICK_LOGIN_KEY, new JSONObject(0));
         AccountUtil.ClearAccount();
-        GameUtil.IsPlaying = false;
         NetSocket.DisConnect();
         m_server.Dispose();
-        Manager.UnInit();
-        PlayerLoop.Reset();
+        StopGame();
         BinDatabase.Init();
         Database.Init();
         Directory.Delete(m_dir, true);
-    }
-
-    // The params of every broadcast of msg from now on
-    List<Hashtable> Listen(string msg)
-    {
-        List<Hashtable> got = new List<Hashtable>();
-        Callback<Hashtable> cbk = p => got.Add(p);
-        MsgManager.AddListener(msg, cbk);
-        m_undo.Add(() => MsgManager.RemoveListener(msg, cbk));
-        return got;
     }
 
     static Transform Window(string plugin)
@@ -104,42 +91,9 @@ public class WindowTests : IDisposable
         Node(plugin, name).GetComponent<UIInput>().value = text;
     }
 
-    // Frames of 10 ms game time while the network works in real time; false after 5 s of real time
-    static bool Pump(Func<bool> done)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        while (!done())
-        {
-            if (watch.ElapsedMilliseconds > 15000)
-            {
-                return false;
-            }
-            PlayerLoop.Frame(0.01f);
-            Thread.Sleep(1);
-        }
-        return true;
-    }
-
-    void Connect()
-    {
-        // the client resolves 127.0.0.1 through the host list: if ::1 comes first, the next try takes the other address
-        for (int i = 0; i < 3 && !NetSocket.IsConnected(); i++)
-        {
-            NetSocket.Connect("127.0.0.1", m_server.Port);
-            Pump(() => NetSocket.IsConnected() || NetSocket.needReconnect);
-        }
-        Assert.True(NetSocket.IsConnected());
-    }
-
     bool ServerGot(string command, string key, string value)
     {
         return m_server.Requests().Any(r => r.Param("command") == command && r.Param(key) == value);
-    }
-
-    void Reply(string command, string file, string text)
-    {
-        Directory.CreateDirectory(Path.Combine(m_dir, command));
-        File.WriteAllText(Path.Combine(m_dir, command, file), text);
     }
 
     static string Maintain(int status, string url)
@@ -166,7 +120,7 @@ public class WindowTests : IDisposable
     {
         Open("AMeau");
         Click("AMeau", "clear_uid_btn");
-        List<Hashtable> errors = Listen("Error:action_open");
+        List<Hashtable> errors = Listen("Error:action_open", m_undo);
         Type("AMeau", "login_uid_input", "abc");
         Click("AMeau", "set_uid_btn");
         Assert.Equal("输入的UID格式不正确(全数字并且大于0，不做其他验证)。", (string)errors.Single()["content"]);
@@ -180,8 +134,8 @@ public class WindowTests : IDisposable
     public void BackstageButtonPicksTheBackstageLoadsAndCloses(string button, BACKSTAGE_SELECT_TYPE backstage)
     {
         Open("AMeau");
-        List<Hashtable> loads = Listen("system:game_load");
-        List<Hashtable> closed = Listen("AMeau_uiwindow:view_close:end");
+        List<Hashtable> loads = Listen("system:game_load", m_undo);
+        List<Hashtable> closed = Listen("AMeau_uiwindow:view_close:end", m_undo);
         Click("AMeau", button);
         Assert.Equal(backstage, UrlReplaceModel.BACKSTAGE_SELECT);
         Assert.Single(loads);
@@ -191,8 +145,8 @@ public class WindowTests : IDisposable
     [Fact]
     public void MustUpdateFromTheServerOpensMaintainAndPolls()
     {
-        Reply("login_get", "op_new_maintain.json", Maintain(Const.MAINTAIN_MUST_UPDATE, ""));
-        Connect();
+        Reply(m_dir, "login_get", "op_new_maintain.json", Maintain(Const.MAINTAIN_MUST_UPDATE, ""));
+        Connect(m_server);
         NetSocketProtocol.AddRequest(new NetReq(Const.s_server_url, "login_get"));
         Assert.True(Pump(() => Window("Maintain") != null));
         PlayerLoop.Frames(2);
@@ -255,7 +209,7 @@ public class WindowTests : IDisposable
     public void BadAccountInputShowsTheLoginModelLabel(string email, string password, string label)
     {
         Open("AccountLogin", new Hashtable { { "page_state", (int)ACCOUNT_LOGIN_STATE.ACCOUNT_LOGIN_STATE_LOGIN } });
-        List<Hashtable> errors = Listen("Error:action_open");
+        List<Hashtable> errors = Listen("Error:action_open", m_undo);
         Type("AccountLogin", "email_input", email);
         Type("AccountLogin", "password_input", password);
         Click("AccountLogin", "can_login_btn");
@@ -267,9 +221,9 @@ public class WindowTests : IDisposable
     [Fact]
     public void GoodAccountInputLogsInAtTheServerAndKeepsTheAccount()
     {
-        Connect();
+        Connect(m_server);
         Open("AccountLogin", new Hashtable { { "page_state", (int)ACCOUNT_LOGIN_STATE.ACCOUNT_LOGIN_STATE_LOGIN } });
-        List<Hashtable> closed = Listen("AccountLogin_uiwindow:view_close:end");
+        List<Hashtable> closed = Listen("AccountLogin_uiwindow:view_close:end", m_undo);
         Type("AccountLogin", "email_input", "player@studio.example");
         Type("AccountLogin", "password_input", "secret_1");
         Click("AccountLogin", "can_login_btn");
@@ -282,7 +236,7 @@ public class WindowTests : IDisposable
     [Fact]
     public void OperateLogMessageSendsTheOperateLogRequest()
     {
-        Connect();
+        Connect(m_server);
         MsgManager.Broadcast("system:action_send_operate_log", new Hashtable { { "log_content", "opened shop" } });
         Assert.True(Pump(() => ServerGot("operate_log", "key0", "opened shop")));
     }
@@ -353,7 +307,7 @@ public class WindowTests : IDisposable
         MsgManager.Broadcast("Debug:action_log_group_btn", null);
         PlayerLoop.Frames(2);
         Assert.False(Node("Debug", "log_tab").activeSelf);
-        List<Hashtable> opened = Listen("Debug_uiwindow:view_open:end");
+        List<Hashtable> opened = Listen("Debug_uiwindow:view_open:end", m_undo);
         Open("Debug");
         Assert.True(Window("Debug").gameObject.activeSelf);
         Assert.Single(opened);
