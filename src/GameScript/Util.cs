@@ -1046,7 +1046,7 @@ public class Util
 			{
 				end_point = i;
 			}
-			if (start_point < end_point)
+			if (name[i] == ']' && start_point < end_point)
 			{
 				string pn = name.Substring(start_point, end_point - start_point);
 				ret.Add(pn);

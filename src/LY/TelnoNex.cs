@@ -291,7 +291,7 @@ public class TelnoNex
                 end = i;
             }
 
-            if (begin < end)
+            if (name[i] == ']' && begin < end)
             {
                 string content = name.Substring(begin, end - begin);
                 list.Add(content);

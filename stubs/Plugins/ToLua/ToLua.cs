@@ -1,5 +1,6 @@
 // Stand-in for ToLua's ToLua class: moves values between the Lua stack and C# (check errors are LuaExceptions).
 using System;
+using System.Collections;
 using System.Reflection;
 using KeraLua;
 using UnityEngine;
@@ -151,7 +152,7 @@ namespace LuaInterface
             return new Vector3(v[0], v[1], v[2]);
         }
 
-        // Plain values become Lua values, Lua-made delegates their Lua function, everything else a userdata.
+        // Plain values become Lua values, a Hashtable a table of them, Lua-made delegates their Lua function, everything else a userdata.
         public static void Push(IntPtr L, object o)
         {
             Lua l = Lua.FromIntPtr(L);
@@ -163,6 +164,16 @@ namespace LuaInterface
                 ((LuaBaseRef)o).Push(l);
             else if (ld != null && ld.func != null && d.GetInvocationList().Length == 1)
                 ld.func.Push(l);
+            else if (o is Hashtable)
+            {
+                l.NewTable();
+                foreach (DictionaryEntry e in (Hashtable)o)
+                {
+                    Push(L, e.Key);
+                    Push(L, e.Value);
+                    l.SetTable(-3);
+                }
+            }
             else if (o is Enum || !(o is IConvertible))
                 PushObject(L, o);
             else

@@ -18,8 +18,6 @@ public class IapTests : IDisposable
     public IapTests()
     {
         PlayerLoop.Reset();
-        BinDatabase.LoginOver = false;
-        BinDatabase.UserId = 7;
         GoogleIAB.Reset();
         FlurryStat.s_calls.Clear();
         File.Delete(m_record);
@@ -27,6 +25,7 @@ public class IapTests : IDisposable
         m_server = new GameServer(m_dir);
         m_server.Start();
         Manager.Init();
+        BinDatabase.UserId = 7;
         Application.platform = RuntimePlatform.Android;
     }
 

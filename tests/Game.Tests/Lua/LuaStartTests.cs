@@ -42,13 +42,12 @@ public class LuaStartTests : LuaTestBase
     public void PluginMessagesReachTheLuaPluginTable()
     {
         Run(@"Shop = {}
-              function Shop:action_price(param) self.param = param return 42 end
+              function Shop:action_price(param) return param.id * 14 end
               function Shop:action_show(json) self.json = json end");
         Hashtable param = new Hashtable { { "id", 3 } };
         LuaReturn ret = MsgManager.BroadcastWithReturn("Shop:action_price", param);
         Assert.True(ret.m_is_cut);
         Assert.Equal(42.0, ret.m_ret);
-        Assert.Same(param, Eval("Shop.param"));
 
         MsgManager.BroadcastToLua("Shop:action_show", "{\"a\":1}");
         Assert.Equal("{\"a\":1}", Eval("Shop.json"));

@@ -19,8 +19,6 @@ public class NetTests : IDisposable
     public NetTests()
     {
         PlayerLoop.Reset();
-        BinDatabase.LoginOver = false;
-        BinDatabase.UserId = 0;
         Directory.CreateDirectory(m_dir);
         m_server = new GameServer(m_dir);
         m_server.Start();

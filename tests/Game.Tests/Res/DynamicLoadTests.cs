@@ -94,8 +94,8 @@ public class DynamicLoadTests : IDisposable
             + Serve("3dui", "3dui%high%effects%eff_dyn.assetbundle", Prefab("eff_dyn")) + "}";
         TestSupport.InstallManifests(m_host.Url + "/files", "{}", files);
         AssetUpdateManager.UpdateInterval = 1;
-        BinDatabase.LoginOver = true;
         Manager.Init();
+        BinDatabase.LoginOver = true;
         AssetUpdateManager.CheckBaseFile(new Dictionary<string, List<string>>());      // the start flow's file check
 
         GameObject icon = new GameObject("icon");

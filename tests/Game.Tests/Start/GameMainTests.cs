@@ -74,12 +74,14 @@ public class GameMainTests : IDisposable
     {
         Boot();
         GameObject manager = GameObject.Find("Manager");
+        BinDatabase.AddTable("op_x", 0, new byte[] { 1 });
         List<Hashtable> loads = TestSupport.Listen("system:game_load", m_undo);
         MsgManager.Broadcast("system:reload");
         PlayerLoop.Frames(2);
         Assert.Single(loads);
         Assert.True(manager == null);
         Assert.NotNull(GameObject.Find("Manager"));
+        Assert.Null(BinDatabase.GetTable("op_x"));      // the static tables start again too
         MsgManager.Broadcast("system:reload");
         PlayerLoop.Frames(2);
         Assert.Equal(2, loads.Count);

@@ -45,6 +45,8 @@ public class TelnoNexTests : IDisposable
         Assert.Equal(string.Empty, TelnoNex.AddParam(null));
         Assert.Equal(new[] { "3", "7" }, TelnoNex.GetParamList("item[3][7]"));
         Assert.Equal(new[] { "12" }, TelnoNex.GetParamList("item[12]"));
+        Assert.Equal(new[] { "4", "b" }, TelnoNex.GetParamList("[4][b]card"));
+        Assert.Equal(new List<string> { "4", "b" }, Util.GetParamList("[4][b]card"));
         Assert.Empty(TelnoNex.GetParamList("item["));
         Transform t = new GameObject("[3][7]item").transform;
         TelnoNex.RemoveParamList(t);

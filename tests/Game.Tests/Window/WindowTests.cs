@@ -19,8 +19,6 @@ public class WindowTests : IDisposable
     public WindowTests()
     {
         PlayerLoop.Reset();
-        BinDatabase.Init();
-        Database.Init();
         UrlReplaceModel.BACKSTAGE_SELECT = BACKSTAGE_SELECT_TYPE.invalid;
         new GameObject("Game");
         Directory.CreateDirectory(m_dir);

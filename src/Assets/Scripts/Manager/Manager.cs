@@ -30,6 +30,10 @@ public class Manager : MonoBehaviour
         GameUtil.IsPlaying = true;
         GetManagerObj();
         BuglyReportManager.Init();
+        BinDatabase.Init();
+        Database.Init();
+        GameData.Init();
+        DocmData.Init();
         NetSocket.Init();
         NetSocketProtocol.Init();
         NetHttp.Init();
