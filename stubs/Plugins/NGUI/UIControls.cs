@@ -213,22 +213,26 @@ public class UIButton : UIButtonColor
 {
 }
 
-// Plays the active tweens on tweenTarget (and its children) forward or back; onFinished runs when they are all done.
+// Plays the active tweens on tweenTarget (and its children) forward or back; onFinished runs when they are all done,
+// then tweenTarget is disabled when disableWhenFinished names the direction played.
 public class UIPlayTween : MonoBehaviour
 {
     public GameObject tweenTarget;
     public bool includeChildren = true;
+    public AnimationOrTween.DisableCondition disableWhenFinished = AnimationOrTween.DisableCondition.DoNotDisable;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
     int m_active;
+    bool m_forward;
 
     public void Play(bool forward)
     {
+        m_forward = forward;
         GameObject go = tweenTarget != null ? tweenTarget : gameObject;
         UITweener[] tweens = includeChildren ? go.GetComponentsInChildren<UITweener>() : go.GetComponents<UITweener>();
         m_active = tweens.Length;
         if (m_active == 0)
         {
-            EventDelegate.Execute(onFinished);
+            Finished();
         }
         foreach (UITweener tw in tweens)
         {
@@ -241,7 +245,21 @@ public class UIPlayTween : MonoBehaviour
     {
         if (--m_active == 0)
         {
-            EventDelegate.Execute(onFinished);
+            Finished();
         }
     }
+
+    void Finished()
+    {
+        EventDelegate.Execute(onFinished);
+        if ((int)disableWhenFinished == (m_forward ? 1 : -1))
+        {
+            (tweenTarget != null ? tweenTarget : gameObject).SetActive(false);
+        }
+    }
+}
+
+namespace AnimationOrTween
+{
+    public enum DisableCondition { DisableAfterReverse = -1, DoNotDisable = 0, DisableAfterForward = 1 }
 }

@@ -85,6 +85,22 @@ public class GameMainTests : IDisposable
         Assert.Equal(2, loads.Count);
     }
 
+    // The reload's new UI_root takes the windows (the old one dies only at the frame's end)
+    [Fact]
+    public void AfterReloadTheDevMenuOpensAndItsButtonWorks()
+    {
+        Boot();
+        MsgManager.Broadcast("system:reload");
+        PlayerLoop.Frames(2);
+        List<Hashtable> loads = TestSupport.Listen("system:game_load", m_undo);
+        MsgManager.Broadcast("AMeau:action_open");
+        PlayerLoop.Frames(2);
+        UICamera.Click(GameObject.Find("UI_root/AMeau_uiwindow/dev_use_btn"));
+        PlayerLoop.Frames(2);
+        Assert.Single(loads);
+        Assert.Equal(BACKSTAGE_SELECT_TYPE.dev, UrlReplaceModel.BACKSTAGE_SELECT);
+    }
+
     [Fact]
     public void ResumeReloadsOnlyAfterTheReloadInterval()
     {

@@ -140,6 +140,7 @@ public class WindowTests : IDisposable
         Assert.Equal(backstage, UrlReplaceModel.BACKSTAGE_SELECT);
         Assert.Single(loads);
         Assert.Single(closed);
+        Assert.False(Window("AMeau").gameObject.activeSelf);
     }
 
     [Fact]

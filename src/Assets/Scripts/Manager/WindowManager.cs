@@ -39,6 +39,8 @@ public class WindowManager
     {
         if (s_ui_root != null)
         {
+            // Destroy waits for the frame's end: renamed, the dying root is not the one a next Init (a reload's) finds
+            s_ui_root.name = UI_ROOT_NAME + "_destroyed";
             UnityEngine.Object.Destroy(s_ui_root.gameObject);
         }
         s_ui_root = null;
