@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Animator: no state machine; it remembers parameter values and the state last played, whose time runs with the player loop
-// and fires its clip's events (engine not available). A trigger named "<current state>_<other>" moves to the other state, as the game's
+// and fires its clip's events, passing their string parameter (engine not available). A trigger named "<current state>_<other>" moves to the other state, as the game's
 // controllers name their transitions; a trigger that names a clip of the controller plays that clip.
 using System.Collections.Generic;
 using System.Text;
@@ -145,7 +145,7 @@ namespace UnityEngine
             // Events of the clip's first pass, in order, while the state lasts (a handler may play another state).
             foreach (AnimationEvent e in c.events)
                 if (m_state == state && e.time >= from && e.time < m_time * length)
-                    gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+                    gameObject.SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
         }
     }
 }

@@ -310,10 +310,10 @@ namespace UnityEngine
             if (go != null)
             {
                 if (go.m_dying) return;
+                DestroyTree(go);
                 Transform t = go.transform;
                 if (t.m_parent != null) Object.RemoveRef(t.m_parent.m_children, t);
                 t.m_parent = null;
-                DestroyTree(go);
             }
             else if (obj is Transform) Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
             else if (obj is Component)
@@ -325,23 +325,47 @@ namespace UnityEngine
             else obj.m_destroyed = true;
         }
 
+        // As in Unity, the whole tree gets OnDisable, then OnDestroy, while it is still intact; only then is it freed.
         static void DestroyTree(GameObject go)
         {
+            List<GameObject> tree = new List<GameObject>();
+            Collect(go, tree);
+            List<Component> comps = new List<Component>();
+            foreach (GameObject g in tree) comps.AddRange(g.m_components);
+            foreach (Component c in comps) Disable(c);
+            foreach (Component c in comps) Teardown(c);
+            foreach (Component c in comps) c.m_destroyed = true;
+            foreach (GameObject g in tree)
+            {
+                g.m_destroyed = true;
+                Object.RemoveRef(GameObject.s_objects, g);
+            }
+        }
+
+        static void Collect(GameObject go, List<GameObject> tree)
+        {
             go.m_dying = true;
-            foreach (Component c in go.m_components.ToArray()) DestroyComponent(c);
-            foreach (Transform child in go.transform.m_children.ToArray()) DestroyTree(child.gameObject);
-            go.m_destroyed = true;
-            Object.RemoveRef(GameObject.s_objects, go);
+            tree.Add(go);
+            foreach (Transform child in go.transform.m_children) Collect(child.gameObject, tree);
         }
 
         static void DestroyComponent(Component c)
         {
+            Disable(c);
+            Teardown(c);
+            c.m_destroyed = true;
+        }
+
+        static void Disable(Component c)
+        {
+            if (c.m_destroyed || !c.m_live) return;
+            c.m_live = false;
+            Send(c, Msg.OnDisable);
+        }
+
+        static void Teardown(Component c)
+        {
             if (c.m_destroyed) return;
-            if (c.m_live)
-            {
-                c.m_live = false;
-                Send(c, Msg.OnDisable);
-            }
             MonoBehaviour mb = c as MonoBehaviour;
             if (mb != null)
             {
@@ -349,7 +373,6 @@ namespace UnityEngine
                 CancelInvokes(mb, null);
             }
             if (c.m_awoken) Send(c, Msg.OnDestroy);
-            c.m_destroyed = true;
         }
     }
 }

@@ -172,6 +172,7 @@ namespace UnityEngine
     {
         public float time { get; set; }
         public string functionName { get; set; }
+        public string stringParameter { get; set; }
     }
 
     public class AnimationClip : Object

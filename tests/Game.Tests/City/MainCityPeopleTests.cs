@@ -103,4 +103,17 @@ public class MainCityPeopleTests : IDisposable
         PlayerLoop.Advance(2.1f);
         Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Walk"));
     }
+
+    [Fact]
+    public void Destroying_the_city_disables_its_people_manager_while_the_tree_is_intact()
+    {
+        MsgManager.Broadcast("MainCityPeople:action_scene_info",
+            new Hashtable { { "str", "{\"scene_id\":1,\"people_num\":2,\"build_pos_list\":[101,102]}" } });
+        using (Errors errors = new Errors())
+        {
+            UnityEngine.Object.Destroy(m_people.parent.gameObject);
+            PlayerLoop.Frame();
+            Assert.Empty(errors.Got);
+        }
+    }
 }

@@ -193,20 +193,17 @@ public class WidgetTests : IDisposable
     }
 
     [Fact]
-    public void Pop_window_copies_the_animated_scale_to_its_page_and_reports_the_open_end()
+    public void Pop_window_copies_the_animated_scale_to_its_page_and_reports_the_open_and_close_ends()
     {
-        GameObject prefab = Resources.Load<GameObject>("prefab/ui/pop_window_animator");
-        prefab.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController
-        {
-            animationClips = new[] { new AnimationClip { name = "pop_window_open", length = 0.3f }, new AnimationClip { name = "pop_window_close", length = 0.2f } }
-        };
         Transform win = UiTree.Root("Tip_uiwindow");
         Transform body = UiTree.Node(win, "tip_pop_page/body");
         Transform bg = UiTree.Node(win, "tip_pop_page/win_bg_frame");
         PopWindowAnimator pop = win.gameObject.AddComponent<PopWindowAnimator>();
         Transform animator = win.Find("pop_window_animator");
-        int opened = 0;
-        pop.RegisterOpenCallback(() => opened++);
+        int opened = 0, closed = 0;
+        float open_scale = 0f;
+        pop.RegisterOpenCallback(() => { opened++; open_scale = body.localScale.x; });
+        pop.RegisterCloseCallback(() => closed++);
         pop.PlayOpenAnim();
         PlayerLoop.Frame();
 
@@ -215,10 +212,13 @@ public class WidgetTests : IDisposable
         Assert.Equal(0.6f, body.localScale.x, 3);
         Assert.Equal(1f, bg.localScale.x);
 
-        animator.SendMessage("AnimationEvent", "open_end");
+        // the shipped clips' events at their ends
+        PlayerLoop.Advance(0.3f);
         Assert.Equal(1, opened);
-        Assert.Equal(1f, body.localScale.x);
-        animator.SendMessage("AnimationEvent", "close_end");
+        Assert.Equal(1f, open_scale);
+        pop.PlayCloseAnim();
+        PlayerLoop.Advance(0.25f);
         Assert.Equal(1, opened);
+        Assert.Equal(1, closed);
     }
 }
