@@ -195,7 +195,6 @@ public class IapPurchase
 				}
 				else
 				{
-					IapPurchase.m_error_code = mdnp.m_err_code;
 					if (mdnp.m_err_code == 30001 || mdnp.m_err_code == 31009 || (mdnp.m_err_code >= 31100 && mdnp.m_err_code <= 31199))
 					{
 						IapPurchase.DeleteLocalData(ilb);

@@ -2,7 +2,8 @@
 // Run: dotnet run --project stubs/GameServer -- PORT DATADIR
 // DATADIR has one folder per command (login_get, gem_recharge...). Every file in it but _reply.json is a table of
 // the reply (name = file name without extension, data = the file's bytes). _reply.json may set ret_code,
-// fresh_code, uid, sid, "silent": true (no answer at all) and "enc": 1 (the HTTP tables block is encrypted).
+// fresh_code, uid, sid (else the request's own, as a real server answers), "silent": true (no answer at all) and
+// "enc": 1 (the HTTP tables block is encrypted).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,6 +25,8 @@ public class GameServer : IDisposable
     {
         [ProtoMember(1)] public int service_type;
         [ProtoMember(2)] public uint seq;
+        [ProtoMember(3)] public long uid;
+        [ProtoMember(4)] public int sid;
         [ProtoMember(6)] public string req_url;
 
         public string Param(string key)
@@ -315,7 +318,7 @@ public class GameServer : IDisposable
             m_requests.Add(req);
         }
         Console.WriteLine(kind + " " + req.service_type + " " + command + " seq " + req.seq);
-        Reply reply = new Reply();
+        Reply reply = new Reply { uid = req.uid, sid = req.sid };
         string dir = Path.Combine(m_dir, command ?? ".");
         if (string.IsNullOrEmpty(command) || command.StartsWith(".") || command.IndexOfAny(new[] { '/', '\\' }) >= 0 || !Directory.Exists(dir))
         {
@@ -332,8 +335,8 @@ public class GameServer : IDisposable
             JsonElement v;
             reply.ret_code = e.TryGetProperty("ret_code", out v) ? v.GetInt32() : 0;
             reply.fresh_code = e.TryGetProperty("fresh_code", out v) ? v.GetInt32() : 0;
-            reply.uid = e.TryGetProperty("uid", out v) ? v.GetInt64() : 0;
-            reply.sid = e.TryGetProperty("sid", out v) ? v.GetInt32() : 0;
+            reply.uid = e.TryGetProperty("uid", out v) ? v.GetInt64() : reply.uid;
+            reply.sid = e.TryGetProperty("sid", out v) ? v.GetInt32() : reply.sid;
             reply.enc = e.TryGetProperty("enc", out v) ? v.GetInt32() : 0;
             reply.silent = e.TryGetProperty("silent", out v) && v.GetBoolean();
         }

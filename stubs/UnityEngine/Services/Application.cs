@@ -17,7 +17,6 @@ namespace UnityEngine
         WindowsWebPlayer,
         IPhonePlayer,
         Android,
-        LinuxPlayer,
     }
 
     public enum SystemLanguage
@@ -74,7 +73,7 @@ namespace UnityEngine
         public static string dataPath { get { return AppDir("data"); } }
         public static string streamingAssetsPath { get { return AppDir(Path.Combine("data", "StreamingAssets")); } }
 
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;  // the client's platform (its assets are AssetBundles/Android)
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool isEditor { get { return false; } }

@@ -12,7 +12,6 @@ public class IapTests : IDisposable
 {
     readonly string m_dir = Path.Combine(Path.GetTempPath(), "iap_data_" + Guid.NewGuid().ToString("N"));
     readonly string m_record = Util.GetPersistentDataPath() + "iap_info.txt";
-    readonly RuntimePlatform m_platform = Application.platform;
     readonly GameServer m_server;
 
     public IapTests()
@@ -27,12 +26,10 @@ public class IapTests : IDisposable
         m_server = new GameServer(m_dir);
         m_server.Start();
         Manager.Init();
-        Application.platform = RuntimePlatform.Android;
     }
 
     public void Dispose()
     {
-        Application.platform = m_platform;
         NetSocket.DisConnect();
         m_server.Dispose();
         StopGame();
@@ -94,9 +91,9 @@ public class IapTests : IDisposable
     }
 
     [Theory]
-    [InlineData(0)]
-    [InlineData(30001)]
-    public void PaidPurchaseIsRecordedConsumedAndSettledByTheServer(int ret_code)
+    [InlineData(0, 0)]
+    [InlineData(30001, 10105)]
+    public void PaidPurchaseIsRecordedConsumedAndSettledByTheServer(int ret_code, int error_code)
     {
         Reply(m_dir, "gem_recharge", "_reply.json", "{\"ret_code\":" + ret_code + "}");
         Connect(m_server);
@@ -111,7 +108,7 @@ public class IapTests : IDisposable
         Assert.Contains("consumeProduct(50gems2)", GoogleIAB.s_calls);
 
         Assert.True(Pump(IapPurchase.GetLastPurchaseStatus));
-        Assert.Equal(ret_code, IapPurchase.GetLastErrorCode());
+        Assert.Equal(error_code, IapPurchase.GetLastErrorCode());
         GameServer.Request req = Assert.Single(Sent("gem_recharge"));
         Assert.Equal(new[] { "500", "33", "11", "22", "1" }, new[] { "key0", "key1", "key4", "key5", "is_sand_box" }.Select(req.Param));
         Assert.Equal(record["purchase_token"].str, req.Param("purchase_token"));

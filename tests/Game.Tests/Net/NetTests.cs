@@ -60,6 +60,8 @@ public class NetTests : IDisposable
     [Fact]
     public void ConnectsAndReconnectsAfterTheServerCloses()
     {
+        Reply(m_dir, "login_get", "svr_login.json", "{}");
+        using Heard resync = new Heard("data:action_svr_login_update");
         Connect(m_server);
         IPEndPoint from = null;
         m_udp_log.Client.ReceiveTimeout = 5000;
@@ -71,6 +73,9 @@ public class NetTests : IDisposable
         Assert.False(NetSocket.IsConnected());
         Assert.True(Pump(() => NetSocket.IsConnected()));
         Assert.True(Time.realtimeSinceStartup > 3f);
+        // the login_get that follows the reconnect gets a plain answer: the user stays logged in
+        Assert.True(Pump(() => resync.Got.Count > 0));
+        Assert.Equal(7, BinDatabase.UserId);
     }
 
     [Fact]

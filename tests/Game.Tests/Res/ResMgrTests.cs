@@ -6,7 +6,6 @@ using Xunit;
 // ResMgr's pools over the build's Resources (no server file list, so every load ends in Resources.Load)
 public class ResMgrTests : IDisposable
 {
-    readonly RuntimePlatform m_platform = Application.platform;
     readonly int m_memory = SystemInfo.systemMemorySize;
 
     public ResMgrTests()
@@ -17,7 +16,6 @@ public class ResMgrTests : IDisposable
 
     public void Dispose()
     {
-        Application.platform = m_platform;
         SystemInfo.systemMemorySize = m_memory;
         TestSupport.StopGame();
     }
@@ -31,7 +29,6 @@ public class ResMgrTests : IDisposable
     [Fact]
     public void A_low_device_grades_its_pools_and_leveled_assets()
     {
-        Application.platform = RuntimePlatform.Android;
         SystemInfo.systemMemorySize = 1500;
         Manager.Init();
         Assert.True(ResMgr.IsLowProfileDevice());
@@ -105,7 +102,6 @@ public class ResMgrTests : IDisposable
     [Fact]
     public void A_low_device_strips_the_particles_of_scenes()
     {
-        Application.platform = RuntimePlatform.Android;
         SystemInfo.systemMemorySize = 1500;
         Manager.Init();
         Transform scene = null;

@@ -21,7 +21,6 @@ public class TelnoNexTests : IDisposable
     public void Dispose()
     {
         m_undo.ForEach(a => a());
-        Application.platform = RuntimePlatform.LinuxPlayer;
         PlayerLoop.Reset();
     }
 
@@ -87,8 +86,6 @@ public class TelnoNexTests : IDisposable
         SystemInfo.processorFrequency = cpu;
         SystemInfo.systemMemorySize = mem;
         SystemInfo.graphicsMemorySize = gfx;
-        Assert.False(TelnoNex.IsLowProfileDevice() || TelnoNex.IsMediumProfileDevice() || TelnoNex.IsHighProfileDevice());
-        Application.platform = RuntimePlatform.Android;
         Assert.Equal(tier == "low", TelnoNex.IsLowProfileDevice());
         Assert.Equal(tier == "medium", TelnoNex.IsMediumProfileDevice());
         Assert.Equal(tier == "high", TelnoNex.IsHighProfileDevice());
