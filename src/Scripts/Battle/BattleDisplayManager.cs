@@ -4,8 +4,9 @@ using UnityEngine;
 
 // The battle display, on CardBattle_scene/ScriptContainer. BattleStateManager hands it each state's records
 // (HandleAction); it shows them through the summoners (one per card, on the card's model) and the skill shows
-// (SkillPlayer), then lets the state machine go on (BattleStateManager.Resume). The skill choice waits for the
-// player's answer through BattleStateManager.Resume, or for auto battle to be switched on.
+// (SkillPlayer), then lets the state machine go on (BattleStateManager.Resume). The skill choice shows the targets'
+// arrows, offers Lua's battle window the skills ("CardBattleMain:action_skill_select") and waits for the player's
+// answer ("CardBattle:action_select_skill"), or for auto battle to be switched on.
 // IS_SIMULATOR: the battle runs without display, and without buffs (AddBuffToTarget).
 public class BattleDisplayManager : MonoBehaviour
 {
@@ -16,12 +17,15 @@ public class BattleDisplayManager : MonoBehaviour
     // Layout of the cards: spacing in a row and distance of each camp from the middle (plain values).
     private const float CARD_SPACING = 1.6f;
     private const float CAMP_DISTANCE = 4f;
+    // The arrow over a target by EnumBSMCounterRelation (NoCounter, Counter, Countered); nothing pins the colours.
+    private static readonly RestrainArrowColor[] ARROW_COLORS = { RestrainArrowColor.Yellow, RestrainArrowColor.Green, RestrainArrowColor.Red };
 
     private BattleGlobalData m_global_data = new BattleGlobalData();
     private RandomGeneraotr m_random = new RandomGeneraotr(0);
     private SkillPlayer m_skill_player;
     private BDBuffDisplay m_pending_buff_display;
     private bool m_is_waiting_select;
+    private List<BDSkillSelect> m_skill_select;
     private bool m_is_paused;
     private float m_paused_before_time_scale = 1f;
 
@@ -50,6 +54,12 @@ public class BattleDisplayManager : MonoBehaviour
     void Awake()
     {
         instance = this;
+        MsgManager.AddListener(MsgHelper.Action(WarriorBattleSceneConst.CARD_BATTLE, "action_select_skill"), new Callback<Hashtable>(action_select_skill));
+    }
+
+    void OnDestroy()
+    {
+        MsgManager.RemoveListener(MsgHelper.Action(WarriorBattleSceneConst.CARD_BATTLE, "action_select_skill"), new Callback<Hashtable>(action_select_skill));
     }
 
     public void Init(BDStaticInfo static_info, int random_seed)
@@ -72,6 +82,7 @@ public class BattleDisplayManager : MonoBehaviour
     {
         EnumBDState state = (EnumBDState)param["state"];
         m_is_waiting_select = state == EnumBDState.BattleSelect;
+        m_skill_select = m_is_waiting_select ? (List<BDSkillSelect>)param["skill_select"] : null;
         StartCoroutine(Display(state, param));
     }
 
@@ -154,9 +165,58 @@ public class BattleDisplayManager : MonoBehaviour
     {
         if (m_is_waiting_select && BSMUtil.IsAutoBattle(BattleStateManager.GetInstance().DungeonInfo))
         {
-            m_is_waiting_select = false;
-            BattleStateManager.GetInstance().Resume(new Hashtable());
+            ResumeSelect(new Hashtable());
         }
+    }
+
+    // The player's choice from Lua: {"skill_id":N,"target_id":N}, one of the offered pairs, or nothing happens.
+    private void action_select_skill(Hashtable param)
+    {
+        string str = (string)param["str"];
+        JSONObject json = new JSONObject(str);
+        BDSkillSelect select = m_is_waiting_select ? m_skill_select.Find(s => s.skill.skill_id == json["skill_id"].AsInt()) : null;
+        BSMCard target = select != null ? select.target_list.Find(c => c.base_info.id == json["target_id"].AsInt()) : null;
+        if (target != null)
+        {
+            Hashtable resume_param = new Hashtable();
+            resume_param.Add("selected_skill", select.skill);
+            resume_param.Add("selected_target", target);
+            resume_param.Add("is_player_select_skill", true);
+            ResumeSelect(resume_param);
+        }
+    }
+
+    private void ResumeSelect(Hashtable param)
+    {
+        m_is_waiting_select = false;
+        BattleSceneUtil.GetBattleUICtl().HideAllArrow(m_global_data.playerList, m_global_data.enemyList);
+        BattleStateManager.GetInstance().Resume(param);
+    }
+
+    // The arrows of the first skill's targets, and the attacker's card id, skill ids and their target card ids to Lua.
+    private void ShowSkillSelect(BSMCard attacker, List<BDSkillSelect> skill_select)
+    {
+        for (int i = 0; i < skill_select[0].target_list.Count; i++)
+        {
+            GetSummoner(skill_select[0].target_list[i]).statusView.ShowArrow(ARROW_COLORS[(int)skill_select[0].counter_relation_list[i]]);
+        }
+        JSONObject j = new JSONObject(JSONObject.Type.OBJECT);
+        j.AddField("card_id", attacker.base_info.id);
+        JSONObject skill_list = new JSONObject(JSONObject.Type.ARRAY);
+        foreach (BDSkillSelect select in skill_select)
+        {
+            JSONObject skill = new JSONObject(JSONObject.Type.OBJECT);
+            skill.AddField("skill_id", select.skill.skill_id);
+            JSONObject target_list = new JSONObject(JSONObject.Type.ARRAY);
+            foreach (BSMCard target in select.target_list)
+            {
+                target_list.AddField(target.base_info.id);
+            }
+            skill.AddField("target_list", target_list);
+            skill_list.AddField(skill);
+        }
+        j.AddField("skill_list", skill_list);
+        MsgManager.BroadcastToLua(MsgHelper.Action(WarriorBattleSceneConst.CARD_BATTLE_MAIN, "action_skill_select"), j.ToString());
     }
 
     // Shown from the next frame on: the scene's own components start first.
@@ -179,6 +239,7 @@ public class BattleDisplayManager : MonoBehaviour
             case EnumBDState.BattleSelect:
                 GetSummoner(dungeon_info.cur_level_info.cur_round_info.attacker).Selected();
                 HandleBuffDisplay(buff_display);
+                ShowSkillSelect(dungeon_info.cur_level_info.cur_round_info.attacker, (List<BDSkillSelect>)param["skill_select"]);
                 yield break;
             case EnumBDState.BattlePlay:
                 GetSummoner(dungeon_info.cur_level_info.cur_round_info.attacker).UnSelected();

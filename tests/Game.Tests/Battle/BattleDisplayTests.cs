@@ -101,6 +101,42 @@ namespace Game.Tests.Battle
             Assert.Null(Of(di.static_info.all_enemy_list[0][0]));      // the first level's summoners went with it
         }
 
+        // Without auto battle Lua's battle window answers each offer with the player's choice (a target not offered
+        // is ignored): Strike, then Blast; 2 rounds, as Strike alone would need 3 and Blast alone 1.
+        [Fact]
+        public void Without_auto_battle_Lua_chooses_each_skill_and_target()
+        {
+            BattleInput input = new BattleInput();
+            input.players = BattleInput.Card(11, BattleTables.Knight, 3000, 1000, 200);
+            input.levels.Add(BattleInput.Card(21, BattleTables.Goblin, 2500, 10, 100));
+            BSMDungeonInfo di = BattleStateTests.StartDisplayed(input, (msg, json) => m_lua.Add(new KeyValuePair<string, string>(msg, json)));
+            Transform arrows = Of(di.cur_level_info.enemy_list[0]).statusView.transform.Find("container/arrow_root");
+            Func<string> shown = () => string.Join(",", arrows.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
+            string[] answers = { "101,99", "101,21", "102,21" };     // the first offer is answered twice
+            int answered = 0;
+            List<string> offers = new List<string>();
+            for (int i = 0; i < 120 && !di.is_end; i++)
+            {
+                offers = m_lua.Where(p => p.Key == "CardBattleMain:action_skill_select").Select(p => p.Value).ToList();
+                if (answered < answers.Length && offers.Count > Math.Max(answered - 1, 0))
+                {
+                    Assert.Equal("yellow_arrow", shown());       // no counter between them
+                    string[] answer = answers[answered++].Split(',');
+                    Hashtable param = new Hashtable();
+                    param.Add("str", "{\"skill_id\":" + answer[0] + ",\"target_id\":" + answer[1] + "}");
+                    MsgManager.Broadcast("CardBattle:action_select_skill", param);
+                    Assert.Equal(answered == 1 ? "yellow_arrow" : "", shown());
+                }
+                PlayerLoop.Advance(0.5f);
+            }
+
+            Assert.True(new JSONObject(m_lua.Single(p => p.Key == "CardBattle:action_dungeon_end").Value)["is_win"].AsBool());
+            Assert.Equal(2, offers.Count);
+            Assert.Equal("{\"card_id\":11,\"skill_list\":[{\"skill_id\":101,\"target_list\":[21]},{\"skill_id\":102,\"target_list\":[21]}]}", offers[0]);
+            Assert.Equal(new[] { 101, 102 }, di.verify_json["m"].list.Select(m => m[1].AsInt()));
+            Assert.Equal(2, di.player_round_num_in_level_list[0]);
+        }
+
         [Fact]
         public void A_skill_show_plays_its_hits_or_bullets_and_finishes_once()
         {
