@@ -61,7 +61,7 @@ public class OnClickPolyHandle : MonoBehaviour
                     pc2d.transform.parent.gameObject.SendMessage(@"OnPress", isPressed, SendMessageOptions.DontRequireReceiver);
                     effect_trans = pc2d.transform.parent;
 
-                    var tmpBtnArray = buttons[pc2d];
+                    var tmpBtnArray = buttons.ContainsKey(pc2d) ? buttons[pc2d] : null;
                     if (tmpBtnArray != null)
                     {
                         for (int j = 0; j < tmpBtnArray.Length; ++j)

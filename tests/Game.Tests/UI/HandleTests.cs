@@ -102,6 +102,21 @@ public class HandleTests : IDisposable
     }
 
     [Fact]
+    public void Polygon_press_on_a_handle_of_another_name_runs_without_error()
+    {
+        Transform bg = UiTree.Node(UiTree.Root("Rune_uiwindow"), "rune_bg");
+        PolygonCollider2D poly = UiTree.Add<PolygonCollider2D>(bg, "slot_1/poly");
+        poly.points = new[] { new Vector2(0, 0), new Vector2(10, 0), new Vector2(0, 10) };
+        bg.gameObject.AddComponent<OnClickPolyHandle>().pc2ds = new Collider2D[] { poly };
+        UICamera.lastWorldPosition = new Vector3(2, 2, 0);
+        using (Errors errors = new Errors())
+        {
+            UICamera.Press(bg.gameObject, true);
+            Assert.Empty(errors.Got);
+        }
+    }
+
+    [Fact]
     public void Polygon_click_reaches_only_the_slot_whose_polygon_holds_the_touch()
     {
         Transform win = UiTree.Root("Totem_uiwindow");
