@@ -159,6 +159,7 @@ public class LYMarquee : MonoBehaviour
             m_item_pool.AddItem(m_item_info_list[i].m_trans, false, 100000);
         }
         m_item_info_list.Clear();
+        m_trans_list.Clear();
         m_item_info_list.AddRange(m_item_temp_info_list);//把之前设置的item添加到显示队列
         m_item_temp_info_list.Clear();//清理临时显示队列
         for (int i = 0, max = m_item_info_list.Count; i < max; i++)
