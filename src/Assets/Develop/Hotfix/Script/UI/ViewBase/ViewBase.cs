@@ -191,7 +191,8 @@ public abstract class ViewBase : MonoBehaviour
                 Transform child = this.transform.GetChild(i);
                 if (child.name.EndsWith("_page"))
                 {
-                    RenderContainer rc = child.Find("foot/foot_extra_height_root").GetComponent<RenderContainer>();
+                    Transform extra = child.Find("foot/foot_extra_height_root");
+                    RenderContainer rc = extra != null ? extra.GetComponent<RenderContainer>() : null;
                     if (rc != null)
                     {
                         if (rc.m_size.y != height)
@@ -214,7 +215,8 @@ public abstract class ViewBase : MonoBehaviour
                 Transform child = this.transform.GetChild(i);
                 if (child.name.EndsWith("_page"))
                 {
-                    RenderContainer rc = child.Find("foot/foot_extra_height_root").GetComponent<RenderContainer>();
+                    Transform extra = child.Find("foot/foot_extra_height_root");
+                    RenderContainer rc = extra != null ? extra.GetComponent<RenderContainer>() : null;
                     if (rc != null)
                     {
                         return rc.m_size.y;
