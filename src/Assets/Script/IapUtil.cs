@@ -51,6 +51,10 @@ public class IapUtil : MonoBehaviour {
 	}
     public static ProductInfo GetProductByGems(int gems)
     {
+        if (m_product_list == null)
+        {
+            return null;
+        }
         foreach (var item in m_product_list)
         {
             if (item.productId.Split('g')[0] == RealGemToProductGems(gems))
@@ -80,6 +84,10 @@ public class IapUtil : MonoBehaviour {
             }
         }
 
+        if (m_product_list == null)
+        {
+            return null;
+        }
         foreach (var item in m_product_list)
         {
             if (item.productId.Split('d')[0] == days.ToString())
@@ -433,6 +441,10 @@ public class IapUtil : MonoBehaviour {
 
 	public static bool HasProduct(string product_id)
 	{
+		if (m_product_list == null)
+		{
+			return false;
+		}
 		foreach (GoogleSkuInfo item in m_product_list)
 		{
 			if(item.productId == product_id)

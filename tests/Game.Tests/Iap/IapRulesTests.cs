@@ -42,6 +42,9 @@ public class IapRulesTests
     [Fact]
     public void ProductOfTheGems()
     {
+        IapUtil.m_product_list = null;      // before the store's inventory arrives
+        Assert.Null(IapUtil.GetProductByGems(100));
+        Assert.False(IapUtil.HasProduct("10gems2"));
         IapUtil.m_product_list = new List<GoogleSkuInfo>
         {
             new GoogleSkuInfo("10gems2", "US$0.99"), new GoogleSkuInfo("100gems2", "US$9.99"), new GoogleSkuInfo("1600gems2", "US$99.99")
