@@ -18,6 +18,7 @@ public class MaintainModel {
 		
 		if(!_data.HasField("global") || !JSONObject.IsValid(_data["global"]) || (int)_data["global"].type == 0)
 		{
+			m_info = new MaintainInfo();
 			if(_tmp_info.m_status == 2)
 			{
 				m_info.m_status = 2;
