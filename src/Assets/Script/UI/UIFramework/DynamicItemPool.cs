@@ -28,7 +28,10 @@ public class DynamicItemPool
 
     public void Clear()
     {
-        item_pool.Clear();
+        foreach (List<Transform> pool_list in item_pool.Values)
+        {
+            pool_list.Clear();
+        }
     }
 
     public void AddItemTemplate(Transform tran)
