@@ -170,6 +170,23 @@ public class AssetUpdateTests : IDisposable
     }
 
     [Fact]
+    public void A_package_update_after_the_start_check_is_taken_in()
+    {
+        byte[] a_bytes = Encoding.UTF8.GetBytes("a");
+        byte[] zip = Zip("a.bytes---.option", "a", "op_dyn.json", "{\"file_list\":{\"a.bytes---.option\":" + Entry(a_bytes) + "},\"url\":\"u\",\"url_bak\":\"b\"}");
+        InstallManifests(m_host.Url + "/files", "{\"dyn\":{\"md5\":\"p\",\"size\":1,\"ts\":\"1\",\"op_md5\":\"old\"}}", "{}");
+        m_host.Add("/pkg/dyn/dyn.3.zip.7", zip);
+        AssetUpdateManager.Init();
+        AssetUpdateManager.CheckBaseFile(Prefixes("dyn"));
+        SvrMetaManager.SetMetaData(Encoding.UTF8.GetBytes(Meta(m_host.Url + "/pkg",
+            "{\"dyn\":{\"md5\":\"" + Md5(zip) + "\",\"size\":" + zip.Length + ",\"ts\":\"7\",\"op_md5\":\"new\"}}", 0)));
+
+        AssetUpdateManager.LoadMeta();
+
+        Assert.True(Pump(() => AssetUpdateManager.IsAssetDownloaded("dyn", "a.bytes"), 10000, 2));
+    }
+
+    [Fact]
     public void A_wrong_md5_is_fetched_again_then_from_the_backup_url_and_a_404_fails()
     {
         byte[] good = Encoding.UTF8.GetBytes("good");

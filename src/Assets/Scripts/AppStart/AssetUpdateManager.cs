@@ -1483,6 +1483,8 @@ public class AssetUpdateManager
         {
             if (m_temp_server_file_data != null && m_temp_server_file_data["pkg"] != null && m_temp_server_file_data["pkg"].type == JSONObject.Type.OBJECT)
             {
+                if (m_local_server_file_data == null)
+                    m_local_server_file_data = new JSONObject(JSONObject.Type.OBJECT);
                 m_local_server_file_data.SetField("url", m_temp_server_file_data["url"]);
                 m_local_server_file_data.SetField("url_bak", m_temp_server_file_data["url_bak"]);
                 file_info = m_temp_server_file_data["pkg"];
