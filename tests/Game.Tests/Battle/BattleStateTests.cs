@@ -162,6 +162,15 @@ namespace Game.Tests.Battle
         }
 
         [Fact]
+        public void A_floor_without_a_display_config_is_shown_with_the_default_one()
+        {
+            BattleInput input = OneLevel(BattleInput.Card(11, BattleTables.Knight, 3000, 1000, 200), BattleInput.Card(21, BattleTables.Goblin, 300, 10, 100));
+            input.floor_id = 10102;
+            StartDisplayed(input);
+            Assert.Same(DungeonConfigModel.GetFloorConfigById(10101), BattleDisplayManager.instance.GlobalData.static_info.level_config_list);
+        }
+
+        [Fact]
         public void Without_auto_battle_the_choice_waits_for_the_player_and_is_recorded()
         {
             BSMDungeonInfo di = StartDisplayed();

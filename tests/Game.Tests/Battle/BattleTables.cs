@@ -91,6 +91,8 @@ namespace Game.Tests.Battle
             op_dungeon_scene scenes = new op_dungeon_scene();
             scenes.list.Add(new op_dungeon_scene.DungeonScene { id = 10101 });
             scenes.list[0].scene_list.Add(Scene);
+            scenes.list.Add(new op_dungeon_scene.DungeonScene { id = 10102 });    // a floor without a display config
+            scenes.list[1].scene_list.Add(Scene);
             Add("op_dungeon_scene", scenes);
         }
 
@@ -174,6 +176,7 @@ namespace Game.Tests.Battle
     public class BattleInput
     {
         public int seed = 1;
+        public int floor_id = 10101;
         public bool skip_show = true;
         public string players = "";
         public List<string> levels = new List<string>();
@@ -197,7 +200,7 @@ namespace Game.Tests.Battle
 
         public override string ToString()
         {
-            return "{\"dungeon_id\":1,\"floor_id\":10101,\"floor_index\":1,\"battle_type\":0,\"monster_nest_id\":0," +
+            return "{\"dungeon_id\":1,\"floor_id\":" + floor_id + ",\"floor_index\":1,\"battle_type\":0,\"monster_nest_id\":0," +
                 "\"monster_nest_lv\":0,\"monster_nest_type\":0,\"is_simulate\":false,\"level_count\":" + levels.Count +
                 ",\"is_skip_show\":" + (skip_show ? "true" : "false") + ",\"random_seed\":" + seed +
                 ",\"is_floor_need_protect\":false,\"is_video\":false,\"is_win_in_video\":false,\"player_max_num\":5," +

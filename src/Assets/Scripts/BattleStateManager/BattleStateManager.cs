@@ -1015,7 +1015,6 @@ public class BattleStateManager
 
         GameObject scene_obj = pool.AcquireFromPool(battle_input.battle_show_config.scenario_name_list[0]);
         BattleSceneUtil.AddChild(scene_root.gameObject, scene_obj);
-        scene_obj.transform.Find("rotate_root").localEulerAngles = new Vector3(0, DungeonConfigModel.GetFloorConfigById(battle_input.floor_id)[0].scene_rotation_y, 0);
 
         List<FloorLevelConfig> floor_level_config_list = DungeonConfigModel.GetFloorConfigById(battle_input.floor_id);
         // 楼层配置缺失时使用默认楼层配置
@@ -1030,6 +1029,7 @@ public class BattleStateManager
                 floor_level_config_list = DungeonConfigModel.GetFloorConfigById(10101);
             }
         }
+        scene_obj.transform.Find("rotate_root").localEulerAngles = new Vector3(0, floor_level_config_list[0].scene_rotation_y, 0);
 
 
         BDStaticInfo static_info = new BDStaticInfo();
