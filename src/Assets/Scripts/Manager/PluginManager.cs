@@ -66,6 +66,8 @@ public class PluginManager : Manager
                     if (plist[i].GetPluginType() == type)
                     {
                         plist.RemoveAt(i);
+                        if (plist.Count == 0)
+                            s_plugin_table.Remove(plugin_name);
                         break;
                     }
                 }
