@@ -84,6 +84,7 @@ public class DynamicLoadTests : IDisposable
         Assert.NotSame(ResourceManager.Load("animation/ui_weak_load"), clone);
         ResourceManager.LoadAnimation(slot.transform, "animation/ui_weak_load");
         Assert.Equal(5, slot.transform.Find("ui_weak_load").gameObject.layer);
+        Assert.True(ResourceManager.LoadAnimation(slot.transform, "animation/missing"));      // no such resource: nothing put in place
     }
 
     [Fact]

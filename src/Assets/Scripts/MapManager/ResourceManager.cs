@@ -64,6 +64,13 @@ public class ResourceManager : Manager {
                         obj = bundle.LoadAsset(bundle.name.Substring((bundle.name.LastIndexOf("%") + 1)));
                         s_loaded_object.Add(path, obj);
                     } catch (System.Exception) {
+                        if (s_asset_hash.ContainsKey(path)) {
+                            AssetBundle stale_bundle = s_asset_hash[path] as AssetBundle;
+                            if (stale_bundle != null) {
+                                stale_bundle.Unload(true);
+                            }
+                            s_asset_hash.Remove(path);
+                        }
                         AssetUpdateManager.AssetReDownload(m_pkg_name, actual_load_name + ".assetbundle");
                         obj = null;
                     }
@@ -200,7 +207,9 @@ public class ResourceManager : Manager {
             }
         } else {
             Load(anim_path, (o) => {
-                    LoadAnimation(parent, anim_path, func_callback);
+                    if (o != null) {
+                        LoadAnimation(parent, anim_path, func_callback);
+                    }
                 });
         }
 		return true;
