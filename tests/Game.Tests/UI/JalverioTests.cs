@@ -172,7 +172,7 @@ public class JalverioTests : IDisposable
         Assert.Equal(0.2f, slider.value, 4);
 
         UILabel gold = UiTree.Add<UILabel>(m_win, "gold");
-        JALVERIO.TweenNumber(gold.transform, 0, 10, 1f);
+        Assert.NotNull(JALVERIO.TweenNumber(gold.transform, 0, 10, 1f));
         PlayerLoop.Advance(0.5f);
         Assert.InRange(int.Parse(gold.text), 3, 7);
         PlayerLoop.Advance(0.6f);
@@ -219,6 +219,8 @@ public class JalverioTests : IDisposable
         Assert.Equal(new[] { 4, 2, 9, 9 }, new[] { panel.depth, panel.sortingLayerId, panel.sortingOrder, fx.sortingOrder });
         Assert.Equal(0.5f, panel.alpha);
         Assert.Equal(new Vector2(0, 30), panel.clipOffset);
+        JALVERIO.SetListRenderLayerOrder(new[] { 3 }, new[] { 7 }, new[] { fx.transform });
+        Assert.Equal(7, fx.sortingOrder);
 
         SpringPanel spring = panel.gameObject.AddComponent<SpringPanel>();
         JALVERIO.SetSpringPanelTarget(new Vector3(0, 200, 0), m_win, "scroll");

@@ -803,7 +803,7 @@ public static partial class JALVERIO {
     public static void SetListRenderLayerOrder(int[] layer, int[] order, Transform[] trans, string[] path = null)
     {
         for (int i = 0; i < layer.Length; i++)
-            SetRenderLayerOrder(layer[i], order[i], trans[i], path[i]);
+            SetRenderLayerOrder(layer[i], order[i], trans[i], path != null ? path[i] : null);
     }
     //渲染 procedure:JALVERIO.SetRenderLayerOrder(10171, 9998, {DamageGoupLayer_1}, {""})
     public static void SetRenderLayerOrder(int layer, int order, Transform trans, string path = null)
@@ -1561,6 +1561,7 @@ public static partial class JALVERIO {
             {
                 tweener.Kill();
             });
+            return tweener;
         }
         return null;
     }
