@@ -51,6 +51,10 @@ public class LYListView : LYScrollView
 
     public void AddItems(string name, bool is_static_size, object[] data_list, Action<Transform, object, int> callback)
     {
+        if (m_item_temp_list.Count == 0)
+        {
+            reuse_size_item_list.Clear();
+        }
         for (int i = 0, imax = data_list.Length; i < imax; ++i)
         {
             var item = new Item();
