@@ -1467,10 +1467,12 @@ public class BattleStateBattlePlay : BattleStateBase
             m_display_attack_list[m_display_attack_list.Count - 1].dead_list.Add(dead);
         };
 
+        bool not_kill_triggered = false;
         BSMUtil.DelegateHandleOnNotDead handleOnNotDead = delegate(BSMCard not_dead_card)
         {
-            if (is_trigger_effect && attacked_card_id_dict.Contains(not_dead_card.base_info.id))
+            if (is_trigger_effect && !not_kill_triggered && attacked_card_id_dict.Contains(not_dead_card.base_info.id))
             {
+                not_kill_triggered = true;
                 TriggerNotKillEnemy(attacker, m_dungeon_info.cur_level_info.cur_round_info.cur_used_skill);
                 BSMUtil.HandleBuffOnSufferDamage(m_total_damage);
             }
