@@ -497,7 +497,8 @@ public class ObjInstantian
 
 		}
 
-		ReturnItem(create_item_list[0]);
+		if (create_item_list.Count > 0)
+			ReturnItem(create_item_list[0]);
 
 	}
 
