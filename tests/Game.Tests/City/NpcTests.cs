@@ -137,6 +137,17 @@ public class NpcTests : IDisposable
     }
 
     [Fact]
+    public void Placing_the_human_off_the_grid_cancels_the_edit()
+    {
+        HumanNpcCtl human = NpcWorld.Spawn<HumanNpcCtl>(m_mgr, "castle_human[1][1][1]");
+        PathBlockNode cell = human.m_last_grid;
+        human.EditBegin();
+        human.EditEnd(true, 1, 9, 9);
+        Assert.Same(cell, human.m_last_grid);
+        Assert.Equal(HumanNpcState.Walk, human.m_state);
+    }
+
+    [Fact]
     public void The_dragon_rises_flies_its_curves_at_fly_height_and_lands_on_a_walkable_cell()
     {
         DragonNpcCtl dragon = NpcWorld.Spawn<DragonNpcCtl>(m_mgr, "castle_dragon[11][1][1]");

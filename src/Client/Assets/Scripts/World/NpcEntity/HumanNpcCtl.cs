@@ -308,6 +308,11 @@ public class HumanNpcCtl : MonoBehaviour {
 			if (m_path != null) {
 				m_gzimo_path = new LinkedList<PathBlockNode>(m_path);
 			}
+			
+			if (m_path == null || m_path.Count <= 0) {
+				m_path = new LinkedList<PathBlockNode>();
+				return m_last_grid;
+			}
 		}
 		
 		PathBlockNode target_node = m_path.First.Value;
@@ -363,15 +368,15 @@ public class HumanNpcCtl : MonoBehaviour {
 			result = false;
 		}
 		if (result) {
-			// 先切换场景，再去取坐标对应的格子。
-			m_scene_id = scene_id;
+			// 先去取坐标对应的格子，格子可走再切换场景。
 			
 			PathBlockNode pbn = m_mgr.GetSceneGrid(scene_id, x, y);
 			
 			// 如果坐标对应的格子不能走就取消编辑
-			if(pbn.IsWall) {
+			if(pbn == null || pbn.IsWall) {
 				result = false;
 			} else {
+				m_scene_id = scene_id;
 				m_last_grid = pbn;
 			}
 		}
