@@ -81,6 +81,7 @@ public class LYTweenLabel : MonoBehaviour
 	                     	, float scale, float show_time)
 	{
 		EndShowTween();
+		StopCoroutine("RealTweenNum");
 		m_scale = scale;
 
 		tweenParams.Clear();
@@ -91,7 +92,7 @@ public class LYTweenLabel : MonoBehaviour
 			tweenParams.Add(param);
 		}
 
-		StartCoroutine(RealTweenNum(show_time));
+		StartCoroutine("RealTweenNum", show_time);
 	}
 
 	private IEnumerator RealTweenNum(float show_time)
