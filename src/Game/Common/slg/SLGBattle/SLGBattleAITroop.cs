@@ -40,6 +40,7 @@ public class SLGBattleAITroop : SLGBattleAI
     protected bool m_target_in_range;
     protected float m_die_start_time;
     private Dictionary<Transform, Curve> m_die_anim_dict;
+    private HashSet<Transform> m_sink_queued_set = new HashSet<Transform>();
     protected List<Transform> m_sink_model_list;
     protected Vector3[] m_retreat_target_list;
     protected bool[] m_start_retreat_list;
@@ -256,6 +257,7 @@ public class SLGBattleAITroop : SLGBattleAI
         m_die_start_time = 0.0f;
         m_die_anim_dict.Clear ();
         m_sink_model_list.Clear ();
+        m_sink_queued_set.Clear ();
         m_last_ui_update_time = 0;
         
         m_battle_group.m_alive_model_num = m_battle_group.m_model_num;
@@ -592,7 +594,7 @@ public class SLGBattleAITroop : SLGBattleAI
             Curve curve = enmuerator.Current.Value;
 
             key.position = curve.CurrentPos;
-            if ( key.position == curve.m_to_pos )
+            if ( key.position == curve.m_to_pos && m_sink_queued_set.Add ( key ) )
             {
                 Hashtable param = new Hashtable ();
                 param.Add ("trans", key);
@@ -604,6 +606,7 @@ public class SLGBattleAITroop : SLGBattleAI
         {
             Transform sinkTrans = m_sink_model_list[i];
             m_die_anim_dict.Remove ( sinkTrans );
+            m_sink_queued_set.Remove ( sinkTrans );
             m_sink_model_list[i].DOMoveY (DieAniamtionConfig.SinkEndPosY, DieAniamtionConfig.SinkDuration).OnComplete (() =>
                 {
                     sinkTrans.position = DEAD_TROOP_POSITION;
