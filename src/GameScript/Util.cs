@@ -1078,11 +1078,11 @@ public class Util
 		List<Transform> res_list = new List<Transform>();
 
 		Transform ret = null;
-		m_queue_tran.Clear();
-		m_queue_tran.Enqueue(parentTrans);
-		while (m_queue_tran.Count > 0)
+		Queue<Transform> queue_tran = new Queue<Transform>();
+		queue_tran.Enqueue(parentTrans);
+		while (queue_tran.Count > 0)
 		{
-			Transform item_trans = m_queue_tran.Dequeue();
+			Transform item_trans = queue_tran.Dequeue();
 			bool is_in_hash = IsInExcludeList(exclude_names, item_trans);
 			if (!is_in_hash)
 			{
@@ -1094,7 +1094,7 @@ public class Util
 				{
 					ret = item_trans.GetChild(i);
 					if (!exclude_names.Contains(ret.name))
-						m_queue_tran.Enqueue(ret);
+						queue_tran.Enqueue(ret);
 				}
 			}
 		}
