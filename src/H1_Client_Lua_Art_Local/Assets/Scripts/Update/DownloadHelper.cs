@@ -72,7 +72,7 @@ public  class DownloadHelper
 
 			if (File.Exists(file_name))
 			{
-				if (startBytes >= totalBytes)
+				if (totalBytes >= 0 && startBytes >= totalBytes)
 				{
 					m_dai.m_down_load_status = 2;
 					return ;
