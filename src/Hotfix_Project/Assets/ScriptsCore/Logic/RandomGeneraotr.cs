@@ -26,7 +26,7 @@ public class RandomGeneraotr
 	{
 		int rNum = GenRandNum();
 		double value = min + (double)rNum/Int32.MaxValue*(max-min);
-		return Math.Floor (value);
+		return value;
 	}
 
 	private int GenRandNum()
