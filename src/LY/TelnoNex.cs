@@ -880,7 +880,7 @@ public class TelnoNex
         ab.Append("\"");
         ab.Append(key);
         ab.Append("\":");
-        ab.Append(value);
+        ab.Append(value.ToString(System.Globalization.CultureInfo.InvariantCulture));
         ab.Append(",");
     }
     public static void AddJsonBool(ref StringBuilder ab,string key,bool value)
@@ -920,7 +920,7 @@ public class TelnoNex
                 deletes[0] = shadow;
             }
         }
-		MeshBakerAddDeleteGameObjectsByID(adds, null, disableRendererInSource, trans, path);
+		MeshBakerAddDeleteGameObjectsByID(adds, deletes == null ? null : new int[] { deletes[0].GetInstanceID() }, disableRendererInSource, trans, path);
     }
 
     public static void MeshBakerAddDeleteLevelBoard(GameObject[] add, int[] delete_go_ids, bool disableRendererInSource, Transform trans, string path = null)

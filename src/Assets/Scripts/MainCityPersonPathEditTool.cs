@@ -196,7 +196,7 @@ public class MainCityPersonPathEditTool : MonoBehaviour
     {
         string filepath = Application.dataPath + "/Resources/prefab/model/main_city_walk_character/config.json";
         string max_people_k = "\"max_people\": " + 15;
-        string max_speed_k = "\"max_speed\": " + 2.5f;
+        string max_speed_k = "\"max_speed\": " + 2.5f.ToString(System.Globalization.CultureInfo.InvariantCulture);
         string min_speed_k = "\"min_speed\": " + 1f;
         string vertex_list_k = "[\n";
         {
@@ -205,7 +205,7 @@ public class MainCityPersonPathEditTool : MonoBehaviour
             {
                 vec_pos_list[i].name = Util.AddParam(i + 1) + "point";
                 Vector3 vec = vec_pos_list[i].localPosition;
-                vertex_list_k += "\t\t[" + vec.x + ", " + vec.y + ", " + vec.z + "]";
+                vertex_list_k += "\t\t[" + vec.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + vec.y.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + vec.z.ToString(System.Globalization.CultureInfo.InvariantCulture) + "]";
                 if (i != vec_pos_list.Count - 1)
                 {
                     vertex_list_k += ",";

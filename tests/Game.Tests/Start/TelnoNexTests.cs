@@ -150,4 +150,15 @@ public class TelnoNexTests : IDisposable
         TelnoNex.BroadcastMsgToCsharp("Test:action_echo", "{\"auto\":true}");
         Assert.Equal("{\"auto\":true}", Assert.Single(echo)["str"]);
     }
+
+    [Fact]
+    public void JsonFloatsKeepTheirPointInACommaLocale()
+    {
+        System.Globalization.CultureInfo was = System.Globalization.CultureInfo.CurrentCulture;
+        m_undo.Add(() => System.Globalization.CultureInfo.CurrentCulture = was);
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        StringBuilder json = new StringBuilder();
+        TelnoNex.AddJsonFloat(ref json, "value", 0.25f);
+        Assert.Equal("\"value\":0.25,", json.ToString());
+    }
 }
