@@ -9,8 +9,11 @@ public class LoginModel : MonoBehaviour
 		{
 			string text = LoginModel.GetCurLanguageString();
 			TextAsset textAsset = (TextAsset)Resources.Load("Config/loading_" + text);
-			LoginModel.s_loading_lang_json = new JSONObject(textAsset.bytes, false);
-			Resources.UnloadAsset(textAsset);
+			if (textAsset != null)
+			{
+				LoginModel.s_loading_lang_json = new JSONObject(textAsset.bytes, false);
+				Resources.UnloadAsset(textAsset);
+			}
 		}
 		if (LoginModel.s_loading_lang_json == null)
 		{
