@@ -113,6 +113,7 @@ public class SoundTests : IDisposable
         PlayerLoop.Advance(2f);
         Assert.True(MusicManager.GetMusicVolume("Battle_Scene") <= 0f);
         Assert.True(MusicManager.GetMusicVolume("Card_Dragon_Eat") >= 1f);
+        Assert.Equal("Card_Dragon_Eat", MusicManager.GetCurPlayingBGM());     // the old one stopped
 
         MusicManager.Stop("Battle_Scene");
         Assert.False(MusicManager.IsPlaying("Battle_Scene"));

@@ -252,6 +252,10 @@ public class MusicManager : Manager {
 			DynamicReduceMusicVolume(old_bgm, 0f, reduce_duration, 0);
  
 			yield return new WaitForSeconds(reduce_duration);
+			if (old_bgm != music)
+			{
+				Stop(old_bgm);
+			}
 
 			Play(music, false, 0.05f, true);
 			DynamicAddMusicVolume(music, 0.05f, add_duration, 0);
@@ -350,6 +354,7 @@ public class MusicManager : Manager {
 
 		if (!m_music_switch)
 		{
+			m_cur_prominent_music_num -= 1;
 			return;
 		}
 
@@ -370,6 +375,7 @@ public class MusicManager : Manager {
 		float add_duration = (float)hash_param["add_duration"];
 
 		if (string.IsNullOrEmpty(music)){
+			m_cur_prominent_music_num -= 1;
 			yield break;
 		}		
 
