@@ -87,6 +87,18 @@ public class UICameraManeger
 
                 m_used_camera_dic.Add(trans, cqo);
             }
+            else
+            {
+                CameraQueueObj old_cqo = m_used_camera_dic[trans];
+                if (old_cqo.m_camera != null)
+                {
+                    old_cqo.m_camera.GetComponent<Camera>().enabled = false;
+                    UiUtil.SetUICameraLayer(old_cqo.m_camera.gameObject, UI_TEMP_LAYER);
+                    m_ui_camera_pool.ReturnItem(old_cqo.m_camera, true);
+                    old_cqo.m_camera = null;
+                }
+                ReuseLayer(old_cqo.m_layer);
+            }
            
             ReAllocationLayerDepth(trans,depth);
             SetCamera(trans);
