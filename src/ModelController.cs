@@ -90,7 +90,7 @@ public class ModelController : MonoBehaviour
         angleY += forScaleAngle;
         angleY = Mathf.Clamp(angleY, -rotateLimitUp, rotateLimitDown);
 
-        float totalY = radius / Mathf.Tan(rotateLimitUp * (1 / Mathf.Deg2Rad));
+        float totalY = radius / Mathf.Tan(rotateLimitUp * Mathf.Deg2Rad);
         float cameraY = modelCenter.localPosition.y + totalY * (angleY / rotateLimitUp);
 
         float angleRatio = angleY / angleToScaleRatio;
