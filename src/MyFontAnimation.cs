@@ -13,6 +13,15 @@ public class MyFontAnimation : MonoBehaviour
     public float m_text_duration = 1;
     public AnimationOver animationOver;
 
+    private bool m_playing = false;
+    private Tween m_tween;
+    private UILabel.Overflow m_saved_over;
+    private Vector2 m_saved_size;
+    private Vector3 m_saved_scale;
+    private int m_saved_font;
+    private UIWidget.Pivot m_saved_pivot;
+    private Vector3 m_saved_pos;
+
     // Use this for initialization
     void Start()
     {
@@ -66,12 +75,27 @@ public class MyFontAnimation : MonoBehaviour
     {
         if (m_label != null) m_label.transform.localScale = Vector3.one;
         StopAllCoroutines();
+        if (m_playing) StartCoroutine(AdjustLabelFont());
     }
 
     void OnDisable()
     {
         if (m_label != null) m_label.transform.localScale = Vector3.one;
         StopAllCoroutines();
+        if (m_playing)
+        {
+            if (m_tween != null) m_tween.Kill();
+            if (m_label != null)
+            {
+                m_label.width = (int)m_saved_size.x;
+                m_label.height = (int)m_saved_size.y;
+                m_label.overflowMethod = m_saved_over;
+                m_label.transform.localScale = m_saved_scale;
+                m_label.fontSize = m_saved_font;
+                m_label.pivot = m_saved_pivot;
+                m_label.transform.localPosition = m_saved_pos;
+            }
+        }
     }
 
     void OnDestroy()
@@ -88,6 +112,13 @@ public class MyFontAnimation : MonoBehaviour
         int font_size = m_label.fontSize;
         UIWidget.Pivot pivot = m_label.pivot;
         Vector3 local_pos = m_label.transform.localPosition;
+        m_saved_over = over;
+        m_saved_size = size;
+        m_saved_scale = local_scale;
+        m_saved_font = font_size;
+        m_saved_pivot = pivot;
+        m_saved_pos = local_pos;
+        m_playing = true;
 
         m_label.overflowMethod = UILabel.Overflow.ResizeFreely;
         m_label.pivot = UIWidget.Pivot.Center;
@@ -97,6 +128,7 @@ public class MyFontAnimation : MonoBehaviour
         m_label.transform.localScale = new Vector3(adjust_time, adjust_time, adjust_time);
 
         Tween tween = m_label.transform.DOScale(Vector3.one, m_font_duration);
+        m_tween = tween;
 
         yield return new WaitForSeconds(m_font_duration);
 
@@ -115,6 +147,7 @@ public class MyFontAnimation : MonoBehaviour
 
         m_label.transform.localScale = Vector3.one;
         tween = m_label.transform.DOScale(new Vector3(adjust_time, adjust_time, adjust_time), m_font_duration);
+        m_tween = tween;
         tween.OnComplete(()=>
         {
             m_label.transform.localScale = Vector3.one;
@@ -130,6 +163,7 @@ public class MyFontAnimation : MonoBehaviour
         m_label.fontSize = font_size;
         m_label.pivot = pivot;
         m_label.transform.localPosition = local_pos;
+        m_playing = false;
 
         if (animationOver != null)
         {
