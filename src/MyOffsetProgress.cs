@@ -120,7 +120,7 @@ public class MyOffsetProgress : MonoBehaviour {
                 //由小到大排列
                 int _minusval = (i != 0) ? m_values[i - 1] : 0;
                 progress_rate = 1f * (i + 1f * (cur_value - _minusval) / (m_values[i] - _minusval)) / m_values.Count;
-                progress_rate -= m_border_offset * (1 - i / (m_values.Count - 1));
+                progress_rate -= m_border_offset * (1 - (m_values.Count > 1 ? 1f * i / (m_values.Count - 1) : 0f));
                 break;
             }
         }

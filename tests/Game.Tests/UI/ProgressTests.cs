@@ -191,6 +191,8 @@ public class ProgressTests : IDisposable
         progress.SetSliderValue(0);
         Assert.Equal(0f, own.value);
         Assert.Equal(200 * 0.1f, own.foregroundWidget.transform.localPosition.x, 3);
+        progress.InitProgress(new List<int> { 100 }, 50);
+        Assert.Equal(0.5f, own.value, 4);
     }
 
     [Fact]
