@@ -32,6 +32,7 @@ public class MyProgress : MonoBehaviour {
             Init();
             m_has_init = true;
         }
+        values = new List<int>(values);
         values.Insert(0, 0);
         if (values == null || values.Count == 0)
         {

@@ -146,7 +146,9 @@ public class ProgressTests : IDisposable
         Transform thumb = slider.thumb = UiTree.Node(p, "thumb");
         UiTree.Node(p, "exp_value", typeof(UILabel));
         MyProgress progress = p.gameObject.AddComponent<MyProgress>();
-        progress.InitProgress(new List<int> { 10, 20 }, 15);
+        List<int> levels = new List<int> { 10, 20 };
+        progress.InitProgress(levels, 15);
+        Assert.Equal(new[] { 10, 20 }, levels);
 
         Assert.Equal(0.75f, slider.value, 4);
         Assert.Equal(50f, thumb.localPosition.x, 3);
