@@ -62,7 +62,6 @@ public class NewSoundManager
     public static bool Play(string sound_name)
     {
         Init();
-        sound_name = "BGM";
         string playEvent = m_prefix_play + sound_name;
         RecordEvent(playEvent);
         AKRESULT result = AkSoundEngine.PrepareEvent(AkPreparationType.Preparation_Load, new string[]

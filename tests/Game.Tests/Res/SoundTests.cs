@@ -91,9 +91,8 @@ public class SoundTests : IDisposable
         Const.USE_WWISE = true;
         AkSoundEngine.s_posted.Clear();
         SoundManager.Play("Battle_Ranged");
-        SoundManager.Stop("BGM");
-        // NewSoundManager.Play posts every sound as "BGM" (a debug leftover in the first commit)
-        Assert.Equal(new List<string> { "PLAY_BGM@Manager", "STOP_BGM@Manager" }, AkSoundEngine.s_posted);
+        SoundManager.Stop("Battle_Ranged");
+        Assert.Equal(new List<string> { "PLAY_Battle_Ranged@Manager", "STOP_Battle_Ranged@Manager" }, AkSoundEngine.s_posted);
         Assert.Null(Source("Battle_Ranged"));
     }
 
