@@ -222,7 +222,7 @@ public class BattleStateBattleSelect : BattleStateBase
 				{
 					continue;
 				}
-				if (dead_list[dead_index].battle_info.is_player == level_info.cur_round_info.attacker.battle_info.is_player)
+				if (dead_list[dead_index].battle_info.is_player == level_info.cur_round_info.attacker.battle_info.is_player && !dead_list[dead_index].battle_info.round_buff_impact.unable_to_resurrect)
 				{
 					target = dead_list[dead_index];
 					break;
