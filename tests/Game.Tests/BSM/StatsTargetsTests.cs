@@ -37,6 +37,16 @@ namespace Game.Tests.BSM
             Assert.Equal(new[] { e1, e3 }, BSMUtil.GetTargetCardList(e2, h.di, EnumBSMTargetType.FriendsOther, h.Random));
         }
 
+        [Fact]
+        public void No_enemy_is_targeted_when_the_enemy_camp_is_empty()
+        {
+            BsmHarness h = new BsmHarness();
+            BSMCard p = h.Card(1, true);
+
+            Assert.Empty(BSMUtil.GetTargetCardList(p, h.di, EnumBSMTargetType.EnemyRandom, h.Random));
+            Assert.Empty(BSMUtil.GetTargetCardList(p, h.di, EnumBSMTargetType.EnemyMaxCurrentHP, h.Random));
+        }
+
         [Theory]
         [InlineData(BSMCardProperty.Water, BSMCardProperty.Fire, EnumBSMCounterRelation.Counter)]
         [InlineData(BSMCardProperty.Fire, BSMCardProperty.Wind, EnumBSMCounterRelation.Counter)]

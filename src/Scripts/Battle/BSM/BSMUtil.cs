@@ -167,10 +167,14 @@ public class BSMUtil {
                 }
                 break;
             case EnumBSMTargetType.EnemyMaxCurrentHP:
-                target_list.Add(GetMaxHPPercentCard(enemy_camp_list, rand_generator));
+                if (enemy_camp_list.Count > 0) {
+                    target_list.Add(GetMaxHPPercentCard(enemy_camp_list, rand_generator));
+                }
                 break;
             case EnumBSMTargetType.EnemyRandom:
-                target_list.Add(enemy_camp_list[RandRangeIntByEnlarge(0, enemy_camp_list.Count, rand_generator)]);
+                if (enemy_camp_list.Count > 0) {
+                    target_list.Add(enemy_camp_list[RandRangeIntByEnlarge(0, enemy_camp_list.Count, rand_generator)]);
+                }
                 break;
             case EnumBSMTargetType.FriendMinAttackBar:
                 BSMCard min_attack_bar_card = GetMinAttackBarCard(oneself_list, rand_generator);
