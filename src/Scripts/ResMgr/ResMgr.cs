@@ -447,7 +447,7 @@ public class ResMgr
                 if (call_back != null)//=============================== fix: 找不到级联回调的调用
                 {
                     LuaInterface.LuaDelegate ld = (call_back as System.Delegate).Target as LuaInterface.LuaDelegate;
-                    if (!object.ReferenceEquals(ld, null) && ld.func.GetLuaState() != null)//check if delegate has been disposed
+                    if (object.ReferenceEquals(ld, null) || ld.func.GetLuaState() != null)//check if delegate has been disposed
                     {
                         call_back(obj as UnityEngine.GameObject);
                     }

@@ -124,6 +124,9 @@ public class ResMgrTests : IDisposable
         GameObject first = (GameObject)ResMgr.GetPrefab(path, null);
         Resources.UnloadAsset(first);       // a reload would now make a new asset
         Assert.Same(first, ResMgr.GetPrefab(path, null));
+        GameObject got = null;
+        ResMgr.GetPrefab(path, g => got = g);       // a C# callback, not a Lua one
+        Assert.Same(first, got);
 
         ResMgr.UnLoadObject(path);
         Assert.False(InPool("Prefab", path.ToLower()));

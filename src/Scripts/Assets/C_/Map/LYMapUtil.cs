@@ -418,7 +418,7 @@ public class LYMapUtil
                 if (loaded_func != null)
                 {
                     LuaDelegate del = loaded_func.Target as LuaDelegate;
-                    if (del.func.GetLuaState() == null)
+                    if (!object.ReferenceEquals(del, null) && del.func.GetLuaState() == null)
                     {
                         Debug.LogError("func has been disposed");
                     }
