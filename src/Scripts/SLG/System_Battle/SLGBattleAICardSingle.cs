@@ -670,7 +670,7 @@ public class SLGBattleAICardSingle : MonoBehaviour
         yield return new WaitForSeconds(len);
         if (m_hint_effect_obj != null)
         {
-            SLGBattleResourceManager.MarkCanReuse(CardAIInfo.BigMove.ReleaseEffect.m_type, m_hint_effect_obj);
+            SLGBattleResourceManager.MarkCanReuse(CardAIInfo.BigMove.HintEffect.m_type, m_hint_effect_obj);
             m_hint_effect_obj = null;
         }
     }
@@ -681,6 +681,7 @@ public class SLGBattleAICardSingle : MonoBehaviour
         List<SLGBattleGroup> groupsOutofRange;
         List<SLGBattleGroup> groupsInRange;
         GetAttackTroopGroups(out targetPosition, out groupsOutofRange, out groupsInRange);
+        float hintLen = -1f;
 
         if (isBigMoveHasDamage)
         {
@@ -701,7 +702,7 @@ public class SLGBattleAICardSingle : MonoBehaviour
                     {
                         len = 3f;
                     }
-                    StartCoroutine(SetEffectReused(len));
+                    hintLen = len;
                 }
             }
 
@@ -722,6 +723,10 @@ public class SLGBattleAICardSingle : MonoBehaviour
         else
         {
             State = SLGBattleAICardSingleState.Attack;
+        }
+        if (hintLen >= 0f)
+        {
+            StartCoroutine(SetEffectReused(hintLen));
         }
     }
 
