@@ -21,6 +21,7 @@ public class NotificationUtil
     static string m_register_id = string.Empty;
 	static NotiHelper notiHelper = null;
 	static bool m_has_init_cbk = false;
+	static bool m_register_failed = false;
 	public static void ServerNotification(Action<string> TokenCallback)
 	{
 		if(!m_has_init_cbk)
@@ -30,6 +31,7 @@ public class NotificationUtil
             Prime31.GoogleCloudMessaging.checkForNotifications();	
             m_has_init_cbk = true;
 		}
+		m_register_failed = false;
 		Prime31.GoogleCloudMessaging.register("YOUR_GCM_SENDER_ID");
 
         if (notiHelper == null)
@@ -52,11 +54,12 @@ public class NotificationUtil
     static void registrationFailedEvent(string error)
     {
 		Debug.Log("registrationFailedEvent: " + error);
+		m_register_failed = true;
     }
 
 	static IEnumerator GetAndSendNotiToken(Action<string> TokenCallback)
 	{
-        while (m_register_id == string.Empty)
+        while (m_register_id == string.Empty && !m_register_failed)
 		{
 			yield return new WaitForSeconds(0.1f);
 		}
