@@ -507,6 +507,11 @@ public class DragonNpcCtl : MonoBehaviour
 				m_gzimo_path = new LinkedList<PathBlockNode>(m_path);
 			}
 		}
+		if (m_path == null || m_path.Count <= 0)
+		{
+			m_path = new LinkedList<PathBlockNode>();
+			return m_last_grid;
+		}
 		PathBlockNode grid = m_path.First.Value;
 		m_path.RemoveFirst();
 		return grid;
@@ -560,14 +565,14 @@ public class DragonNpcCtl : MonoBehaviour
 		}
 		if (result)
 		{
-			m_scene_id = scene_id;
 			PathBlockNode grid = m_mgr.GetSceneGrid(scene_id, x, y);
-			if (grid.IsWall)
+			if (grid == null || grid.IsWall)
 			{
 				result = false;
 			}
 			else
 			{
+				m_scene_id = scene_id;
 				m_last_grid = grid;
 			}
 		}
