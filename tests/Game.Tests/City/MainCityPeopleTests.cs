@@ -72,10 +72,10 @@ public class MainCityPeopleTests : IDisposable
                     reroutes[i]++;
                     Assert.True(Array.TrueForAll(last[i], IsVertex));
                 }
-                // a walker that went into a building waits underground (Terminate puts it at y -500; the Move that follows in the
-                // same Update slides it up toward its next point until it is routed again)
+                // a walker that went into a building waits underground (Terminate puts it at y -500) until it is routed again
                 if (t.position.y < -0.05f)
                 {
+                    Assert.Equal(-500f, t.position.y, 1);
                     terminated[i]++;
                     continue;
                 }

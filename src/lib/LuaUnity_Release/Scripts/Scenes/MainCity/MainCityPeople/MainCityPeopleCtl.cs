@@ -327,7 +327,10 @@ public class MainCityPeopleCtl : MonoBehaviour
                 if (dist < CHANGE_NAV_POINT_THRESHOLD)
                 {
                     MoveToNextPoint();
-                    Move();
+                    if (enabled)
+                    {
+                        Move();
+                    }
                 }
                 break;
         }
