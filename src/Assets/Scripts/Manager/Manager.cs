@@ -2,7 +2,6 @@ using UnityEngine;
 
 /// <summary>
 /// 管理器基类: owns the "Manager" GameObject that the managers put their helpers on.
-/// The other managers join Init/UnInit with their issues.
 /// </summary>
 public class Manager : MonoBehaviour
 {
