@@ -16,7 +16,7 @@ public class MaintainModel {
 
 		MaintainInfo _tmp_info = MaintainModel.GetMaintainBySid(_sid);
 		
-		if(!_data.HasField("global") || !JSONObject.IsValid(_data["global"]) || (int)_data["global"].type == 0)
+		if(!_data.HasField("global") || !JSONObject.IsValid(_data["global"]) || _data["global"].type == JSONObject.Type.NULL)
 		{
 			m_info = new MaintainInfo();
 			if(_tmp_info.m_status == 2)

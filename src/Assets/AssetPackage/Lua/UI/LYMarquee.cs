@@ -231,7 +231,7 @@ public class LYMarquee : MonoBehaviour
         }
         //get max height
         float max_height = item_cont.m_size.y;
-        if ((int)m_current_item_info.m_direction == 0)
+        if (m_current_item_info.m_direction == MarqueeDirection.Horizontal)
         {
             //horizon
             startPositon = new Vector3(m_current_item.localPosition.x + cont_width / 2f + max_width / 2f, m_current_item.localPosition.y, m_current_item.localPosition.z);

@@ -72,7 +72,7 @@ public class MaintainCtl : WindowBaseCtl
         }
 
         MaintainInfo maintain_info = MaintainModel.GetMaintain();
-        if (maintain_info.m_status != 2) {
+        if (maintain_info.m_status != Const.MAINTAIN_MUST_UPDATE) {
             JALVERIO.Reload();
         }
         else {

@@ -681,7 +681,7 @@ public class BattleStateBattleSelect : BattleStateBase
 		for (int count = skill.normal_skill.Count; i < count; i++)
 		{
 			BSMSkillSegment tmp_seg = skill.normal_skill[i];
-			if (tmp_seg.skill_damage.damage_type != 0)
+			if (tmp_seg.skill_damage.damage_type != EnumBSMDamageType.None)
 			{
 				is_all_power_up = false;
 				break;
@@ -743,7 +743,7 @@ public class BattleStateBattleSelect : BattleStateBase
 		int i = 0;
 		for (int count = skill.normal_skill.Count; i < count; i++)
 		{
-			if (skill.normal_skill[i].skill_damage.damage_type != 0)
+			if (skill.normal_skill[i].skill_damage.damage_type != EnumBSMDamageType.None)
 			{
 				return false;
 			}
@@ -772,7 +772,7 @@ public class BattleStateBattleSelect : BattleStateBase
 			for (int count2 = card.battle_info.buff_list.Count; j < count2; j++)
 			{
 				BSMBuffBase tmp_buff = card.battle_info.buff_list[j];
-				if (tmp_buff.duration_type == 3 && tmp_buff.is_enbuff)
+				if (tmp_buff.duration_type == (int)EnumBSMEffectDurationType.BSMEffectDurationTypeInfinity && tmp_buff.is_enbuff)
 				{
 					have_buff = true;
 					break;
@@ -798,7 +798,7 @@ public class BattleStateBattleSelect : BattleStateBase
 			for (int count2 = card.battle_info.buff_list.Count; j < count2; j++)
 			{
 				BSMBuffBase tmp_buff = card.battle_info.buff_list[j];
-				if (tmp_buff.duration_type == 3 && !tmp_buff.is_enbuff)
+				if (tmp_buff.duration_type == (int)EnumBSMEffectDurationType.BSMEffectDurationTypeInfinity && !tmp_buff.is_enbuff)
 				{
 					have_buff = true;
 					break;
