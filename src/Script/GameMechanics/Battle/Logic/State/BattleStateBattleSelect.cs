@@ -171,11 +171,11 @@ public class BattleStateBattleSelect : BattleStateBase
 				candidate_list = level_info.enemy_list;
 			}
 			int index = 0;
-			float hp_percent = (float)candidate_list[0].battle_info.current_hp * 1f / (float)BSMUtil.TotalHP(candidate_list[0]);
+			float hp_percent = candidate_list[0].battle_info.current_hp * 1f / BSMUtil.TotalHP(candidate_list[0]);
 			int i = 1;
 			for (int count = candidate_list.Count; i < count; i++)
 			{
-				float tmp_hp_percent = (float)candidate_list[i].battle_info.current_hp * 1f / (float)BSMUtil.TotalHP(candidate_list[i]);
+				float tmp_hp_percent = candidate_list[i].battle_info.current_hp * 1f / BSMUtil.TotalHP(candidate_list[i]);
 				if (tmp_hp_percent < hp_percent)
 				{
 					index = i;
@@ -355,7 +355,7 @@ public class BattleStateBattleSelect : BattleStateBase
 		{
 			BSMCard card = candidate_list[m];
 			int total_hp = BSMUtil.TotalHP(card);
-			double hp_percent = (double)card.battle_info.current_hp * 1.0 / (double)total_hp;
+			double hp_percent = card.battle_info.current_hp * 1.0 / total_hp;
 			if (hp_percent < BSMBattleConst.HPPercentConvergeIgnoreProperty)
 			{
 				low_hp_list.Add(card);
@@ -420,7 +420,7 @@ public class BattleStateBattleSelect : BattleStateBase
 		{
 			BSMCard card = relation_candidate_list[p];
 			int total_hp = BSMUtil.TotalHP(card);
-			double hp_percent = (double)card.battle_info.current_hp * 1.0 / (double)total_hp;
+			double hp_percent = card.battle_info.current_hp * 1.0 / total_hp;
 			if (hp_percent < BSMBattleConst.HPPercentConvergeWhenPropertySame)
 			{
 				low_hp_same_property_list.Add(card);
@@ -433,11 +433,11 @@ public class BattleStateBattleSelect : BattleStateBase
 		if (low_hp_same_property_list.Count > 0)
 		{
 			int index = 0;
-			float hp_percent = (float)low_hp_same_property_list[0].battle_info.current_hp * 1f / (float)BSMUtil.TotalHP(low_hp_same_property_list[0]);
+			float hp_percent = low_hp_same_property_list[0].battle_info.current_hp * 1f / BSMUtil.TotalHP(low_hp_same_property_list[0]);
 			int i2 = 1;
 			for (int count5 = low_hp_same_property_list.Count; i2 < count5; i2++)
 			{
-				float tmp_hp_percent = (float)low_hp_same_property_list[i2].battle_info.current_hp * 1f / (float)BSMUtil.TotalHP(low_hp_same_property_list[i2]);
+				float tmp_hp_percent = low_hp_same_property_list[i2].battle_info.current_hp * 1f / BSMUtil.TotalHP(low_hp_same_property_list[i2]);
 				if (tmp_hp_percent < hp_percent)
 				{
 					index = i2;
