@@ -32,7 +32,6 @@ public class LoginModel : MonoBehaviour
 	public static string GetCurDocName()
 	{
 		string result = "document_english.bytes.txt";
-		int intField = ConfigUtil.GetIntField(ConfigType.LanguageId);
 		result = "document_" + LoginModel.GetCurLanguageString() + ".bytes" + ".txt";
 		return result;
 	}
@@ -40,7 +39,6 @@ public class LoginModel : MonoBehaviour
 	public static string GetCurSubDocName()
 	{
 		string result = "sub_document_english.bytes.txt";
-		int intField = ConfigUtil.GetIntField(ConfigType.LanguageId);
 		result = "sub_document_" + LoginModel.GetCurLanguageString() + ".bytes" + ".txt";
 		return result;
 	}
