@@ -148,7 +148,7 @@ public static class CFileUtil
         return UnCompressBytes(LoadObject(zip_path), path);
     }
 
-    // A package zip beside its pkg folder: every file "<asset>---<param>" goes to "<folder>/<asset>.cdel",
+    // A package zip in its pkg folder: every file "<asset>---<param>" goes to "<folder>/<asset>.cdel",
     // the download name that AssetUpdateManager.MovePreAssetToDisk checks; file_list gets the entry names.
     public static bool UnCompressForceZip(string zip_path, string pkg_name, ref List<string> file_list)
     {

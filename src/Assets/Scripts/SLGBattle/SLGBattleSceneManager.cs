@@ -1639,10 +1639,10 @@ public class SLGBattleSceneManager : MonoBehaviour {
 
     private void action_change_to_skill_released_result(Hashtable msg_param) {
         m_last_input.ChangeToSkillReleasedResult();
-        float attacker_die_speed = m_defender_die_speed;
+        float old_defender_die_speed = m_defender_die_speed;
         m_real_defender_troop_data.ChangeToSkillReleasedResult();
         CalculaeDefenderDieSpeed(m_last_input);
-        m_big_move_troop_die_speed = m_defender_die_speed - attacker_die_speed;
+        m_big_move_troop_die_speed = m_defender_die_speed - old_defender_die_speed;
         m_defender_troop_list = CalculateTroop(m_last_input.defender_begin, m_last_input.DefenderEnd);
         List<SLGBattleTroop> troop_list = m_defender_troop_list;
         Dictionary<TroopType, SLGBattleRegiment> regiment_cache = new Dictionary<TroopType, SLGBattleRegiment>();

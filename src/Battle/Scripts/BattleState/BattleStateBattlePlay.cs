@@ -803,7 +803,7 @@ public class BattleStateBattlePlay : BattleStateBase
         EnumBSMCounterRelation cor_rel = BSMUtil.CompareCounterRelation(attacker, target);
         int atk_hit_rate = BSMBattleConst.HundredPercent + attacker.battle_info.round_buff_impact.hit_ratio;
 
-        if (cor_rel == EnumBSMCounterRelation.None)
+        if (cor_rel == EnumBSMCounterRelation.Counter)
         {
         }
         else if (cor_rel == EnumBSMCounterRelation.Countered)
@@ -827,7 +827,7 @@ public class BattleStateBattlePlay : BattleStateBase
         }
 
         int add_crit_rate = 0;
-        if (cor_rel == EnumBSMCounterRelation.None)
+        if (cor_rel == EnumBSMCounterRelation.Counter)
         {
             add_crit_rate = BSMBattleConst.CounterAddCriticalRate;
         }
@@ -853,7 +853,7 @@ public class BattleStateBattlePlay : BattleStateBase
         }
         else
         {
-            if (cor_rel == EnumBSMCounterRelation.None)
+            if (cor_rel == EnumBSMCounterRelation.Counter)
             {
                 int add_strong_rate = BSMBattleConst.CounterAddStrongRate;
                 int rand_strong_rate = manager.Random.RandRangeInt(0, BSMBattleConst.HundredPercent);

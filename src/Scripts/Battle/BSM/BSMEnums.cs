@@ -119,12 +119,10 @@ public enum BSMCardProperty
     Null = None,
 }
 
-// Counter: the first card counters the second. BattleStateBattlePlay calls it None, BattleStateBattleSelect BeCountered
-// (the target is countered): both test for the attacker's advantage.
+// Counter: the first card counters the second. BattleStateBattleSelect calls it BeCountered (the target is countered).
 public enum EnumBSMCounterRelation
 {
     NoCounter, Counter, Countered,
-    None = Counter,
     BeCountered = Counter,
 }
 
