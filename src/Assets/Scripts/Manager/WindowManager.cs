@@ -74,7 +74,7 @@ public class WindowManager
             Debuger.LogError("[WindowManager] window prefab not exist: " + s_window_path + window_name);
             return null;
         }
-        GameObject window = (GameObject)UnityEngine.Object.Instantiate(prefab, s_ui_root, false);
+        GameObject window = UnityEngine.Object.Instantiate(prefab, s_ui_root, false);
         window.name = window_name;
         window.SetActive(true);
         BaseController ctl = (BaseController)AddComponent(window, plugin_name + Plugin.CONTROLLER_END, typeof(BaseController));

@@ -1145,8 +1145,8 @@ public static partial class JALVERIO {
             if(rc!=null)
             {
                 Bounds b = NGUIMath.CalculateRelativeWidgetBounds(trans);
-                if (width == 0) width = (float)b.size.x;
-                if (height == 0) height = (float)b.size.y;
+                if (width == 0) width = b.size.x;
+                if (height == 0) height = b.size.y;
 
                 rc.m_size = new Vector2(width, height);
             }
