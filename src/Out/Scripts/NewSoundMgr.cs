@@ -62,6 +62,10 @@ public class NewSoundManager
     public static bool Play(string sound_name)
     {
         Init();
+        if (!Const.USE_WWISE)
+        {
+            return false;
+        }
         string playEvent = m_prefix_play + sound_name;
         RecordEvent(playEvent);
         AKRESULT result = AkSoundEngine.PrepareEvent(AkPreparationType.Preparation_Load, new string[]

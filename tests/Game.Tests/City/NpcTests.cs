@@ -177,6 +177,7 @@ public class NpcTests : IDisposable
         Assert.Same(dragon.m_fly_land_grid, dragon.m_last_grid);
         Assert.False(dragon.m_last_grid.IsWall);
         DragonFeedTests.Near(dragon.m_last_grid.Pos, dragon.transform.position);
+        Assert.Equal(DragonNpcState.Fly, dragon.m_state);     // the state rates pick the next state: here always Fly
         Assert.Contains(animator.parameters, p => p.name == "any_2_fly");
         Assert.Contains(animator.parameters, p => p.name == "fly_landing");
     }

@@ -88,8 +88,9 @@ public class SoundTests : IDisposable
     [Fact]
     public void With_Wwise_the_sounds_are_posted_as_events()
     {
-        Const.USE_WWISE = true;
         AkSoundEngine.s_posted.Clear();
+        Assert.False(NewSoundManager.Play("Battle_Ranged"));     // Wwise off: nothing is posted
+        Const.USE_WWISE = true;
         SoundManager.Play("Battle_Ranged");
         SoundManager.Stop("Battle_Ranged");
         Assert.Equal(new List<string> { "PLAY_Battle_Ranged@Manager", "STOP_Battle_Ranged@Manager" }, AkSoundEngine.s_posted);

@@ -230,6 +230,7 @@ public class WindowTests : IDisposable
         Assert.True(ServerGot("login", "email", "player@studio.example"));
         Assert.Equal("player@studio.example", AccountUtil.AccountEmail);
         Assert.Equal("secret_1", AccountUtil.AccountPassword);
+        Assert.Equal("", PlayerPrefs.GetString("account_password"));     // the password is not saved on the device
     }
 
     [Fact]

@@ -820,7 +820,7 @@ public class DragonNpcCtl : MonoBehaviour
 	#region 状态概率
 	private DragonNpcState GetNextState(bool is_login = false)
 	{
-		if (m_state == DragonNpcState.Click || m_state == DragonNpcState.None)
+		if (m_state == DragonNpcState.Click)
 		{
 			return DragonNpcState.Walk;
 		}

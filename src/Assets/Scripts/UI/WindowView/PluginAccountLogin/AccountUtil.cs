@@ -1,12 +1,13 @@
 using UnityEngine;
 
-// The game account (email login) of this device, kept in PlayerPrefs.
+// The game account (email login) of this device, kept in PlayerPrefs; its password is kept for this run only.
 public class AccountUtil
 {
     private const string EMAIL_KEY = "account_email";
     private const string PASSWORD_KEY = "account_password";
     private const string RID_KEY = "account_rid";
     private const string REGISTER_TIME_KEY = "account_register_time";
+    private static string s_password = "";
 
     public static string AccountEmail
     {
@@ -15,7 +16,7 @@ public class AccountUtil
 
     public static string AccountPassword
     {
-        get { return PlayerPrefs.GetString(PASSWORD_KEY); }
+        get { return s_password; }
     }
 
     // The role id the server gave the account ("" before the first login).
@@ -27,7 +28,7 @@ public class AccountUtil
     public static void ModifyAccountField(string email, string password)
     {
         PlayerPrefs.SetString(EMAIL_KEY, email);
-        PlayerPrefs.SetString(PASSWORD_KEY, password);
+        s_password = password;
     }
 
     public static void UpdateAccount(string email, string password, string rid, long register_time)
@@ -41,6 +42,7 @@ public class AccountUtil
     {
         PlayerPrefs.DeleteKey(EMAIL_KEY);
         PlayerPrefs.DeleteKey(PASSWORD_KEY);
+        s_password = "";
         PlayerPrefs.DeleteKey(RID_KEY);
         PlayerPrefs.DeleteKey(REGISTER_TIME_KEY);
     }
